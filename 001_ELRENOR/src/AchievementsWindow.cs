@@ -1,0 +1,15 @@
+using UnityEngine;
+using UnityEngine.UI;
+using TMPro;
+using DG.Tweening;
+using UnityEngine.Events;
+using ELRENOR.Platform;
+
+public class AchievementsWindow : ELRENOR.PopupBaseWindow
+{
+    /// <summary>
+    /// Template assigned in the editor that marks achievements not yet unlocked.
+    /// </summary>
+    [SerializeField]
+    public AchievementLockedOverlay achievementLockedPrefab;
+}

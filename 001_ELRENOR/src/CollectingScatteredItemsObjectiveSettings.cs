@@ -1,0 +1,17 @@
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.Serialization;
+using SpaceBartender.Levels;
+
+/// <summary>
+/// Sprites for the scattered objects; their count sets how many objects are in play.
+/// </summary>
+public class CollectingScatteredItemsObjectiveSettings : BaseObjectiveSettings
+{
+    public List<Sprite> ItemsSprites;
+
+    public override int GetObjectiveSteps()
+    {
+        return ItemsSprites.Count;
+    }
+}

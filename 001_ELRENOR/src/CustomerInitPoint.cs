@@ -1,0 +1,1 @@
+using System.Collections; using ELRENOR; public class CustomerInitPoint : Station { public override void CustomerHasArrived(Customer customer) { if (customer.endOfService) { customer.Despawn(); } else { customer.currentStation = this; customer.ClearStateQueue(); StartCoroutine(customer.OnSpawn()); GameEventSystem.Events.customerSpawned.Invoke(customer); } } }

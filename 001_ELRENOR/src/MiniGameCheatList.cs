@@ -1,0 +1,13 @@
+using ELRENOR;
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.Events;
+using RTLTMPro;
+
+/// <summary>
+/// Asset listing the mini-games offered in the debug launch menu.
+/// </summary>
+public class MiniGameCheatList : ScriptableObjectSingleton<MiniGameCheatList>
+{
+	public MiniGame[] games;
+}

@@ -1,0 +1,14 @@
+using Core.CSharp;
+using ELRENOR;
+using ELRENOR.SO;
+using UnityEngine;
+
+/// <summary>
+/// Has no behaviour of its own beyond the base checkout.
+/// </summary>
+public class OfficeCheckoutTreatment : BarCustomCheckout {
+
+	public OfficeCheckoutTreatment() {
+	}
+
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class PhotoMinigamePetsPreset : MiniGamePreset 
+{
+    /// <summary>
+    /// Difficulty set on the asset and copied into the window on init.
+    /// </summary>
+    public MinigameDifficulty MinigameDifficulty;
+}

@@ -1,0 +1,7 @@
+using ELRENOR;
+using UnityEngine;
+
+public class ProjectablePosition : ELRENORMono
+{
+    PlaneProj proj;
+}

@@ -1,0 +1,10 @@
+namespace SearchMiniGame
+{
+    /// <summary>
+    /// Animator state base bound to SearchMiniGameWindow.
+    /// </summary>
+    public class SearchMiniGameState : BaseMinigameState<SearchMiniGameWindow>
+    {
+
+    }
+}

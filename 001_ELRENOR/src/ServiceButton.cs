@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// Base type for service buttons; it adds nothing.
+/// </summary>
+public abstract class ServiceButton : GameButton
+{
+	
+}

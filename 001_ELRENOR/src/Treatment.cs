@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// Hero-performed service with no extra data.
+/// </summary>
+public class Treatment : HeroService
+{
+	
+}
