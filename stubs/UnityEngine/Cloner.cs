@@ -8,6 +8,8 @@ using System.Reflection;
 using System.Runtime.CompilerServices;
 using UnityEngine.SceneManagement;
 
+#pragma warning disable SYSLIB0050
+
 namespace UnityEngine
 {
     internal static class Cloner
@@ -115,11 +117,18 @@ namespace UnityEngine
 
         static void CopyFields(object src, object dst, Dictionary<object, object> map, int depth)
         {
+            if (src is ISerializationCallbackReceiver before) Call(before.OnBeforeSerialize);
             foreach (var f in SerializedFields(src.GetType()))
             {
                 var v = CloneValue(f.GetValue(src), map, depth);
                 if (!ReferenceEquals(v, Skip)) f.SetValue(dst, v);
             }
+            if (dst is ISerializationCallbackReceiver after) Call(after.OnAfterDeserialize);
+        }
+
+        static void Call(Action a)
+        {
+            try { a(); } catch (Exception e) { Debug.LogException(e); }
         }
 
         static object CloneValue(object v, Dictionary<object, object> map, int depth)

@@ -1,0 +1,39 @@
+// Stand-in for UnityEngine.Assertions: checks that throw AssertionException when they fail.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine.Assertions
+{
+    public class AssertionException : Exception
+    {
+        public AssertionException(string message, string userMessage) : base(userMessage == null ? message : message + "\n" + userMessage) { }
+    }
+
+    public static class Assert
+    {
+        public static bool raiseExceptions = true;
+
+        static void Fail(string message, string userMessage)
+        {
+            if (raiseExceptions) throw new AssertionException(message, userMessage);
+            Debug.LogAssertion(message + (userMessage == null ? "" : "\n" + userMessage));
+        }
+
+        public static void IsTrue(bool condition, string message = null) { if (!condition) Fail("Value was False", message); }
+        public static void IsFalse(bool condition, string message = null) { if (condition) Fail("Value was True", message); }
+        public static void IsNull(object value, string message = null) { if (!(value is Object o ? o == null : value == null)) Fail("Value was not Null", message); }
+        public static void IsNotNull(object value, string message = null) { if (value is Object o ? o == null : value == null) Fail("Value was Null", message); }
+        public static void AreEqual<T>(T expected, T actual, string message = null)
+        {
+            if (!EqualityComparer<T>.Default.Equals(expected, actual)) Fail($"Values are not equal. Expected: {expected} == {actual}", message);
+        }
+        public static void AreNotEqual<T>(T expected, T actual, string message = null)
+        {
+            if (EqualityComparer<T>.Default.Equals(expected, actual)) Fail($"Values are equal. Expected: {expected} != {actual}", message);
+        }
+        public static void AreApproximatelyEqual(float expected, float actual, float tolerance = 1E-05f, string message = null)
+        {
+            if (Math.Abs(expected - actual) > tolerance) Fail($"Values are not close enough. Expected: {expected} == {actual}", message);
+        }
+    }
+}
