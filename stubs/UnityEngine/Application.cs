@@ -90,6 +90,9 @@ namespace UnityEngine
             isQuitting = false;
             isFocused = true;
             targetFrameRate = -1;
+            Screen.s_Width = 1920;
+            Screen.s_Height = 1080;
+            RemoteSettings.s_Values.Clear();
             Host.s_OpenedUrls.Clear();
         }
     }

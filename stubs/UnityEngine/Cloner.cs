@@ -120,7 +120,7 @@ namespace UnityEngine
             if (src is ISerializationCallbackReceiver before) Call(before.OnBeforeSerialize);
             foreach (var f in SerializedFields(src.GetType()))
             {
-                var v = CloneValue(f.GetValue(src), map, depth);
+                var v = CloneValue(f.GetValue(src), map, depth, IsStub(f.DeclaringType));
                 if (!ReferenceEquals(v, Skip)) f.SetValue(dst, v);
             }
             if (dst is ISerializationCallbackReceiver after) Call(after.OnAfterDeserialize);
@@ -131,7 +131,7 @@ namespace UnityEngine
             try { a(); } catch (Exception e) { Debug.LogException(e); }
         }
 
-        static object CloneValue(object v, Dictionary<object, object> map, int depth)
+        static object CloneValue(object v, Dictionary<object, object> map, int depth, bool stub = false)
         {
             if (v == null) return null;
             if (v is Object o) return map.TryGetValue(o, out var m) ? m : o;
@@ -144,7 +144,7 @@ namespace UnityEngine
                 var copy = Array.CreateInstance(type.GetElementType(), arr.Length);
                 for (int i = 0; i < arr.Length; i++)
                 {
-                    var e = CloneValue(arr.GetValue(i), map, depth + 1);
+                    var e = CloneValue(arr.GetValue(i), map, depth + 1, stub);
                     if (!ReferenceEquals(e, Skip)) copy.SetValue(e, i);
                 }
                 return copy;
@@ -154,10 +154,20 @@ namespace UnityEngine
                 var list = (IList)Activator.CreateInstance(type);
                 foreach (var x in (IList)v)
                 {
-                    var e = CloneValue(x, map, depth + 1);
+                    var e = CloneValue(x, map, depth + 1, stub);
                     list.Add(ReferenceEquals(e, Skip) ? null : e);
                 }
                 return list;
+            }
+            if (stub && type.IsGenericType && type.GetGenericTypeDefinition() == typeof(Dictionary<,>))
+            {
+                var dict = (IDictionary)Activator.CreateInstance(type);
+                foreach (DictionaryEntry e in (IDictionary)v)
+                {
+                    var x = CloneValue(e.Value, map, depth + 1, true);
+                    dict[e.Key] = ReferenceEquals(x, Skip) ? null : x;
+                }
+                return dict;
             }
             if (type.Assembly == typeof(object).Assembly) return type.IsValueType ? v : Skip;
             if (type.IsValueType)

@@ -107,6 +107,7 @@ namespace UnityEngine
             SceneManager.Reset();
             Resources.Reset();
             PlayerPrefs.Reset();
+            Random.InitState(0);
             Application.Reset();
             s_Exceptions.Clear();
             ResetParts?.Invoke();
@@ -143,7 +144,11 @@ namespace UnityEngine
         }
 
         /// <summary>Tells the live scripts that the application gained or lost focus.</summary>
-        public static void Focus(bool hasFocus) => SendToAll("OnApplicationFocus", hasFocus);
+        public static void Focus(bool hasFocus)
+        {
+            Application.RaiseFocus(hasFocus);
+            SendToAll("OnApplicationFocus", hasFocus);
+        }
 
         internal static void SendToAll(string message, params object[] args)
         {
