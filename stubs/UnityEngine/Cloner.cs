@@ -54,7 +54,8 @@ namespace UnityEngine
             else
             {
                 root.m_Scene = SceneManager.CurrentScene;
-                Host.ActivityChanged(root, false);
+                if (Host.s_Deferring > 0) Host.Defer(root);
+                else Host.ActivityChanged(root, false);
             }
             return (Object)map[original];
         }

@@ -11,6 +11,8 @@ namespace UnityEngine
         internal bool m_ActiveSelf = true;
         // scene of a root object (children follow their root); an invalid scene marks a prefab/asset that never lives
         internal Scene m_Scene;
+        // a root created inside Host.Build (or a scene's builder): it comes alive when the build ends
+        internal bool m_Pending;
 
         public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, null) { }
@@ -23,6 +25,7 @@ namespace UnityEngine
             t.m_GameObject = this;
             m_Components.Add(t);
             Host.Register(this);
+            if (Host.s_AssetScope == 0 && Host.s_Deferring > 0) Host.Defer(this);
             if (components != null)
                 foreach (var c in components)
                     if (c != typeof(Transform) && c != typeof(RectTransform)) AddComponent(c);
@@ -43,7 +46,7 @@ namespace UnityEngine
                 while (true)
                 {
                     if (!t.m_GameObject.m_ActiveSelf) return false;
-                    if (t.m_Parent is null) return t.m_GameObject.m_Scene.IsValid();
+                    if (t.m_Parent is null) return t.m_GameObject.m_Scene.IsValid() && !t.m_GameObject.m_Pending;
                     t = t.m_Parent;
                 }
             }

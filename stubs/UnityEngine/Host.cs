@@ -100,6 +100,8 @@ namespace UnityEngine
             s_Components.Clear();
             s_Assets.Clear();
             s_DestroyQueue.Clear();
+            s_Deferred.Clear();
+            s_Deferring = 0;
             Coroutines.Clear();
             Invoker.Clear();
             s_FixedAccumulator = 0;
@@ -115,6 +117,49 @@ namespace UnityEngine
 
         /// <summary>Called by Reset so that other stand-in parts can clear their own state.</summary>
         internal static event Action ResetParts;
+
+        /// <summary>Runs build like a scene load: the objects it creates (new GameObject, AddComponent, Instantiate) get their
+        /// field values first and come alive together when it returns (Awake and OnEnable, then Start on the next frame).</summary>
+        public static void Build(Action build)
+        {
+            s_Deferring++;
+            try { build(); }
+            finally
+            {
+                if (--s_Deferring == 0) ActivateDeferred();
+            }
+        }
+
+        internal static int s_Deferring;
+        static readonly List<GameObject> s_Deferred = new List<GameObject>();
+
+        internal static void Defer(GameObject go)
+        {
+            go.m_Pending = true;
+            s_Deferred.Add(go);
+        }
+
+        static void ActivateDeferred()
+        {
+            var list = s_Deferred.ToArray();
+            s_Deferred.Clear();
+            foreach (var go in list) go.m_Pending = false;
+            foreach (var go in list)
+                if (!go.m_Destroyed && go.transform.m_Parent is null) ActivityChanged(go, false);
+        }
+
+        /// <summary>Creates a ScriptableObject asset as a loaded asset would be: setup fills its fields, then
+        /// OnAfterDeserialize, Awake and OnEnable run.</summary>
+        public static T CreateAsset<T>(Action<T> setup = null) where T : ScriptableObject
+        {
+            var so = (T)Activator.CreateInstance(typeof(T), true);
+            so.name = typeof(T).Name;
+            setup?.Invoke(so);
+            if (so is ISerializationCallbackReceiver r)
+                try { r.OnAfterDeserialize(); } catch (Exception e) { Debug.LogException(e); }
+            AwakeAsset(so);
+            return so;
+        }
 
         /// <summary>Creates a prefab root: it never lives (no Awake, not found, not in a scene) until instantiated.</summary>
         public static GameObject CreatePrefab(string name, params Type[] components)

@@ -87,7 +87,9 @@ namespace UnityEngine
             GameObject go = target as GameObject ?? (target as Component)?.gameObject;
             if (!IsAlive(go)) return;
             var root = go.transform.root.gameObject;
+            bool was = root.activeInHierarchy;
             root.m_Scene = SceneManagement.SceneManager.DontDestroyOnLoadScene;
+            Host.ActivityChanged(root, was);
         }
 
         // ---- Find ----

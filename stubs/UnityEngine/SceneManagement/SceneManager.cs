@@ -284,7 +284,7 @@ namespace UnityEngine.SceneManagement
             var scene = new Scene(data.handle);
             var building = s_Building;
             s_Building = data;
-            try { r.builder?.Invoke(); }
+            try { if (r.builder != null) Host.Build(r.builder); }
             catch (Exception e) { Debug.LogException(e); }
             finally { s_Building = building; }
             if (mode == LoadSceneMode.Single) Time.s_LevelLoadTime = Time.s_Time;
@@ -309,7 +309,8 @@ namespace UnityEngine
 {
     public static partial class Host
     {
-        /// <summary>Registers the builder of a scene: it creates the scene's objects when the scene loads.
+        /// <summary>Registers the builder of a scene: it creates the scene's objects when the scene loads, as in Host.Build
+        /// (fields first, then all come alive together).
         /// name is a scene name or an asset path ("Assets/.../X.unity"); buildIndex -1 for a scene outside the build list.</summary>
         public static void RegisterScene(int buildIndex, string name, Action builder) => SceneManagement.SceneManager.Register(buildIndex, name, builder);
     }
