@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using TMPro;
 using DG.Tweening;
 using UnityEngine.Events;
-using ELRENOR.Platform;
 
 public class AchievementsWindow : ELRENOR.PopupBaseWindow
 {

@@ -1,11 +1,8 @@
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.Assertions;
 using System;
 using System.Collections.Generic;
 using System.IO;
-using RTLTMPro;
-using UnityEditor;
 
 public class BalanceGenerator : MonoBehaviour
 {

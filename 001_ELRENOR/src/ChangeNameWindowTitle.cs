@@ -1,6 +1,5 @@
 using System;
 using System.Runtime.InteropServices;
-using UnityEditor;
 
 /// <summary>
 /// Renames a desktop window found by its exact current title through Win32 calls.

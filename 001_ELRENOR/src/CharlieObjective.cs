@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.Serialization;
-using SpaceBartender.Levels;
 
 /// <summary>
 /// Countdown objective that fails when the timer runs out while the flag is set; the gauge drains

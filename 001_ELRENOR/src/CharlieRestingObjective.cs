@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.Serialization;
-using SpaceBartender.Levels;
 
 /// <summary>
 /// Gauge fills while the flag is set and drains while it is clear; clearing it before the gauge is

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using ELRENOR;
-using ELRENOR.CMS;
 using UnityEngine;
 using UnityEngine.Playables;
 using UnityEngine.SceneManagement;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using ELRENOR;
-using ELRENOR.Attributes;
 using ELRENOR.Core;
 using UnityEngine;
 

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using ELRENOR;
 using UnityEngine;
 
 /// <summary>

@@ -1,8 +1,6 @@
 using ELRENOR;
 using UnityEngine;
 using UnityEngine.Serialization;
-using Core;
-using SpaceBartender.Levels;
 
 /// <summary>
 /// Counts presses of self-cooking buttons that yield desiredProduct, up to a maximum from the

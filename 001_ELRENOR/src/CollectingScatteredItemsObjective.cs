@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Serialization;
-using SpaceBartender.Levels;
 
 /// <summary>
 /// Completes when every active scattered object has been clicked once; MaxCount follows the list

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Serialization;
-using SpaceBartender.Levels;
 
 /// <summary>
 /// Sprites for the scattered objects; their count sets how many objects are in play.

@@ -5,7 +5,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Serialization;
-using SpaceBartender.Levels;
 
 /// <summary>
 /// Keeps a friend character happy: the gauge drains after a delay and the hero can refill it by

@@ -2,8 +2,6 @@ using ELRENOR;
 using System;
 using UnityEngine;
 using UnityEngine.Serialization;
-using Core;
-using SpaceBartender.Levels;
 
 /// <summary>
 /// Counts cocktails made, optionally limited to the types listed in the level settings.

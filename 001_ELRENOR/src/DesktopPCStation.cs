@@ -1,5 +1,4 @@
 using ELRENOR;
-using ELRENOR.SO;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

@@ -8,7 +8,6 @@ using UnityEngine.UI;
 using UnityEngine.UI.Extensions;
 using UnityEngine.EventSystems;
 using DG.Tweening;
-using UnityEngine.Assertions;
 
 /// <summary>
 /// Text balloon that sizes itself to its text and places its pointer by bubbleOffset.

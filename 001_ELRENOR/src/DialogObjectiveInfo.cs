@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using SpaceBartender.Levels;
 
 /// <summary>
 /// Dialog setup; one step per dialog character.

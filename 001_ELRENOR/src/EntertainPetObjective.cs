@@ -1,7 +1,6 @@
 using System.Collections;
-using ELRENOR.Localization;
+using static ELRENOR.Localization;
 using UnityEngine;
-using SpaceBartender.Levels;
 
 /// <summary>
 /// Pet variant of the phone objective: every finished work shows the pet's happy animation and

@@ -1,5 +1,3 @@
-using App;
-using Types;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,5 +1,3 @@
-using Spine;
-using Spine.Unity;
 using System.Linq;
 using System.Collections;
 using System.Collections.Generic;
@@ -11,9 +9,7 @@ using UnityEngine.Events;
 using ELRENOR;
 using ELRENOR.Core;
 using Prime31.StateKit;
-using MarkLight;
 using System;
-using com.brivovik.FeedbackAnimations;
 
 [CharacterWizard("Character_", "Hero")]
 public class Hero : CharacterBehaviour

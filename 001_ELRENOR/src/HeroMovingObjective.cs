@@ -1,6 +1,5 @@
 using System.Collections;
 using UnityEngine;
-using SpaceBartender.Levels;
 
 /// <summary>
 /// Gauge rises while the hero moves and drains while it stands still; the objective fails once the

@@ -4,7 +4,6 @@ using System.Linq;
 using UnityEngine;
 
 using ELRENOR;
-using ELRENOR.ToolKit;
 
 /// <summary>
 /// A store where to put products when you buy them.

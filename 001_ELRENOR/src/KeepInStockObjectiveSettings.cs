@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using SpaceBartender.Levels;
 
 /// <summary>
 /// Product button names that must never reach zero stock.

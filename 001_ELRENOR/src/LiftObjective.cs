@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.Serialization;
-using SpaceBartender.Levels;
 
 /// <summary>
 /// Completes after howManyTimes lift trips.

@@ -2,7 +2,6 @@ using ELRENOR;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
-using RTLTMPro;
 
 /// <summary>
 /// Asset listing the mini-games offered in the debug launch menu.

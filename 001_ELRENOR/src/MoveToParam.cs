@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.AI;
-using UnityEngine.Assertions;
 
 using Prime31.StateKit;
 using ELRENOR;

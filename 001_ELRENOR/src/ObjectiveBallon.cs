@@ -1,5 +1,4 @@
 using ELRENOR;
-using ELRENOR.SkyFSM;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,6 +1,4 @@
-using Core.CSharp;
 using ELRENOR;
-using ELRENOR.SO;
 using UnityEngine;
 
 /// <summary>

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using DG.Tweening;
 using ELRENOR;
 using ELRENOR.Core;
-using ELRENOR.Interfaces;
 using Prime31.StateKit;
 using UnityEngine;
 

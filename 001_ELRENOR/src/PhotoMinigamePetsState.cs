@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using ELRENOR;
-using ELRENOR.Factories;
 
 /// <summary>
 /// Empty base that ties the pets states to PhotoMinigamePetsWindow for BaseInit.

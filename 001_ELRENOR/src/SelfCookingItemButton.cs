@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using System.Linq;
 using ELRENOR;
-using RTLTMPro;
 
 /// <summary>
 /// Station that receives a cooking item from a cooker, cooks it on a timer, then holds it as ready

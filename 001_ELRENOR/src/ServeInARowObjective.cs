@@ -1,4 +1,3 @@
-using Core;
 using ELRENOR;
 using UnityEngine;
 

@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 using ELRENOR;
-using TestAnimaticPlayer;
+using static TestAnimaticPlayer;
 using UnityEngine;
 using UnityEngine.UI;
 using Object = UnityEngine.Object;

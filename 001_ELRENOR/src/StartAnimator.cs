@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using DesignPatterns;
 using ELRENOR;
 
 public class StartAnimator : MonoBehaviour

@@ -1,5 +1,4 @@
 using ELRENOR;
-using RTLTMPro;
 using UnityEngine;
 
 /// <summary>

@@ -1,8 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Core;
-using Dreamteck.Splines;
 using ELRENOR;
 using UnityEngine;
 using UnityEngine.AI;

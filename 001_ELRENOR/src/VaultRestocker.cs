@@ -1,5 +1,4 @@
 using ELRENOR;
-using ELRENOR.SO;
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;

@@ -1,6 +1,5 @@
 using ELRENOR;
 using ELRENOR.Core;
-using ELRENOR.SO;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,7 +1,6 @@
 using DG.Tweening;
 using ELRENOR;
 using ELRENOR.Core;
-using ELRENOR.SO;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;

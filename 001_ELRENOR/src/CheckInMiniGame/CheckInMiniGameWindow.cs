@@ -1,7 +1,5 @@
 using ELRENOR;
 using ELRENOR.Core;
-using ELRENOR.SO;
-using ELRENOR.ThirdParty.TextScriptEngine;
 using System;
 using System.Linq;
 using CheckInMiniGame;

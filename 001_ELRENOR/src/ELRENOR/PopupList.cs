@@ -2,7 +2,6 @@ using LanriTec;
 using ELRENOR;
 using UnityEngine;
 using Achievements;
-using Core;
 using UnityEngine.SceneManagement;
 
 namespace ELRENOR

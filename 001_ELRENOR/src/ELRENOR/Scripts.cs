@@ -12,8 +12,6 @@ using System;
 using Random = UnityEngine.Random;
 using UnityEngine.Networking;
 using UnityEngine.SceneManagement;
-using UnityEngine.Connect;
-using UnityEngine.Scripting;
 
 public class StickerCollectionWindow : PopupBaseWindow
 {

@@ -1,4 +1,3 @@
-using PUI;
 using UnityEngine;
 using UnityEngine.Events;
 
