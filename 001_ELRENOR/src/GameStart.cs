@@ -66,12 +66,12 @@ public class GameStart : AutoSingleton<GameStart>
 
         var levelsManifest = ScriptableObjectSingleton<LevelsManifest>.Instance;
 
-        // The extra frame wait only happens on the first run or a forced test; both paths then
-        // load the same first location.
+        // The first run, or a forced test, waits one more frame and plays the game intro, which
+        // goes on to the first gameplay level; later runs load the first location.
         if (!PlayerData.HasKey(GameStart.STARTED_INTRO_KEY) && !PlayerData.HasKey(PLAYED_INTRO_KEY) || forceIntroTest)
         {
             yield return null;
-            levelsManifest.LoadFirstLocation(); 
+            FirstLaunch = true; PlayGameIntro("firstLaunch");
         }
         else
             levelsManifest.LoadFirstLocation();

@@ -38,15 +38,12 @@ public class LoadingScreenManager : ELRENORMono
 
     void ShowLoadingScreen()
     {
-        // With no descriptions configured the method returns early, so neither the pets nor the
-        // loading screen are shown.
+        // With no descriptions configured no description is shown; the loading screen still opens.
         if (ScriptableObjectSingleton<GameParameters>.Instance.LoadingScreenDescriptions.Count < 1)
         {
             Debug.LogErrorFormat("Please add loading descriptions tp Game Parameters.");
-            return;
         }
-
-        if (description != null)
+        else if (description != null)
         {
             int randomHitStringNumber = Random.Range(0, ScriptableObjectSingleton<GameParameters>.Instance.LoadingScreenDescriptions.Count);
             // Keys are 1-based: with 4 descriptions the index 0..3 becomes suffix 1..4 on
