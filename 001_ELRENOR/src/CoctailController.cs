@@ -40,6 +40,13 @@ public class CoctailController : Singleton<CoctailController>
         SingleColorGlass2,
     }
 
+    /// <summary>
+    /// Dose of a cocktail ingredient. BarCustomCheckoutState names it; no dose is told apart yet.
+    /// </summary>
+    public enum Dose
+    {
+    }
+
     [Serializable]
     public class CocktailHintData
     {

@@ -307,7 +307,7 @@ public class Customer : CharacterBehaviour
     public IEnumerator AddPhoneProp()
     {
         yield return new WaitForSeconds(1);
-        if (Parameters.SmcType == default(CustomerParameters.SMC))
+        if (Parameters.SmcType == default(CustomerParameters.CharacterSmcType))
         {
             if (GameParameters.Instance.PhoneProp.propPrefab == null)
             {
@@ -322,7 +322,7 @@ public class Customer : CharacterBehaviour
 
     public void RemovePhoneProp()
     {
-        if (Parameters.SmcType == default(CustomerParameters.SMC))
+        if (Parameters.SmcType == default(CustomerParameters.CharacterSmcType))
         { 
         Character.AnimatorSetBool("angryTweet", false);
         Character.ReleaseProp(GameParameters.Instance.PhoneProp, Vector3.zero);

@@ -23,6 +23,19 @@ namespace ELRENOR
             Pause_Menu = 1 << 2
         }
 
+        /// <summary>
+        /// Blocker masks for SetBlockTo, named after the blocker that asks.
+        /// </summary>
+        public static class BlockType
+        {
+            public const int TEMPORARY_BLOCK = (int)eBlockedBy.Blocker_UI;
+        }
+
+        public static class BlockingType
+        {
+            public const int PAUSE = (int)eBlockedBy.Pause_Menu;
+        }
+
         [SerializeField]
         Camera myCamera = null;
 

@@ -1,0 +1,8 @@
+/// <summary>
+/// Turning direction a circle gesture asks for.
+/// </summary>
+public enum CircleDirection
+{
+    ClockWise,
+    AntiClockWise
+}
