@@ -10,7 +10,7 @@ namespace obrario
 	/// </summary>
 	public static class Promotion
 	{
-		public delegate void ClosedCallbackDelegate( [MarshalAs( UnmanagedType.FunctionPtr )]IntPtr param );
+		public delegate void ClosedCallbackDelegate( [MarshalAs( UnmanagedType.SysInt )]IntPtr param );
 
 		/// <summary>
 		/// Blittable mirror of PromotionEvent passed to native code; field order and types must

@@ -58,10 +58,10 @@ namespace obrario
 	/// </summary>
 	public static class Vending
 	{
-		public delegate void ClosedCallbackDelegate( bool cancelled, [MarshalAs( UnmanagedType.FunctionPtr )]IntPtr param );
-		public delegate void InAppPurchaseEventHandler( InAppPurchaseEvent evt, [MarshalAs( UnmanagedType.FunctionPtr )]IntPtr param );
-		public delegate void InAppPurchaseProductsRequestCallbackDelegate( [MarshalAs( UnmanagedType.LPArray )]InAppPurchaseProduct[] products, uint size, bool result, [MarshalAs( UnmanagedType.FunctionPtr )]IntPtr param );
-		public delegate int InAppPurchaseShouldAddStorePaymentHandler( IntPtr payment, [MarshalAs( UnmanagedType.FunctionPtr )]IntPtr param );
+		public delegate void ClosedCallbackDelegate( bool cancelled, [MarshalAs( UnmanagedType.SysInt )]IntPtr param );
+		public delegate void InAppPurchaseEventHandler( InAppPurchaseEvent evt, [MarshalAs( UnmanagedType.SysInt )]IntPtr param );
+		public delegate void InAppPurchaseProductsRequestCallbackDelegate( [MarshalAs( UnmanagedType.LPArray )]InAppPurchaseProduct[] products, uint size, bool result, [MarshalAs( UnmanagedType.SysInt )]IntPtr param );
+		public delegate int InAppPurchaseShouldAddStorePaymentHandler( IntPtr payment, [MarshalAs( UnmanagedType.SysInt )]IntPtr param );
 
 		[UnmanagedFunctionPointerAttribute( CallingConvention.StdCall )]
 		private delegate void CInitialize();
