@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using ELRENOR.GameEventSystem;
+using static ELRENOR.GameEventSystem;
 using UnityEngine;
 
 public class ClipboardMinigamePreset : MiniGamePreset

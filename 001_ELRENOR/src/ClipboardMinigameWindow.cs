@@ -3,9 +3,8 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using ELRENOR;
-using ELRENOR.GameEventSystem;
+using static ELRENOR.GameEventSystem;
 using UnityEngine;
-using Events = ELRENOR.GameEventSystem.Events;
 
 /// <summary>
 /// Multi-page clipboard: tick every node on the current page, then swipe the slider to turn to the

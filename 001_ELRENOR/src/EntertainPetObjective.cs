@@ -1,5 +1,5 @@
 using System.Collections;
-using ELRENOR.Localization;
+using static ELRENOR.Localization;
 using UnityEngine;
 using SpaceBartender.Levels;
 

@@ -1,3 +1,4 @@
+using ELRENOR;
 using UnityEngine;
 
 /// <summary>
