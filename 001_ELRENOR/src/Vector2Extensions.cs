@@ -1,0 +1,22 @@
+using UnityEngine;
+
+public static class Vector2Extensions
+{
+    const float Tolerance = 0.001f;
+
+    /// <summary>
+    /// True when a and b differ by less than 0.001.
+    /// </summary>
+    public static bool IsAlmost(float a, float b)
+    {
+        return Mathf.Abs(a - b) < Tolerance;
+    }
+
+    /// <summary>
+    /// True when the value is within 0.001 of zero.
+    /// </summary>
+    public static bool IsZero(this float value)
+    {
+        return IsAlmost(value, 0f);
+    }
+}
