@@ -5,7 +5,6 @@ using System.Linq;
 using ELRENOR;
 using static ELRENOR.GameEventSystem;
 using UnityEngine;
-using Events = ELRENOR.GameEventSystem.Events;
 
 /// <summary>
 /// Multi-page clipboard: tick every node on the current page, then swipe the slider to turn to the
