@@ -10,14 +10,11 @@ namespace PellaNo {
 		static readonly int[] challengeCounts = new int[] {0, 0, 0, 1, 1, 2, 2, 3, 3, 4};
 		static IAPSDK _iap;
 
-		/// <summary>
-		/// Both branches build PremiumIAP, so everything is unlocked whatever the config says.
-		/// </summary>
 		static IAPSDK CreateIAP() {
 			if(PersistentSingleton<Config>.Instance.isDisableSDKs) {
 				_iap = new PremiumIAP();
 			} else {
-				_iap = new PremiumIAP();
+				_iap = new PellaNoIAP();
 			}
 			return _iap;
 		}

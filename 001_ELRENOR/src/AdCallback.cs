@@ -1,0 +1,4 @@
+/// <summary>
+/// Called once an ad has been shown, skipped or has failed.
+/// </summary>
+public delegate void AdCallback(AdStatus status);
