@@ -8,6 +8,8 @@ using System.Reflection;
 using System.Runtime.CompilerServices;
 using UnityEngine.SceneManagement;
 
+#pragma warning disable SYSLIB0050
+
 namespace UnityEngine
 {
     internal static class Cloner
@@ -52,7 +54,8 @@ namespace UnityEngine
             else
             {
                 root.m_Scene = SceneManager.CurrentScene;
-                Host.ActivityChanged(root, false);
+                if (Host.s_Deferring > 0) Host.Defer(root);
+                else Host.ActivityChanged(root, false);
             }
             return (Object)map[original];
         }
@@ -115,14 +118,21 @@ namespace UnityEngine
 
         static void CopyFields(object src, object dst, Dictionary<object, object> map, int depth)
         {
+            if (src is ISerializationCallbackReceiver before) Call(before.OnBeforeSerialize);
             foreach (var f in SerializedFields(src.GetType()))
             {
-                var v = CloneValue(f.GetValue(src), map, depth);
+                var v = CloneValue(f.GetValue(src), map, depth, IsStub(f.DeclaringType));
                 if (!ReferenceEquals(v, Skip)) f.SetValue(dst, v);
             }
+            if (dst is ISerializationCallbackReceiver after) Call(after.OnAfterDeserialize);
         }
 
-        static object CloneValue(object v, Dictionary<object, object> map, int depth)
+        static void Call(Action a)
+        {
+            try { a(); } catch (Exception e) { Debug.LogException(e); }
+        }
+
+        static object CloneValue(object v, Dictionary<object, object> map, int depth, bool stub = false)
         {
             if (v == null) return null;
             if (v is Object o) return map.TryGetValue(o, out var m) ? m : o;
@@ -135,7 +145,7 @@ namespace UnityEngine
                 var copy = Array.CreateInstance(type.GetElementType(), arr.Length);
                 for (int i = 0; i < arr.Length; i++)
                 {
-                    var e = CloneValue(arr.GetValue(i), map, depth + 1);
+                    var e = CloneValue(arr.GetValue(i), map, depth + 1, stub);
                     if (!ReferenceEquals(e, Skip)) copy.SetValue(e, i);
                 }
                 return copy;
@@ -145,10 +155,20 @@ namespace UnityEngine
                 var list = (IList)Activator.CreateInstance(type);
                 foreach (var x in (IList)v)
                 {
-                    var e = CloneValue(x, map, depth + 1);
+                    var e = CloneValue(x, map, depth + 1, stub);
                     list.Add(ReferenceEquals(e, Skip) ? null : e);
                 }
                 return list;
+            }
+            if (stub && type.IsGenericType && type.GetGenericTypeDefinition() == typeof(Dictionary<,>))
+            {
+                var dict = (IDictionary)Activator.CreateInstance(type);
+                foreach (DictionaryEntry e in (IDictionary)v)
+                {
+                    var x = CloneValue(e.Value, map, depth + 1, true);
+                    dict[e.Key] = ReferenceEquals(x, Skip) ? null : x;
+                }
+                return dict;
             }
             if (type.Assembly == typeof(object).Assembly) return type.IsValueType ? v : Skip;
             if (type.IsValueType)
