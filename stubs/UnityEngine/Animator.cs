@@ -469,14 +469,21 @@ namespace UnityEngine
             var r = R;
             if (r.ctrl == null || r.ctrl.defaultState == null)
                 return;
-            if (r.current == null || r.pending != null)
+            if (r.current == null)
             {
-                var next = r.pending ?? r.ctrl.defaultState;
+                // Starting: the default state (or the one asked for) is entered and may be left in the same update.
+                var first = r.pending ?? r.ctrl.defaultState;
                 r.pending = null;
-                if (r.current == null)
-                    Enter(r, next);
-                else
-                    Switch(r, next, false);
+                Enter(r, first);
+                if (r.current != first)
+                    return;
+                deltaTime = 0f;
+            }
+            else if (r.pending != null)
+            {
+                var next = r.pending;
+                r.pending = null;
+                Switch(r, next, false);
                 return;
             }
             r.stateTime += deltaTime * speed * r.current.speed;
@@ -541,7 +548,7 @@ namespace UnityEngine
             }
             // A behaviour may have destroyed the Animator or swapped its controller while leaving.
             Run now;
-            if (this == null || !runs.TryGetValue(this, out now) || now != r || r.current != null)
+            if (this == null || !isActiveAndEnabled || !runs.TryGetValue(this, out now) || now != r || r.current != null)
                 return;
             Enter(r, next);
         }

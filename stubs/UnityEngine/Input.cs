@@ -52,6 +52,7 @@ namespace UnityEngine
             s_MousePosition = Vector3.zero;
             s_Delta = Vector2.zero;
             s_PressedObject = null;
+            Host.s_Pointer = null;
         }
 
         /// <summary>The frame the host's next action shows in.</summary>
@@ -143,7 +144,7 @@ namespace UnityEngine
 
     public static partial class Host
     {
-        static PointerEventData s_Pointer;
+        internal static PointerEventData s_Pointer;
 
         /// <summary>Where the pointer is, in screen pixels.</summary>
         public static Vector2 PointerPosition

@@ -362,6 +362,7 @@ namespace UnityEngine
         public Vector2[] uv = new Vector2[0];
         public Color[] colors = new Color[0];
         public Bounds bounds;
+        public int blendShapeCount;
 
         public Vector3[] vertices { get { return (Vector3[])m_Vertices.Clone(); } set { m_Vertices = value == null ? new Vector3[0] : (Vector3[])value.Clone(); } }
         public int vertexCount { get { return m_Vertices.Length; } }
