@@ -320,6 +320,13 @@ namespace UnityEngine
             return true;
         }
 
+        /// <summary>Presses and releases the pointer at a screen position, on no object in particular.</summary>
+        public static void ClickAt(Vector2 screenPosition)
+        {
+            PointerDown(null, screenPosition);
+            PointerUp(null, screenPosition);
+        }
+
         /// <summary>Presses on <paramref name="target"/> at <paramref name="from"/>, drags in <paramref name="steps"/>
         /// moves to <paramref name="to"/> and releases over <paramref name="dropOn"/> (which gets OnDrop).</summary>
         public static bool Drag(GameObject target, Vector2 from, Vector2 to, GameObject dropOn = null, int steps = 4)

@@ -285,6 +285,13 @@ namespace UnityEngine.UI
         public Animator animator { get { return GetComponent<Animator>(); } }
 
         protected bool isPointerDown { get; private set; }
+
+        /// <summary>As when the component is added in the editor, the graphic beside it is its target.</summary>
+        protected virtual void Awake()
+        {
+            if (targetGraphic == null)
+                targetGraphic = GetComponent<Graphic>();
+        }
         protected bool isPointerInside { get; private set; }
 
         /// <summary>Interactable itself and under no canvas group that forbids it.</summary>
