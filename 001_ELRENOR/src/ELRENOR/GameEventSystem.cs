@@ -7,16 +7,17 @@ namespace ELRENOR
     /// <summary>
     /// Entry point of the event system. Events is the one EventHolder that every emitter and every
     /// listener reaches, so they meet on the same event objects. GameEvent and GameEvent&lt;T&gt;
-    /// route their AddListener and RemoveListener calls through Instance. Listeners added while a
-    /// Context is open are recorded for its owner, and UnregisterFromAllEvents(owner) removes them
-    /// all at once.
+    /// route their AddListener and RemoveListener calls through Instance, the context open at the
+    /// time. Listeners added while a Context is open are recorded for its owner, and
+    /// UnregisterFromAllEvents(owner) removes them all at once.
     /// </summary>
-    public sealed class GameEventSystem
+    public static class GameEventSystem
     {
         /// <summary>
-        /// Hands out the shared EventHolder while it records the listeners added under its owner.
-        /// It is not an EventHolder itself: a second holder would have its own event objects and
-        /// its listeners would never be called, so the cast gives the shared one.
+        /// The registrations made while it is open are recorded for its owner; Dispose closes it.
+        /// It gives the shared EventHolder wherever one is expected. It is not an EventHolder
+        /// itself: a second holder would have its own event objects and its listeners would never
+        /// be called.
         /// </summary>
         public sealed class RegisteringContext : IDisposable
         {
@@ -26,16 +27,41 @@ namespace ELRENOR
             internal RegisteringContext(object owner)
             {
                 this.owner = owner;
-                owners.Push(owner);
             }
 
-            public static explicit operator EventHolder(RegisteringContext context)
+            public static implicit operator EventHolder(RegisteringContext context)
             {
                 return Events;
             }
 
+#pragma warning disable 618 // the Direct calls are obsolete for everyone but the event system
+            public void Register(GameEvent gameEvent, UnityAction action)
+            {
+                gameEvent.DirectAddListener(action);
+                Record(owner, gameEvent, action, () => gameEvent.DirectRemoveListener(action));
+            }
+
+            public void RegisterPayload<T>(GameEvent<T> gameEvent, UnityAction<T> action)
+            {
+                gameEvent.DirectAddListener(action);
+                Record(owner, gameEvent, action, () => gameEvent.DirectRemoveListener(action));
+            }
+
+            public void Unregister(GameEvent gameEvent, UnityAction action)
+            {
+                gameEvent.DirectRemoveListener(action);
+                Forget(gameEvent, action);
+            }
+
+            public void Unregister<T>(GameEvent<T> gameEvent, UnityAction<T> action)
+            {
+                gameEvent.DirectRemoveListener(action);
+                Forget(gameEvent, action);
+            }
+#pragma warning restore 618
+
             /// <summary>
-            /// Closes the context; listeners added afterwards are no longer recorded for its owner.
+            /// Closes the context; the one open before it is current again.
             /// </summary>
             public void Dispose()
             {
@@ -44,10 +70,7 @@ namespace ELRENOR
                     return;
                 }
                 disposed = true;
-                if (owners.Count > 0 && ReferenceEquals(owners.Peek(), owner))
-                {
-                    owners.Pop();
-                }
+                contexts.Remove(this);
             }
         }
 
@@ -62,22 +85,24 @@ namespace ELRENOR
         }
 
         static readonly EventHolder events = new EventHolder();
-        static readonly GameEventSystem instance = new GameEventSystem();
-        static readonly Stack<object> owners = new Stack<object>();
+        /// <summary>
+        /// Current when no context is open: it records nothing.
+        /// </summary>
+        static readonly RegisteringContext noContext = new RegisteringContext(null);
+        static readonly List<RegisteringContext> contexts = new List<RegisteringContext>();
         static readonly Dictionary<object, List<Registration>> registrations = new Dictionary<object, List<Registration>>(ReferenceEqualityComparer.Instance);
-
-        GameEventSystem()
-        {
-        }
 
         public static EventHolder Events
         {
             get { return events; }
         }
 
-        public static GameEventSystem Instance
+        /// <summary>
+        /// The context opened last and not yet closed.
+        /// </summary>
+        public static RegisteringContext Instance
         {
-            get { return instance; }
+            get { return contexts.Count > 0 ? contexts[contexts.Count - 1] : noContext; }
         }
 
         /// <summary>
@@ -86,7 +111,9 @@ namespace ELRENOR
         /// </summary>
         public static RegisteringContext Context(object owner)
         {
-            return new RegisteringContext(owner);
+            var context = new RegisteringContext(owner);
+            contexts.Add(context);
+            return context;
         }
 
         /// <summary>
@@ -107,40 +134,13 @@ namespace ELRENOR
             }
         }
 
-#pragma warning disable 618 // the Direct calls are obsolete for everyone but the event system
-        public void Register(GameEvent gameEvent, UnityAction action)
+        static void Record(object owner, object gameEvent, Delegate action, Action remove)
         {
-            gameEvent.DirectAddListener(action);
-            Record(gameEvent, action, () => gameEvent.DirectRemoveListener(action));
-        }
-
-        public void RegisterPayload<T>(GameEvent<T> gameEvent, UnityAction<T> action)
-        {
-            gameEvent.DirectAddListener(action);
-            Record(gameEvent, action, () => gameEvent.DirectRemoveListener(action));
-        }
-
-        public void Unregister(GameEvent gameEvent, UnityAction action)
-        {
-            gameEvent.DirectRemoveListener(action);
-            Forget(gameEvent, action);
-        }
-
-        public void Unregister<T>(GameEvent<T> gameEvent, UnityAction<T> action)
-        {
-            gameEvent.DirectRemoveListener(action);
-            Forget(gameEvent, action);
-        }
-#pragma warning restore 618
-
-        static void Record(object gameEvent, Delegate action, Action remove)
-        {
-            if (owners.Count == 0 || owners.Peek() == null)
+            if (owner == null)
             {
                 return;
             }
 
-            object owner = owners.Peek();
             List<Registration> list;
             if (!registrations.TryGetValue(owner, out list))
             {
