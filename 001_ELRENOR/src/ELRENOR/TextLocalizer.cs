@@ -16,7 +16,6 @@ namespace ELRENOR
 
         public int LocalizeValue
         {
-            get { return localizeValue; }
             set
             {
                 localizeValue = value;
