@@ -1,21 +1,12 @@
-using UnityEngine;
-
 /// <summary>
-/// Waits until the level clock reaches a time, in milliseconds. The level clock stops while the
-/// level is paused, and the wait also holds while a cinematic is playing.
+/// A wait on the level clock made before its target is known; Set gives the level time, in
+/// milliseconds, to wait for. The level clock stops while the level is paused, so the wait pauses
+/// with it.
 /// </summary>
-public class PausableWaitCinematic : CustomYieldInstruction
+public class PausableWaitCinematic : WaitForLevelTime
 {
-    private int endTime;
-
-    public PausableWaitCinematic Set(int levelTime)
+    public PausableWaitCinematic()
+        : base(0)
     {
-        endTime = levelTime;
-        return this;
-    }
-
-    public override bool keepWaiting
-    {
-        get { return LevelScheduler.levelTime < endTime || CineDirectorController.CinePlaying; }
     }
 }
