@@ -1,6 +1,4 @@
 using DG.Tweening;
-using DG.Tweening.Core;
-using DG.Tweening.Plugins.Options;
 using ELRENOR;
 using System;
 using System.Collections;
@@ -40,6 +38,13 @@ public class CoctailController : Singleton<CoctailController>
         RedIce,
         SingleColorGlass1,
         SingleColorGlass2,
+    }
+
+    /// <summary>
+    /// Dose of a cocktail ingredient. BarCustomCheckoutState names it; no dose is told apart yet.
+    /// </summary>
+    public enum Dose
+    {
     }
 
     [Serializable]
