@@ -11,9 +11,7 @@ namespace UnityEngine.AI
     public struct NavMeshHit
     {
         public Vector3 position { get; set; }
-        public Vector3 normal { get; set; }
         public float distance { get; set; }
-        public int mask { get; set; }
         public bool hit { get; set; }
     }
 
@@ -25,26 +23,10 @@ namespace UnityEngine.AI
         public Vector3[] corners { get { return (Vector3[])m_Corners.Clone(); } }
         public NavMeshPathStatus status { get { return m_Status; } }
 
-        public int GetCornersNonAlloc(Vector3[] results)
-        {
-            int n = Math.Min(results.Length, m_Corners.Length);
-            Array.Copy(m_Corners, results, n);
-            return n;
-        }
-
-        public void ClearCorners()
+        internal void ClearCorners()
         {
             m_Corners = new Vector3[0];
             m_Status = NavMeshPathStatus.PathInvalid;
-        }
-
-        /// <summary>Length of the path along its corners.</summary>
-        public float GetLength(int unused = 0)
-        {
-            float len = 0f;
-            for (int i = 1; i < m_Corners.Length; i++)
-                len += Vector3.Distance(m_Corners[i - 1], m_Corners[i]);
-            return len;
         }
     }
 
@@ -85,7 +67,7 @@ namespace UnityEngine.AI
             Vector3 p;
             if (!Project(sourcePosition, out p) || Vector3.Distance(p, sourcePosition) > maxDistance)
                 return false;
-            hit = new NavMeshHit { position = p, normal = Vector3.up, distance = Vector3.Distance(p, sourcePosition), mask = areaMask, hit = true };
+            hit = new NavMeshHit { position = p, distance = Vector3.Distance(p, sourcePosition), hit = true };
             return true;
         }
 
@@ -94,7 +76,7 @@ namespace UnityEngine.AI
         {
             Vector3 p;
             Project(sourcePosition, out p);
-            hit = new NavMeshHit { position = p, normal = Vector3.up, distance = float.PositiveInfinity, mask = areaMask };
+            hit = new NavMeshHit { position = p, distance = float.PositiveInfinity };
             return false;
         }
 
@@ -108,23 +90,12 @@ namespace UnityEngine.AI
             path.m_Status = NavMeshPathStatus.PathComplete;
             return true;
         }
-
-        public static bool Raycast(Vector3 sourcePosition, Vector3 targetPosition, out NavMeshHit hit, int areaMask)
-        {
-            Vector3 p;
-            Project(targetPosition, out p);
-            hit = new NavMeshHit { position = p, normal = Vector3.up, distance = Vector3.Distance(sourcePosition, p), mask = areaMask };
-            return false;
-        }
     }
 
     /// <summary>Building adds the surface's plane to the navigation mesh: the height of its mesh if it has one,
     /// else its own height.</summary>
     public class NavMeshSurface : Behaviour
     {
-        public int agentTypeID;
-        public int defaultArea;
-
         public void BuildNavMesh()
         {
             float height = transform.position.y;
@@ -140,44 +111,22 @@ namespace UnityEngine.AI
             NavMesh.AddPlane(this, height);
         }
 
-        public void RemoveData()
-        {
-            NavMesh.RemovePlane(this);
-        }
-
         void OnDestroy()
         {
             NavMesh.RemovePlane(this);
         }
     }
 
-    public class NavMeshObstacle : Behaviour
-    {
-        public bool carving;
-        public Vector3 size = Vector3.one;
-        public Vector3 center;
-    }
-
     /// <summary>Walks straight to its destination at its speed each frame, turning to face the way it goes.</summary>
     public class NavMeshAgent : Behaviour, IFrameTick
     {
         public float speed = 3.5f;
-        public float angularSpeed = 120f;
-        public float acceleration = 8f;
         public float stoppingDistance;
-        public float radius = 0.5f;
-        public float height = 2f;
-        public float baseOffset;
-        public bool autoBraking = true;
-        public bool updatePosition = true;
-        public bool updateRotation = true;
         public bool isStopped;
-        public int areaMask = NavMesh.AllAreas;
 
         [NonSerialized] bool m_HasPath;
         [NonSerialized] Vector3 m_Destination;
         [NonSerialized] Vector3 m_Velocity;
-        [NonSerialized] NavMeshPath m_Path = new NavMeshPath();
 
         public Vector3 destination
         {
@@ -186,65 +135,25 @@ namespace UnityEngine.AI
         }
 
         public bool hasPath { get { return m_HasPath; } }
-        public bool pathPending { get { return false; } }
-        public NavMeshPathStatus pathStatus { get { return m_Path.status; } }
         public Vector3 velocity { get { return m_Velocity; } set { m_Velocity = value; } }
-        public Vector3 desiredVelocity { get { return m_Velocity; } }
-        public Vector3 nextPosition { get { return transform.position; } set { if (updatePosition) transform.position = value; } }
-        public Vector3 steeringTarget { get { return destination; } }
-        public bool isOnNavMesh { get { NavMeshHit h; return NavMesh.SamplePosition(transform.position, out h, height, areaMask); } }
         public float remainingDistance { get { return m_HasPath ? Vector3.Distance(transform.position, m_Destination) : 0f; } }
 
-        public NavMeshPath path
-        {
-            get { return m_Path; }
-            set { SetPath(value); }
-        }
-
+        /// <summary>False when no path leads there (no navigation mesh is built).</summary>
         public bool SetDestination(Vector3 target)
         {
             var p = new NavMeshPath();
-            if (!NavMesh.CalculatePath(transform.position, target, areaMask, p))
+            if (!NavMesh.CalculatePath(transform.position, target, NavMesh.AllAreas, p))
                 return false;
-            return SetPath(p);
-        }
-
-        public bool SetPath(NavMeshPath p)
-        {
-            if (p == null || p.m_Corners.Length == 0)
-                return false;
-            m_Path = p;
             m_Destination = p.m_Corners[p.m_Corners.Length - 1];
             m_HasPath = true;
             return true;
         }
 
-        public bool CalculatePath(Vector3 targetPosition, NavMeshPath p)
-        {
-            return NavMesh.CalculatePath(transform.position, targetPosition, areaMask, p);
-        }
-
         public void ResetPath()
         {
             m_HasPath = false;
-            m_Path = new NavMeshPath();
             m_Velocity = Vector3.zero;
         }
-
-        public bool Warp(Vector3 newPosition)
-        {
-            transform.position = newPosition;
-            ResetPath();
-            return true;
-        }
-
-        public void Move(Vector3 offset)
-        {
-            transform.position += offset;
-        }
-
-        public void Stop() { isStopped = true; }
-        public void Resume() { isStopped = false; }
 
         void IFrameTick.FrameTick()
         {
@@ -260,7 +169,7 @@ namespace UnityEngine.AI
             if (dist <= stoppingDistance || dist <= step)
             {
                 // Arrived: the last step ends on the destination unless it stops short of it.
-                if (updatePosition && dist > stoppingDistance)
+                if (dist > stoppingDistance)
                     transform.position = m_Destination;
                 m_Velocity = Vector3.zero;
                 m_HasPath = false;
@@ -268,9 +177,8 @@ namespace UnityEngine.AI
             }
             Vector3 dir = to / dist;
             m_Velocity = dir * speed;
-            if (updatePosition)
-                transform.position = pos + dir * step;
-            if (updateRotation && (dir.x != 0f || dir.z != 0f))
+            transform.position = pos + dir * step;
+            if (dir.x != 0f || dir.z != 0f)
                 transform.rotation = Quaternion.LookRotation(new Vector3(dir.x, 0f, dir.z));
         }
     }

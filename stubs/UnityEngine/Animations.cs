@@ -21,22 +21,7 @@ namespace UnityEngine.Animations
         }
 
         public PlayableHandle GetHandle() { return new PlayableHandle(node); }
-        public AnimationClip GetAnimationClip() { return clip; }
-        public void SetApplyFootIK(bool value) { }
         public static implicit operator Playable(AnimationClipPlayable playable) { return new Playable(playable.node); }
-    }
-
-    public struct AnimationMixerPlayable : IPlayable
-    {
-        internal PlayableNode node;
-
-        public static AnimationMixerPlayable Create(PlayableGraph graph, int inputCount = 0)
-        {
-            return new AnimationMixerPlayable { node = graph.NewNode(null, inputCount) };
-        }
-
-        public PlayableHandle GetHandle() { return new PlayableHandle(node); }
-        public static implicit operator Playable(AnimationMixerPlayable playable) { return new Playable(playable.node); }
     }
 
     /// <summary>Sends a graph's animation to an Animator, with a weight.</summary>
@@ -46,13 +31,10 @@ namespace UnityEngine.Animations
 
         public static AnimationPlayableOutput Create(PlayableGraph graph, string name, Animator target)
         {
-            return new AnimationPlayableOutput { data = graph.AddOutput(typeof(AnimationPlayableOutput), name, target) };
+            return new AnimationPlayableOutput { data = graph.AddOutput(typeof(AnimationPlayableOutput), target) };
         }
 
-        public static AnimationPlayableOutput Null { get { return new AnimationPlayableOutput(); } }
         public PlayableOutputHandle GetHandle() { return new PlayableOutputHandle { data = data }; }
-        public Animator GetTarget() { return data == null ? null : data.target as Animator; }
-        public void SetTarget(Animator value) { if (data != null) data.target = value; }
 
         public static implicit operator PlayableOutput(AnimationPlayableOutput output) { return new PlayableOutput(output.data); }
         public static explicit operator AnimationPlayableOutput(PlayableOutput output) { return new AnimationPlayableOutput { data = output.data }; }

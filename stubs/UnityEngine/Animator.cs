@@ -30,9 +30,6 @@ namespace UnityEngine
     public class AnimationClip : Motion
     {
         public float length = 1f;
-        public float frameRate = 30f;
-        public bool isLooping;
-        public WrapMode wrapMode;
         public bool legacy;
 
         public AnimationClip() { }
@@ -53,22 +50,16 @@ namespace UnityEngine
     {
         internal string m_Name;
         internal string m_Path;
-        internal string m_Tag;
         internal float m_NormalizedTime;
         internal float m_Length;
         internal float m_Speed;
         internal bool m_Loop;
 
         public bool IsName(string name) { return name == m_Name || name == m_Path; }
-        public bool IsTag(string tag) { return tag == m_Tag; }
         public int fullPathHash { get { return Animator.StringToHash(m_Path); } }
-        public int shortNameHash { get { return Animator.StringToHash(m_Name); } }
-        public int nameHash { get { return fullPathHash; } }
-        public int tagHash { get { return Animator.StringToHash(m_Tag); } }
         public float normalizedTime { get { return m_NormalizedTime; } }
         public float length { get { return m_Length; } }
         public float speed { get { return m_Speed; } }
-        public float speedMultiplier { get { return 1f; } }
         public bool loop { get { return m_Loop; } }
     }
 
@@ -165,7 +156,6 @@ namespace UnityEngine
         public string name;
         /// <summary>Full path used by fullPathHash; "Base Layer." + name when not set.</summary>
         public string path;
-        public string tag = "";
         public float length = 1f;
         public float speed = 1f;
         public bool loop;
@@ -206,7 +196,6 @@ namespace UnityEngine
         public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
         public virtual void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
         public virtual void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
-        public virtual void OnStateMachineEnter(Animator animator, int stateMachinePathHash) { }
         public virtual void OnStateMachineExit(Animator animator, int stateMachinePathHash) { }
         public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex, Animations.AnimatorControllerPlayable controller) { }
         public virtual void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex, Animations.AnimatorControllerPlayable controller) { }
@@ -234,9 +223,6 @@ namespace UnityEngine
         [SerializeField] RuntimeAnimatorController _controller;
         public float speed = 1f;
         public AnimatorUpdateMode updateMode;
-        public bool applyRootMotion;
-        public bool keepAnimatorControllerStateOnDisable;
-        public Avatar avatar;
 
         Run R
         {
@@ -261,8 +247,6 @@ namespace UnityEngine
             }
         }
 
-        public bool isInitialized { get { return R.ctrl != null; } }
-        public bool hasBoundPlayables { get { return false; } }
 
         public static int StringToHash(string name)
         {
@@ -352,8 +336,6 @@ namespace UnityEngine
             if (r.ints.ContainsKey(id))
                 r.ints[id] = value;
         }
-        public int GetInteger(string name) { return GetInteger(StringToHash(name)); }
-        public int GetInteger(int id) { int v; return R.ints.TryGetValue(id, out v) ? v : 0; }
 
         void SetBoolValue(int id, bool value)
         {
@@ -385,11 +367,6 @@ namespace UnityEngine
             Play(stateHashName, layer);
         }
 
-        public void CrossFadeInFixedTime(string stateName, float fixedTransitionDuration, int layer = -1)
-        {
-            Play(stateName, layer);
-        }
-
         /// <summary>Back to the default state and the parameters' default values.</summary>
         public void Rebind()
         {
@@ -406,13 +383,6 @@ namespace UnityEngine
             var r = R;
             return Info(r, r.current);
         }
-
-        public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex)
-        {
-            return default(AnimatorStateInfo);
-        }
-
-        public bool IsInTransition(int layerIndex) { return false; }
 
         public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex)
         {
@@ -438,7 +408,6 @@ namespace UnityEngine
             {
                 m_Name = s.name,
                 m_Path = s.FullPath,
-                m_Tag = s.tag,
                 m_Length = len,
                 m_Speed = s.speed,
                 m_Loop = s.loop,
@@ -454,8 +423,7 @@ namespace UnityEngine
 
         void OnEnable()
         {
-            if (!keepAnimatorControllerStateOnDisable)
-                Rebind();
+            Rebind();
         }
 
         void IFrameTick.FrameTick()
@@ -566,7 +534,4 @@ namespace UnityEngine
         }
     }
 
-    public class Avatar : Object
-    {
-    }
 }

@@ -19,14 +19,9 @@ namespace UnityEngine
         public Color backgroundColor = new Color(0.19f, 0.3f, 0.47f, 0f);
         public float depth;
         public Rect rect = new Rect(0f, 0f, 1f, 1f);
-        public RenderTexture targetTexture;
-        public bool allowHDR;
-        public bool allowMSAA;
         float m_Aspect = -1f;
 
         static readonly List<Camera> s_Cameras = new List<Camera>();
-
-        public static Camera current { get { return null; } }
 
         /// <summary>The first enabled camera tagged MainCamera.</summary>
         public static Camera main
@@ -45,28 +40,13 @@ namespace UnityEngine
             get { return s_Cameras.FindAll(c => c != null && c.isActiveAndEnabled).ToArray(); }
         }
 
-        public static int allCamerasCount { get { return allCameras.Length; } }
-
         void OnEnable() { if (!s_Cameras.Contains(this)) s_Cameras.Add(this); }
         void OnDisable() { s_Cameras.Remove(this); }
 
-        public int pixelWidth { get { return Mathf.RoundToInt(pixelRect.width); } }
-        public int pixelHeight { get { return Mathf.RoundToInt(pixelRect.height); } }
-
-        public Rect pixelRect
+        /// <summary>The part of the screen the camera shows, in pixels.</summary>
+        Rect pixelRect
         {
-            get
-            {
-                float w = targetTexture != null ? targetTexture.width : Screen.width;
-                float h = targetTexture != null ? targetTexture.height : Screen.height;
-                return new Rect(rect.x * w, rect.y * h, rect.width * w, rect.height * h);
-            }
-            set
-            {
-                float w = targetTexture != null ? targetTexture.width : Screen.width;
-                float h = targetTexture != null ? targetTexture.height : Screen.height;
-                rect = new Rect(value.x / w, value.y / h, value.width / w, value.height / h);
-            }
+            get { return new Rect(rect.x * Screen.width, rect.y * Screen.height, rect.width * Screen.width, rect.height * Screen.height); }
         }
 
         public float aspect
@@ -80,8 +60,6 @@ namespace UnityEngine
             }
             set { m_Aspect = value; }
         }
-
-        public void ResetAspect() { m_Aspect = -1f; }
 
         /// <summary>Half the height of the view at <paramref name="distance"/> in front of the camera.</summary>
         float HalfHeight(float distance)
@@ -98,20 +76,20 @@ namespace UnityEngine
             return new Vector3(local.x / (2f * half * aspect) + 0.5f, local.y / (2f * half) + 0.5f, local.z);
         }
 
-        public Vector3 ViewportToWorldPoint(Vector3 position)
+        Vector3 ViewportToWorldPoint(Vector3 position)
         {
             float half = HalfHeight(position.z);
             var local = new Vector3((position.x - 0.5f) * 2f * half * aspect, (position.y - 0.5f) * 2f * half, position.z);
             return transform.position + transform.rotation * local;
         }
 
-        public Vector3 ViewportToScreenPoint(Vector3 position)
+        Vector3 ViewportToScreenPoint(Vector3 position)
         {
             var r = pixelRect;
             return new Vector3(r.x + position.x * r.width, r.y + position.y * r.height, position.z);
         }
 
-        public Vector3 ScreenToViewportPoint(Vector3 position)
+        Vector3 ScreenToViewportPoint(Vector3 position)
         {
             var r = pixelRect;
             return new Vector3(r.width > 0f ? (position.x - r.x) / r.width : 0f, r.height > 0f ? (position.y - r.y) / r.height : 0f, position.z);
@@ -134,8 +112,6 @@ namespace UnityEngine
             Vector3 far = ScreenToWorldPoint(new Vector3(position.x, position.y, farClipPlane));
             return new Ray(near, far - near);
         }
-
-        public void Render() { }
     }
 
     public struct Ray
@@ -190,28 +166,5 @@ namespace UnityEngine
             worldPoint = ray.GetPoint(dist);
             return true;
         }
-
-        public static bool ScreenPointToLocalPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector2 localPoint)
-        {
-            localPoint = Vector2.zero;
-            Vector3 world;
-            if (!ScreenPointToWorldPointInRectangle(rect, screenPoint, cam, out world))
-                return false;
-            localPoint = rect.InverseTransformPoint(world);
-            return true;
-        }
-
-        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint)
-        {
-            return RectangleContainsScreenPoint(rect, screenPoint, null);
-        }
-
-        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam)
-        {
-            Vector2 local;
-            return ScreenPointToLocalPointInRectangle(rect, screenPoint, cam, out local) && rect.rect.Contains(local);
-        }
-
-        public static Vector2 PixelAdjustPoint(Vector2 point, Transform elementTransform, Canvas canvas) { return point; }
     }
 }

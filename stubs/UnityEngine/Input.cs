@@ -13,10 +13,7 @@ namespace UnityEngine
     {
         public int fingerId { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 rawPosition { get; set; }
         public Vector2 deltaPosition { get; set; }
-        public float deltaTime { get; set; }
-        public int tapCount { get; set; }
         public TouchPhase phase { get; set; }
     }
 
@@ -59,13 +56,7 @@ namespace UnityEngine
         internal static int NextFrame { get { return Time.frameCount + 1; } }
 
         public static bool multiTouchEnabled { get; set; } = true;
-        public static bool simulateMouseWithTouches { get; set; } = true;
-        public static bool mousePresent { get { return true; } }
-        public static bool touchSupported { get { return false; } }
         public static Vector3 mousePosition { get { return s_MousePosition; } }
-        public static Vector2 mouseScrollDelta { get { return Vector2.zero; } }
-        public static string inputString { get { return ""; } }
-        public static Vector3 acceleration { get { return Vector3.zero; } }
 
         public static bool GetMouseButton(int button) { return button >= 0 && button < 3 && s_Held[button]; }
         public static bool GetMouseButtonDown(int button) { return button >= 0 && button < 3 && s_DownFrame[button] == Time.frameCount; }
@@ -79,48 +70,6 @@ namespace UnityEngine
             return s_KeyFrame.TryGetValue(key, out f) && f == Time.frameCount;
         }
 
-        public static bool GetKey(KeyCode key)
-        {
-            if (key >= KeyCode.Mouse0 && key <= KeyCode.Mouse2)
-                return GetMouseButton(key - KeyCode.Mouse0);
-            return GetKeyDown(key);
-        }
-
-        public static bool GetKeyUp(KeyCode key)
-        {
-            if (key >= KeyCode.Mouse0 && key <= KeyCode.Mouse2)
-                return GetMouseButtonUp(key - KeyCode.Mouse0);
-            return GetKeyDown(key);
-        }
-
-        public static bool GetKeyDown(string name) { return GetKeyDown(Parse(name)); }
-        public static bool GetKey(string name) { return GetKey(Parse(name)); }
-        public static bool GetKeyUp(string name) { return GetKeyUp(Parse(name)); }
-
-        static KeyCode Parse(string name)
-        {
-            KeyCode k;
-            return Enum.TryParse(name.Replace(" ", ""), true, out k) ? k : KeyCode.None;
-        }
-
-        public static bool anyKeyDown
-        {
-            get
-            {
-                foreach (var f in s_KeyFrame.Values)
-                    if (f == Time.frameCount)
-                        return true;
-                return GetMouseButtonDown(0) || GetMouseButtonDown(1) || GetMouseButtonDown(2);
-            }
-        }
-
-        public static bool anyKey { get { return anyKeyDown || s_Held[0] || s_Held[1] || s_Held[2]; } }
-
-        public static float GetAxis(string axisName) { return 0f; }
-        public static float GetAxisRaw(string axisName) { return 0f; }
-        public static bool GetButtonDown(string buttonName) { return buttonName == "Submit" ? GetKeyDown(KeyCode.Return) : buttonName == "Cancel" && GetKeyDown(KeyCode.Escape); }
-        public static bool GetButton(string buttonName) { return GetButtonDown(buttonName); }
-        public static bool GetButtonUp(string buttonName) { return GetButtonDown(buttonName); }
 
         /// <summary>The mouse acts as the one finger.</summary>
         public static int touchCount { get { return s_Held[0] || GetMouseButtonUp(0) ? 1 : 0; } }
@@ -134,12 +83,9 @@ namespace UnityEngine
                 : s_Delta != Vector2.zero ? TouchPhase.Moved : TouchPhase.Stationary;
             return new Touch
             {
-                fingerId = 0, position = s_MousePosition, rawPosition = s_MousePosition, deltaPosition = s_Delta,
-                deltaTime = Time.deltaTime, tapCount = 1, phase = phase
+                fingerId = 0, position = s_MousePosition, deltaPosition = s_Delta, phase = phase
             };
         }
-
-        public static Touch[] touches { get { return touchCount == 0 ? new Touch[0] : new[] { GetTouch(0) }; } }
     }
 
     public static partial class Host

@@ -8,23 +8,14 @@ namespace UnityEngine.Playables
 {
     public enum PlayState { Paused, Playing, Delayed }
     public enum DirectorWrapMode { Hold, Loop, None }
-    public enum DirectorUpdateMode { DSPClock, GameTime, UnscaledGameTime, Manual }
 
     public struct FrameData
     {
         internal float m_Weight;
         internal float m_DeltaTime;
-        internal int m_FrameId;
-        internal PlayState m_State;
-        internal bool m_Seek;
 
         public float weight { get { return m_Weight; } }
-        public float effectiveWeight { get { return m_Weight; } }
         public float deltaTime { get { return m_DeltaTime; } }
-        public ulong frameId { get { return (ulong)m_FrameId; } }
-        public double effectiveSpeed { get { return 1.0; } }
-        public PlayState effectivePlayState { get { return m_State; } }
-        public bool seekOccurred { get { return m_Seek; } }
     }
 
     /// <summary>One node of a graph: its behaviour, inputs and their weights, time, duration and speed.</summary>
@@ -45,7 +36,6 @@ namespace UnityEngine.Playables
     {
         public readonly List<PlayableNode> nodes = new List<PlayableNode>();
         public readonly List<OutputData> outputs = new List<OutputData>();
-        public string name;
         public bool playing;
         public bool destroyed;
         public PlayableDirector director;
@@ -54,10 +44,8 @@ namespace UnityEngine.Playables
     internal class OutputData
     {
         public Type type;
-        public string name;
         public PlayableNode source;
         public Object target;
-        public object userData;
         public float weight = 1f;
     }
 
@@ -117,8 +105,6 @@ namespace UnityEngine.Playables
         public override int GetHashCode() { return node == null ? 0 : node.GetHashCode(); }
         public static bool operator ==(Playable a, Playable b) { return a.node == b.node; }
         public static bool operator !=(Playable a, Playable b) { return a.node != b.node; }
-
-        public Type GetPlayableType() { return node == null || node.behaviour == null ? null : node.behaviour.GetType(); }
     }
 
     public struct ScriptPlayable<T> : IPlayable, IEquatable<ScriptPlayable<T>> where T : class, IPlayableBehaviour, new()
@@ -171,7 +157,7 @@ namespace UnityEngine.Playables
         public static bool IsNull<U>(this U playable) where U : struct, IPlayable { return N(playable) == null; }
         public static PlayableGraph GetGraph<U>(this U playable) where U : struct, IPlayable { return new PlayableGraph(N(playable).graph); }
         public static int GetInputCount<U>(this U playable) where U : struct, IPlayable { return N(playable).inputs.Count; }
-        public static void SetInputCount<U>(this U playable, int value) where U : struct, IPlayable
+        static void SetInputCount<U>(this U playable, int value) where U : struct, IPlayable
         {
             var n = N(playable);
             while (n.inputs.Count < value) { n.inputs.Add(null); n.weights.Add(0f); }
@@ -213,15 +199,8 @@ namespace UnityEngine.Playables
         public static void SetDuration<U>(this U playable, double value) where U : struct, IPlayable { N(playable).duration = value; }
         public static double GetSpeed<U>(this U playable) where U : struct, IPlayable { return N(playable).speed; }
         public static void SetSpeed<U>(this U playable, double value) where U : struct, IPlayable { N(playable).speed = value; }
-        public static PlayState GetPlayState<U>(this U playable) where U : struct, IPlayable { return N(playable).state; }
         public static void Play<U>(this U playable) where U : struct, IPlayable { N(playable).state = PlayState.Playing; }
         public static void Pause<U>(this U playable) where U : struct, IPlayable { N(playable).state = PlayState.Paused; }
-        public static bool IsDone<U>(this U playable) where U : struct, IPlayable
-        {
-            var n = N(playable);
-            return n.time >= n.duration;
-        }
-        public static void Destroy<U>(this U playable) where U : struct, IPlayable { new PlayableGraph(N(playable).graph).DestroyNode(N(playable)); }
     }
 
     public struct PlayableGraph
@@ -229,13 +208,11 @@ namespace UnityEngine.Playables
         internal GraphData data;
         internal PlayableGraph(GraphData data) { this.data = data; }
 
-        public static PlayableGraph Create() { return Create(null); }
-        public static PlayableGraph Create(string name) { return new PlayableGraph(new GraphData { name = name }); }
+        public static PlayableGraph Create() { return new PlayableGraph(new GraphData()); }
+        public static PlayableGraph Create(string name) { return Create(); }
 
         public bool IsValid() { return data != null && !data.destroyed; }
         public bool IsPlaying() { return IsValid() && data.playing; }
-        public string GetEditorName() { return data == null ? null : data.name; }
-        public PlayableDirector GetResolver() { return data == null ? null : data.director; }
 
         internal PlayableNode NewNode(PlayableBehaviour behaviour, int inputCount)
         {
@@ -250,21 +227,6 @@ namespace UnityEngine.Playables
         {
             destination.ConnectInput(destinationInputPort, source, sourceOutputPort);
             return true;
-        }
-
-        public void Disconnect<U>(U input, int inputPort) where U : struct, IPlayable
-        {
-            var n = input.GetHandle().node;
-            n.inputs[inputPort] = null;
-        }
-
-        public int GetRootPlayableCount()
-        {
-            int count = 0;
-            foreach (var n in data.nodes)
-                if (IsRoot(n))
-                    count++;
-            return count;
         }
 
         public Playable GetRootPlayable(int index)
@@ -285,23 +247,6 @@ namespace UnityEngine.Playables
             return true;
         }
 
-        public int GetPlayableCount() { return data.nodes.Count; }
-        public int GetOutputCount() { return data.outputs.Count; }
-
-        public PlayableOutput GetOutput(int index)
-        {
-            return index >= 0 && index < data.outputs.Count ? new PlayableOutput(data.outputs[index]) : PlayableOutput.Null;
-        }
-
-        public int GetOutputCountByType<T>() where T : struct, IPlayableOutput
-        {
-            int count = 0;
-            foreach (var o in data.outputs)
-                if (o.type == typeof(T))
-                    count++;
-            return count;
-        }
-
         public PlayableOutput GetOutputByType<T>(int index) where T : struct, IPlayableOutput
         {
             foreach (var o in data.outputs)
@@ -310,9 +255,9 @@ namespace UnityEngine.Playables
             return PlayableOutput.Null;
         }
 
-        internal OutputData AddOutput(Type type, string name, Object target)
+        internal OutputData AddOutput(Type type, Object target)
         {
-            var o = new OutputData { type = type, name = name, target = target };
+            var o = new OutputData { type = type, target = target };
             data.outputs.Add(o);
             return o;
         }
@@ -335,31 +280,6 @@ namespace UnityEngine.Playables
             foreach (var n in data.nodes.ToArray())
                 if (n.behaviour != null && !n.destroyed)
                     n.behaviour.OnGraphStop(new Playable(n));
-        }
-
-        /// <summary>Advances the playing nodes of the outputs by <paramref name="deltaTime"/> and processes them.</summary>
-        public void Evaluate(float deltaTime = 0f)
-        {
-            if (!IsValid())
-                return;
-            foreach (var o in data.outputs.ToArray())
-                if (o.source != null)
-                    Process(o.source, deltaTime, o.weight, o.userData ?? o.target);
-        }
-
-        static void Process(PlayableNode n, float deltaTime, float weight, object playerData)
-        {
-            if (n == null || n.destroyed || n.state != PlayState.Playing)
-                return;
-            n.time += deltaTime * n.speed;
-            var info = new FrameData { m_Weight = weight, m_DeltaTime = deltaTime, m_FrameId = Time.frameCount, m_State = PlayState.Playing };
-            if (n.behaviour != null)
-            {
-                n.behaviour.PrepareFrame(new Playable(n), info);
-                n.behaviour.ProcessFrame(new Playable(n), info, playerData);
-            }
-            for (int i = 0; i < n.inputs.Count; i++)
-                Process(n.inputs[i], deltaTime, n.weights[i], playerData);
         }
 
         internal void DestroyNode(PlayableNode n)
@@ -399,40 +319,16 @@ namespace UnityEngine.Playables
         internal PlayableOutput(OutputData data) { this.data = data; }
         public static PlayableOutput Null { get { return new PlayableOutput(null); } }
         public PlayableOutputHandle GetHandle() { return new PlayableOutputHandle { data = data }; }
-        public bool IsOutputValid() { return data != null; }
-        public bool IsOutputNull() { return data == null; }
-    }
-
-    public struct ScriptPlayableOutput : IPlayableOutput
-    {
-        internal OutputData data;
-        public static ScriptPlayableOutput Create(PlayableGraph graph, string name)
-        {
-            return new ScriptPlayableOutput { data = graph.AddOutput(typeof(ScriptPlayableOutput), name, null) };
-        }
-        public PlayableOutputHandle GetHandle() { return new PlayableOutputHandle { data = data }; }
-        public static implicit operator PlayableOutput(ScriptPlayableOutput output) { return new PlayableOutput(output.data); }
-        public static explicit operator ScriptPlayableOutput(PlayableOutput output) { return new ScriptPlayableOutput { data = output.data }; }
     }
 
     public static class PlayableOutputExtensions
     {
-        public static bool IsOutputValid<U>(this U output) where U : struct, IPlayableOutput { return output.GetHandle().data != null; }
-        public static Playable GetSourcePlayable<U>(this U output) where U : struct, IPlayableOutput { return new Playable(output.GetHandle().data.source); }
         public static void SetSourcePlayable<U, V>(this U output, V value) where U : struct, IPlayableOutput where V : struct, IPlayable
         {
             output.GetHandle().data.source = value.GetHandle().node;
         }
-        public static void SetSourcePlayable<U, V>(this U output, V value, int port) where U : struct, IPlayableOutput where V : struct, IPlayable
-        {
-            output.SetSourcePlayable(value);
-        }
         public static float GetWeight<U>(this U output) where U : struct, IPlayableOutput { return output.GetHandle().data.weight; }
         public static void SetWeight<U>(this U output, float value) where U : struct, IPlayableOutput { output.GetHandle().data.weight = value; }
-        public static object GetUserData<U>(this U output) where U : struct, IPlayableOutput { return output.GetHandle().data.userData; }
-        public static void SetUserData<U>(this U output, Object value) where U : struct, IPlayableOutput { output.GetHandle().data.userData = value; }
-        public static Object GetReferenceObject<U>(this U output) where U : struct, IPlayableOutput { return output.GetHandle().data.target; }
-        public static void SetReferenceObject<U>(this U output, Object value) where U : struct, IPlayableOutput { output.GetHandle().data.target = value; }
     }
 
     public interface IPlayableAsset
@@ -465,19 +361,13 @@ namespace UnityEngine.Playables
     {
         [SerializeField] PlayableAsset m_PlayableAsset;
         public DirectorWrapMode extrapolationMode = DirectorWrapMode.Hold;
-        public DirectorUpdateMode timeUpdateMode = DirectorUpdateMode.GameTime;
         public bool playOnAwake;
-        public double initialTime;
 
         readonly Dictionary<Object, Object> bindings = new Dictionary<Object, Object>();
         [NonSerialized] PlayableGraph graph;
         [NonSerialized] Timeline.TimelineAsset.Evaluator evaluator;
         [NonSerialized] double m_Time;
         [NonSerialized] bool playing;
-
-        public event Action<PlayableDirector> played;
-        public event Action<PlayableDirector> paused;
-        public event Action<PlayableDirector> stopped;
 
         public PlayableAsset playableAsset
         {
@@ -486,11 +376,8 @@ namespace UnityEngine.Playables
             {
                 if (ReferenceEquals(m_PlayableAsset, value))
                     return;
-                bool wasPlaying = playing;
                 DestroyGraph();
                 m_PlayableAsset = value;
-                if (wasPlaying)
-                    stopped?.Invoke(this);
             }
         }
 
@@ -501,12 +388,7 @@ namespace UnityEngine.Playables
         public double time
         {
             get { return m_Time; }
-            set
-            {
-                m_Time = value;
-                if (evaluator != null)
-                    evaluator.Seek();
-            }
+            set { m_Time = value; }
         }
 
         static double Finite(double d) { return double.IsInfinity(d) || double.IsNaN(d) ? 0.0 : d; }
@@ -537,33 +419,14 @@ namespace UnityEngine.Playables
             return key != null && bindings.TryGetValue(key, out v) ? v : null;
         }
 
-        public void ClearGenericBinding(Object key)
-        {
-            if (key != null)
-                bindings.Remove(key);
-        }
-
-        public void RebuildGraph()
-        {
-            DestroyGraph();
-            BuildGraph();
-        }
-
+        /// <summary>Only timelines are played: their tracks make the graph.</summary>
         void BuildGraph()
         {
-            graph = PlayableGraph.Create(name);
+            graph = PlayableGraph.Create();
             graph.data.director = this;
             var timeline = m_PlayableAsset as Timeline.TimelineAsset;
             if (timeline != null)
-            {
                 evaluator = new Timeline.TimelineAsset.Evaluator(this, timeline, graph);
-            }
-            else if (m_PlayableAsset != null)
-            {
-                var root = m_PlayableAsset.CreatePlayable(graph, gameObject);
-                var output = ScriptPlayableOutput.Create(graph, m_PlayableAsset.name);
-                output.SetSourcePlayable(root);
-            }
         }
 
         void DestroyGraph()
@@ -573,18 +436,6 @@ namespace UnityEngine.Playables
             graph = default(PlayableGraph);
             evaluator = null;
             playing = false;
-        }
-
-        public void Play(PlayableAsset asset)
-        {
-            playableAsset = asset;
-            Play();
-        }
-
-        public void Play(PlayableAsset asset, DirectorWrapMode mode)
-        {
-            extrapolationMode = mode;
-            Play(asset);
         }
 
         public void Play()
@@ -599,7 +450,6 @@ namespace UnityEngine.Playables
             graph.Play();
             if (evaluator != null)
                 evaluator.SetPlaying(true);
-            played?.Invoke(this);
         }
 
         public void Pause()
@@ -610,7 +460,6 @@ namespace UnityEngine.Playables
             if (evaluator != null)
                 evaluator.SetPlaying(false);
             graph.Stop();
-            paused?.Invoke(this);
         }
 
         public void Resume()
@@ -626,38 +475,21 @@ namespace UnityEngine.Playables
                 evaluator.SetPlaying(true);
         }
 
+        /// <summary>Stops, drops the graph and goes back to the start.</summary>
         public void Stop()
         {
-            bool had = graph.IsValid();
             if (evaluator != null)
                 evaluator.SetPlaying(false);
             DestroyGraph();
-            m_Time = initialTime;
-            if (had)
-                stopped?.Invoke(this);
+            m_Time = 0;
         }
-
-        /// <summary>Evaluates the graph at the current time without advancing it.</summary>
-        public void Evaluate()
-        {
-            if (!graph.IsValid())
-                BuildGraph();
-            if (evaluator != null)
-                evaluator.Evaluate(m_Time, 0f);
-            else
-                graph.Evaluate(0f);
-        }
-
-        public void DeferredEvaluate() { Evaluate(); }
 
         void IFrameTick.FrameTick()
         {
-            if (!playing || !graph.IsValid() || timeUpdateMode == DirectorUpdateMode.Manual)
+            if (!playing || evaluator == null)
                 return;
-            float dt = timeUpdateMode == DirectorUpdateMode.UnscaledGameTime ? Time.unscaledDeltaTime : Time.deltaTime;
-            Playable root = evaluator != null ? evaluator.root : Playable.Null;
-            double speed = root.IsNull() ? 1.0 : root.GetSpeed();
-            Advance(dt * speed, dt);
+            float dt = Time.deltaTime;
+            Advance(dt * evaluator.root.GetSpeed(), dt);
         }
 
         void Advance(double step, float dt)
@@ -670,8 +502,6 @@ namespace UnityEngine.Playables
                 {
                     case DirectorWrapMode.Loop:
                         m_Time = end > 0 ? m_Time % end : 0;
-                        if (evaluator != null)
-                            evaluator.Seek();
                         break;
                     case DirectorWrapMode.Hold:
                         m_Time = end;
@@ -688,10 +518,7 @@ namespace UnityEngine.Playables
 
         void Run(float dt)
         {
-            if (evaluator != null)
-                evaluator.Evaluate(m_Time, dt);
-            else
-                graph.Evaluate(dt);
+            evaluator.Evaluate(m_Time, dt);
         }
     }
 }

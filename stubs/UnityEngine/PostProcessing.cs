@@ -15,27 +15,9 @@ namespace UnityEngine.PostProcessing
     {
     }
 
-    [Serializable]
-    public class BloomModel : PostProcessingModel
-    {
-    }
-
-    [Serializable]
-    public class VignetteModel : PostProcessingModel
-    {
-    }
-
-    [Serializable]
-    public class ColorGradingModel : PostProcessingModel
-    {
-    }
-
     public class PostProcessingProfile : ScriptableObject
     {
         public AntialiasingModel antialiasing = new AntialiasingModel();
-        public BloomModel bloom = new BloomModel();
-        public VignetteModel vignette = new VignetteModel();
-        public ColorGradingModel colorGrading = new ColorGradingModel();
     }
 
     public class PostProcessingBehaviour : MonoBehaviour

@@ -6,13 +6,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum FilterMode { Point, Bilinear, Trilinear }
-    public enum TextureWrapMode { Repeat, Clamp, Mirror, MirrorOnce }
-    public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, DXT1 = 10, DXT5 = 12 }
-    public enum RenderTextureFormat { ARGB32, Depth, ARGBHalf, Default = 7 }
-    public enum SpriteMeshType { FullRect, Tight }
-    public enum SpriteDrawMode { Simple, Sliced, Tiled }
-
     public class Shader : Object
     {
         static readonly Dictionary<string, int> s_Ids = new Dictionary<string, int>();
@@ -72,10 +65,7 @@ namespace UnityEngine
     public class Material : Object
     {
         internal PropertySet props = new PropertySet();
-        HashSet<string> keywords = new HashSet<string>();
         public Shader shader;
-        public int renderQueue = 2000;
-        public bool enableInstancing;
 
         Material() { }
 
@@ -86,15 +76,11 @@ namespace UnityEngine
             shader = source.shader;
             name = source.name;
             props = source.props.Copy();
-            keywords = new HashSet<string>(source.keywords);
-            renderQueue = source.renderQueue;
         }
 
         public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
         public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
         public Vector2 mainTextureOffset { get { return GetTextureOffset("_MainTex"); } set { SetTextureOffset("_MainTex", value); } }
-        public Vector2 mainTextureScale { get { return GetTextureScale("_MainTex"); } set { SetTextureScale("_MainTex", value); } }
-        public string[] shaderKeywords { get { return new List<string>(keywords).ToArray(); } }
 
         public bool HasProperty(string name) { return HasProperty(Shader.PropertyToID(name)); }
         public bool HasProperty(int nameID) { return props.values.ContainsKey(nameID) || (shader != null && shader.HasProperty(nameID)); }
@@ -109,29 +95,12 @@ namespace UnityEngine
         public float GetFloat(int nameID) { return props.Get(nameID, 0f); }
         public void SetInt(string name, int value) { SetFloat(name, value); }
         public void SetInt(int nameID, int value) { SetFloat(nameID, value); }
-        public int GetInt(string name) { return (int)GetFloat(name); }
-        public int GetInt(int nameID) { return (int)GetFloat(nameID); }
-        public void SetVector(string name, Vector4 value) { SetVector(Shader.PropertyToID(name), value); }
-        public void SetVector(int nameID, Vector4 value) { props.values[nameID] = value; }
-        public Vector4 GetVector(string name) { return GetVector(Shader.PropertyToID(name)); }
-        public Vector4 GetVector(int nameID) { return props.Get(nameID, Vector4.zero); }
         public void SetTexture(string name, Texture value) { SetTexture(Shader.PropertyToID(name), value); }
         public void SetTexture(int nameID, Texture value) { props.values[nameID] = value; }
         public Texture GetTexture(string name) { return GetTexture(Shader.PropertyToID(name)); }
         public Texture GetTexture(int nameID) { return props.Get<Texture>(nameID, null); }
         public void SetTextureOffset(string name, Vector2 value) { props.values[Shader.PropertyToID(name + "_ST.offset")] = value; }
         public Vector2 GetTextureOffset(string name) { return props.Get(Shader.PropertyToID(name + "_ST.offset"), Vector2.zero); }
-        public void SetTextureScale(string name, Vector2 value) { props.values[Shader.PropertyToID(name + "_ST.scale")] = value; }
-        public Vector2 GetTextureScale(string name) { return props.Get(Shader.PropertyToID(name + "_ST.scale"), Vector2.one); }
-
-        public void EnableKeyword(string keyword) { keywords.Add(keyword); }
-        public void DisableKeyword(string keyword) { keywords.Remove(keyword); }
-        public bool IsKeywordEnabled(string keyword) { return keywords.Contains(keyword); }
-
-        public void CopyPropertiesFromMaterial(Material mat)
-        {
-            props = mat.props.Copy();
-        }
     }
 
     public sealed class MaterialPropertyBlock
@@ -148,13 +117,8 @@ namespace UnityEngine
         public void SetFloat(int nameID, float value) { props.values[nameID] = value; }
         public float GetFloat(string name) { return GetFloat(Shader.PropertyToID(name)); }
         public float GetFloat(int nameID) { return props.Get(nameID, 0f); }
-        public void SetVector(string name, Vector4 value) { SetVector(Shader.PropertyToID(name), value); }
-        public void SetVector(int nameID, Vector4 value) { props.values[nameID] = value; }
-        public Vector4 GetVector(string name) { return GetVector(Shader.PropertyToID(name)); }
-        public Vector4 GetVector(int nameID) { return props.Get(nameID, Vector4.zero); }
         public void SetTexture(string name, Texture value) { SetTexture(Shader.PropertyToID(name), value); }
         public void SetTexture(int nameID, Texture value) { props.values[nameID] = value; }
-        public Texture GetTexture(string name) { return props.Get<Texture>(Shader.PropertyToID(name), null); }
     }
 
     public class Texture : Object
@@ -163,36 +127,25 @@ namespace UnityEngine
         protected int m_Height;
         public virtual int width { get { return m_Width; } set { m_Width = value; } }
         public virtual int height { get { return m_Height; } set { m_Height = value; } }
-        public FilterMode filterMode = FilterMode.Bilinear;
-        public TextureWrapMode wrapMode;
-        public int anisoLevel = 1;
-        public Vector2 texelSize { get { return new Vector2(m_Width > 0 ? 1f / m_Width : 0f, m_Height > 0 ? 1f / m_Height : 0f); } }
     }
 
     public class Texture2D : Texture
     {
         Color[] m_Pixels;
-        public TextureFormat format { get; private set; }
 
-        public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
-
-        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain)
+        public Texture2D(int width, int height)
         {
-            format = textureFormat;
             Resize(width, height);
         }
 
-        public bool isReadable { get { return true; } }
-
-        public bool Resize(int width, int height)
+        void Resize(int width, int height)
         {
             m_Width = Math.Max(0, width);
             m_Height = Math.Max(0, height);
             m_Pixels = new Color[m_Width * m_Height];
-            return true;
         }
 
-        public Color GetPixel(int x, int y)
+        Color GetPixel(int x, int y)
         {
             if (m_Width == 0 || m_Height == 0)
                 return Color.clear;
@@ -201,13 +154,11 @@ namespace UnityEngine
             return m_Pixels[y * m_Width + x];
         }
 
-        public void SetPixel(int x, int y, Color color)
+        void SetPixel(int x, int y, Color color)
         {
             if (x >= 0 && y >= 0 && x < m_Width && y < m_Height)
                 m_Pixels[y * m_Width + x] = color;
         }
-
-        public Color[] GetPixels() { return (Color[])m_Pixels.Clone(); }
 
         public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight)
         {
@@ -220,7 +171,7 @@ namespace UnityEngine
 
         public void SetPixels(Color[] colors) { SetPixels(0, 0, m_Width, m_Height, colors); }
 
-        public void SetPixels(int x, int y, int blockWidth, int blockHeight, Color[] colors)
+        void SetPixels(int x, int y, int blockWidth, int blockHeight, Color[] colors)
         {
             if (colors == null || colors.Length < blockWidth * blockHeight)
                 throw new ArgumentException("Array size must be at least width*height");
@@ -230,8 +181,6 @@ namespace UnityEngine
         }
 
         public void Apply() { }
-        public void Apply(bool updateMipmaps) { }
-        public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
 
         /// <summary>Takes the size of a PNG or JPEG image; its pixels are not decoded. False for other data.</summary>
         public bool LoadImage(byte[] data)
@@ -242,8 +191,6 @@ namespace UnityEngine
             Resize(w, h);
             return true;
         }
-
-        public bool LoadImage(byte[] data, bool markNonReadable) { return LoadImage(data); }
 
         static bool ImageSize(byte[] d, out int w, out int h)
         {
@@ -279,32 +226,6 @@ namespace UnityEngine
         }
     }
 
-    public class RenderTexture : Texture
-    {
-        public static RenderTexture active { get; set; }
-        public int depth;
-        public RenderTextureFormat format;
-        public bool useMipMap;
-
-        public RenderTexture(int width, int height, int depth)
-        {
-            m_Width = width;
-            m_Height = height;
-            this.depth = depth;
-        }
-
-        public RenderTexture(int width, int height, int depth, RenderTextureFormat format) : this(width, height, depth)
-        {
-            this.format = format;
-        }
-
-        public bool IsCreated() { return true; }
-        public bool Create() { return true; }
-        public void Release() { }
-        public static RenderTexture GetTemporary(int width, int height, int depthBuffer = 0) { return new RenderTexture(width, height, depthBuffer); }
-        public static void ReleaseTemporary(RenderTexture temp) { }
-    }
-
     public class Sprite : Object
     {
         Texture2D m_Texture;
@@ -330,28 +251,11 @@ namespace UnityEngine
             };
         }
 
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit, uint extrude, SpriteMeshType meshType)
-        {
-            return Create(texture, rect, pivot, pixelsPerUnit);
-        }
-
         public Texture2D texture { get { return m_Texture; } }
         public Rect rect { get { return m_Rect; } }
         public Rect textureRect { get { return m_Rect; } }
-        public Vector2 textureRectOffset { get { return Vector2.zero; } }
         public Vector2 pivot { get { return m_Pivot; } }
         public float pixelsPerUnit { get { return m_PixelsPerUnit; } }
-        public Vector4 border { get { return Vector4.zero; } }
-
-        public Bounds bounds
-        {
-            get
-            {
-                var size = new Vector3(m_Rect.width / m_PixelsPerUnit, m_Rect.height / m_PixelsPerUnit, 0f);
-                var center = new Vector3((m_Rect.width * 0.5f - m_Pivot.x) / m_PixelsPerUnit, (m_Rect.height * 0.5f - m_Pivot.y) / m_PixelsPerUnit, 0f);
-                return new Bounds(center, size);
-            }
-        }
     }
 
     public class Mesh : Object
@@ -359,23 +263,10 @@ namespace UnityEngine
         Vector3[] m_Vertices = new Vector3[0];
         public int[] triangles = new int[0];
         public Vector3[] normals = new Vector3[0];
-        public Vector2[] uv = new Vector2[0];
-        public Color[] colors = new Color[0];
         public Bounds bounds;
         public int blendShapeCount;
 
         public Vector3[] vertices { get { return (Vector3[])m_Vertices.Clone(); } set { m_Vertices = value == null ? new Vector3[0] : (Vector3[])value.Clone(); } }
-        public int vertexCount { get { return m_Vertices.Length; } }
-        public bool isReadable { get { return true; } }
-
-        public void Clear()
-        {
-            m_Vertices = new Vector3[0];
-            triangles = new int[0];
-            normals = new Vector3[0];
-            uv = new Vector2[0];
-            colors = new Color[0];
-        }
 
         public void RecalculateBounds()
         {
@@ -409,10 +300,6 @@ namespace UnityEngine
                 n[i] = n[i].normalized;
             normals = n;
         }
-
-        public void SetVertices(List<Vector3> inVertices) { vertices = inVertices.ToArray(); }
-        public void SetTriangles(int[] inTriangles, int submesh) { triangles = inTriangles; }
-        public void MarkDynamic() { }
     }
 
     public class MeshFilter : Component
@@ -431,7 +318,7 @@ namespace UnityEngine
                 if (sharedMesh != null && !(s_Owner.TryGetValue(sharedMesh, out owner) && ReferenceEquals(owner, this)))
                 {
                     var m = sharedMesh;
-                    sharedMesh = new Mesh { name = m.name + " Instance", vertices = m.vertices, triangles = (int[])m.triangles.Clone(), normals = (Vector3[])m.normals.Clone(), uv = (Vector2[])m.uv.Clone(), colors = (Color[])m.colors.Clone(), bounds = m.bounds };
+                    sharedMesh = new Mesh { name = m.name + " Instance", vertices = m.vertices, triangles = (int[])m.triangles.Clone(), normals = (Vector3[])m.normals.Clone(), bounds = m.bounds, blendShapeCount = m.blendShapeCount };
                     s_Owner.Add(sharedMesh, this);
                 }
                 return sharedMesh;
@@ -455,14 +342,7 @@ namespace UnityEngine
         bool m_Enabled = true;
 
         public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
-        public bool isVisible { get { return m_Enabled && gameObject.activeInHierarchy; } }
         public int sortingOrder;
-        public int sortingLayerID;
-        public string sortingLayerName = "Default";
-        public bool receiveShadows = true;
-        public Rendering.ShadowCastingMode shadowCastingMode = Rendering.ShadowCastingMode.On;
-
-        public Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
 
         public Material sharedMaterial
         {
@@ -512,8 +392,6 @@ namespace UnityEngine
             }
         }
 
-        public bool HasPropertyBlock() { return m_Block != null && !m_Block.isEmpty; }
-
         public void SetPropertyBlock(MaterialPropertyBlock properties)
         {
             m_Block = null;
@@ -535,9 +413,6 @@ namespace UnityEngine
     {
         Dictionary<int, float> m_Weights = new Dictionary<int, float>();
         public Mesh sharedMesh;
-        public Transform rootBone;
-        public Transform[] bones = new Transform[0];
-        public bool updateWhenOffscreen;
 
         public float GetBlendShapeWeight(int index)
         {
@@ -552,47 +427,5 @@ namespace UnityEngine
     {
         public Sprite sprite;
         public Color color = Color.white;
-        public bool flipX;
-        public bool flipY;
-        public SpriteDrawMode drawMode;
-        Vector2 m_Size;
-
-        public Vector2 size
-        {
-            get { return m_Size == Vector2.zero && sprite != null ? new Vector2(sprite.rect.width / sprite.pixelsPerUnit, sprite.rect.height / sprite.pixelsPerUnit) : m_Size; }
-            set { m_Size = value; }
-        }
     }
-
-    public class LineRenderer : Renderer
-    {
-        Vector3[] m_Positions = new Vector3[0];
-        public float startWidth = 1f;
-        public float endWidth = 1f;
-        public Color startColor = Color.white;
-        public Color endColor = Color.white;
-        public bool useWorldSpace = true;
-        public bool loop;
-
-        public int positionCount
-        {
-            get { return m_Positions.Length; }
-            set { Array.Resize(ref m_Positions, Math.Max(0, value)); }
-        }
-
-        public void SetPosition(int index, Vector3 position) { m_Positions[index] = position; }
-        public Vector3 GetPosition(int index) { return m_Positions[index]; }
-        public void SetPositions(Vector3[] positions) { m_Positions = (Vector3[])positions.Clone(); }
-        public int GetPositions(Vector3[] positions)
-        {
-            int n = Math.Min(positions.Length, m_Positions.Length);
-            Array.Copy(m_Positions, positions, n);
-            return n;
-        }
-    }
-}
-
-namespace UnityEngine.Rendering
-{
-    public enum ShadowCastingMode { Off, On, TwoSided, ShadowsOnly }
 }

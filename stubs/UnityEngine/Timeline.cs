@@ -21,9 +21,7 @@ namespace UnityEngine.Timeline
     public class TrackClipTypeAttribute : Attribute
     {
         public readonly Type inspectedType;
-        public readonly bool allowAutoCreate;
-        public TrackClipTypeAttribute(Type clipClass) : this(clipClass, true) { }
-        public TrackClipTypeAttribute(Type clipClass, bool allowAutoCreate) { inspectedType = clipClass; this.allowAutoCreate = allowAutoCreate; }
+        public TrackClipTypeAttribute(Type clipClass) { inspectedType = clipClass; }
     }
 
     [AttributeUsage(AttributeTargets.Class, Inherited = true)]
@@ -46,40 +44,27 @@ namespace UnityEngine.Timeline
         public double duration;
         public double easeInDuration;
         public double easeOutDuration;
-        public double blendInDuration;
-        public double blendOutDuration;
-        public double clipIn;
-        public double timeScale = 1.0;
-        public string displayName;
         public Object asset;
-        internal TrackAsset track;
 
         public double end { get { return start + duration; } }
-        public TrackAsset parentTrack { get { return track; } }
-        public Object underlyingAsset { get { return asset; } }
 
         public ClipCaps clipCaps
         {
             get { var a = asset as ITimelineClipAsset; return a == null ? ClipCaps.None : a.clipCaps; }
         }
 
-        /// <summary>The weight at <paramref name="time"/>: 0 outside the clip, rising over the ease or blend in and
-        /// falling over the ease or blend out.</summary>
-        public float EvaluateMixIn(double time)
+        /// <summary>The weight inside the clip: rising over the ease in, falling over the ease out.</summary>
+        internal float Weight(double time)
         {
             double w = 1.0;
-            double mixIn = Math.Max(easeInDuration, blendInDuration);
-            double mixOut = Math.Max(easeOutDuration, blendOutDuration);
-            if (mixIn > 0 && time < start + mixIn)
-                w = (time - start) / mixIn;
-            if (mixOut > 0 && time > end - mixOut)
-                w = Math.Min(w, (end - time) / mixOut);
+            if (easeInDuration > 0 && time < start + easeInDuration)
+                w = (time - start) / easeInDuration;
+            if (easeOutDuration > 0 && time > end - easeOutDuration)
+                w = Math.Min(w, (end - time) / easeOutDuration);
             return (float)Math.Max(0.0, Math.Min(1.0, w));
         }
 
         internal bool Contains(double time) { return time >= start && time <= end; }
-
-        public double ToLocalTime(double time) { return (time - start) * timeScale + clipIn; }
     }
 
     public abstract class TrackAsset : PlayableAsset
@@ -92,14 +77,11 @@ namespace UnityEngine.Timeline
 
         public PlayableAsset parent { get { return m_Parent; } }
         public TimelineAsset timelineAsset { get { return m_Timeline; } }
-        public bool hasClips { get { return m_Clips.Count > 0; } }
-        public bool isEmpty { get { return m_Clips.Count == 0; } }
         public double start { get { double s = double.MaxValue; foreach (var c in m_Clips) s = Math.Min(s, c.start); return m_Clips.Count == 0 ? 0 : s; } }
         public double end { get { double e = 0; foreach (var c in m_Clips) e = Math.Max(e, c.end); return e; } }
         public override double duration { get { return end - start; } }
 
         public IEnumerable<TimelineClip> GetClips() { return m_Clips.ToArray(); }
-        public IEnumerable<TrackAsset> GetChildTracks() { return m_Children.ToArray(); }
 
         /// <summary>Adds a clip with a new asset of type <typeparamref name="T"/> after the last clip; its length is the
         /// asset's duration when it has one.</summary>
@@ -122,12 +104,10 @@ namespace UnityEngine.Timeline
                 double d = assetDuration;
                 duration = double.IsInfinity(d) || double.IsNaN(d) || d <= 0 ? 5.0 : d;
             }
-            var clip = new TimelineClip { asset = asset, start = start, duration = duration, displayName = asset.name, track = this };
+            var clip = new TimelineClip { asset = asset, start = start, duration = duration };
             m_Clips.Add(clip);
             return clip;
         }
-
-        public bool DeleteClip(TimelineClip clip) { return m_Clips.Remove(clip); }
 
         public virtual Playable CreateTrackMixer(PlayableGraph graph, GameObject go, int inputCount)
         {
@@ -170,18 +150,8 @@ namespace UnityEngine.Timeline
     }
 
     [TrackBindingType(typeof(Animator))]
-    [TrackClipType(typeof(AnimationPlayableAsset))]
     public class AnimationTrack : TrackAsset
     {
-    }
-
-    /// <summary>Plays an animation clip on the track's Animator; nothing is posed.</summary>
-    public class AnimationPlayableAsset : PlayableAsset, ITimelineClipAsset
-    {
-        public AnimationClip clip;
-        public ClipCaps clipCaps { get { return ClipCaps.All; } }
-        public override double duration { get { return clip == null ? base.duration : clip.length; } }
-        public override Playable CreatePlayable(PlayableGraph graph, GameObject owner) { return Playable.Create(graph); }
     }
 
     /// <summary>Keeps the bound GameObject active while one of its clips plays, inactive outside them.</summary>
@@ -222,22 +192,16 @@ namespace UnityEngine.Timeline
         public class EditorSettings
         {
             public float fps = 60f;
-            public double frameRate { get { return fps; } set { fps = (float)value; } }
         }
-
-        public enum DurationMode { BasedOnClips, FixedLength }
 
         List<TrackAsset> m_Tracks = new List<TrackAsset>();
         public EditorSettings editorSettings = new EditorSettings();
-        public DurationMode durationMode;
-        public double fixedDuration;
 
+        /// <summary>Up to the end of its last clip.</summary>
         public override double duration
         {
             get
             {
-                if (durationMode == DurationMode.FixedLength)
-                    return fixedDuration;
                 double e = 0;
                 foreach (var t in GetOutputTracks())
                     e = Math.Max(e, t.end);
@@ -259,9 +223,6 @@ namespace UnityEngine.Timeline
             return track;
         }
 
-        public T CreateTrack<T>(string name) where T : TrackAsset, new() { return CreateTrack<T>(null, name); }
-
-        public IEnumerable<TrackAsset> GetRootTracks() { return m_Tracks.ToArray(); }
 
         /// <summary>Every track but the groups, in order, groups opened.</summary>
         public IEnumerable<TrackAsset> GetOutputTracks()
@@ -280,9 +241,6 @@ namespace UnityEngine.Timeline
                 Collect(t.m_Children, into);
             }
         }
-
-        public int outputTrackCount { get { return ((List<TrackAsset>)GetOutputTracks()).Count; } }
-        public TrackAsset GetOutputTrack(int index) { return ((List<TrackAsset>)GetOutputTracks())[index]; }
 
         public override Playable CreatePlayable(PlayableGraph graph, GameObject go)
         {
@@ -339,7 +297,7 @@ namespace UnityEngine.Timeline
                         graph.Connect(p, 0, run.mixer, i);
                     }
                     root.AddInput(run.mixer, 0, 1f);
-                    run.output = graph.AddOutput(typeof(ScriptPlayableOutput), track.name, null);
+                    run.output = graph.AddOutput(typeof(TrackAsset), null);
                     run.output.source = run.mixer.node;
                     runs.Add(run);
                 }
@@ -368,11 +326,9 @@ namespace UnityEngine.Timeline
                 }
             }
 
-            public void Seek() { }
-
-            static FrameData Info(float weight, float dt, PlayState state)
+            static FrameData Info(float weight, float dt)
             {
-                return new FrameData { m_Weight = weight, m_DeltaTime = dt, m_FrameId = Time.frameCount, m_State = state };
+                return new FrameData { m_Weight = weight, m_DeltaTime = dt };
             }
 
             /// <summary>Play or pause the mixers and the clips that are in progress.</summary>
@@ -397,9 +353,9 @@ namespace UnityEngine.Timeline
                 if (b == null || p.node.destroyed)
                     return;
                 if (state == PlayState.Playing)
-                    b.OnBehaviourPlay(p, Info(weight, 0f, state));
+                    b.OnBehaviourPlay(p, Info(weight, 0f));
                 else
-                    b.OnBehaviourPause(p, Info(weight, 0f, state));
+                    b.OnBehaviourPause(p, Info(weight, 0f));
             }
 
             /// <summary>Evaluates every track at <paramref name="time"/>.</summary>
@@ -415,9 +371,9 @@ namespace UnityEngine.Timeline
                         var clip = run.clips[i];
                         var p = run.playables[i];
                         bool inside = clip.Contains(time);
-                        float w = inside ? clip.EvaluateMixIn(time) : 0f;
+                        float w = inside ? clip.Weight(time) : 0f;
                         run.mixer.SetInputWeight(i, w);
-                        p.SetTime(clip.ToLocalTime(Math.Max(clip.start, Math.Min(clip.end, time))));
+                        p.SetTime(Math.Max(0.0, Math.Min(clip.duration, time - clip.start)));
                         if (inside && !run.active[i])
                         {
                             run.active[i] = true;
@@ -452,7 +408,7 @@ namespace UnityEngine.Timeline
                 var b = p.node.behaviour;
                 if (b == null || p.node.destroyed)
                     return;
-                var info = Info(weight, dt, PlayState.Playing);
+                var info = Info(weight, dt);
                 b.PrepareFrame(p, info);
                 b.ProcessFrame(p, info, playerData);
             }
