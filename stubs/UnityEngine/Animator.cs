@@ -30,6 +30,7 @@ namespace UnityEngine
     public class AnimationClip : Motion
     {
         public float length = 1f;
+        public bool isLooping;
         public bool legacy;
 
         public AnimationClip() { }
