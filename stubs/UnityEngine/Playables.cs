@@ -361,7 +361,7 @@ namespace UnityEngine.Playables
     {
         [SerializeField] PlayableAsset m_PlayableAsset;
         public DirectorWrapMode extrapolationMode = DirectorWrapMode.Hold;
-        public bool playOnAwake;
+        public bool playOnAwake = true;
 
         readonly Dictionary<Object, Object> bindings = new Dictionary<Object, Object>();
         [NonSerialized] PlayableGraph graph;
