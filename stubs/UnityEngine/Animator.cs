@@ -51,13 +51,14 @@ namespace UnityEngine
     {
         internal string m_Name;
         internal string m_Path;
+        internal int m_PathHash;
         internal float m_NormalizedTime;
         internal float m_Length;
         internal float m_Speed;
         internal bool m_Loop;
 
         public bool IsName(string name) { return name == m_Name || name == m_Path; }
-        public int fullPathHash { get { return Animator.StringToHash(m_Path); } }
+        public int fullPathHash { get { return m_PathHash; } }
         public float normalizedTime { get { return m_NormalizedTime; } }
         public float length { get { return m_Length; } }
         public float speed { get { return m_Speed; } }
@@ -146,7 +147,7 @@ namespace UnityEngine
         internal AnimatorState Find(int hash)
         {
             foreach (var s in states)
-                if (Animator.StringToHash(s.name) == hash || Animator.StringToHash(s.FullPath) == hash)
+                if (Animator.StringToHash(s.name) == hash || s.fullPathHash == hash)
                     return s;
             return null;
         }
@@ -157,6 +158,7 @@ namespace UnityEngine
         public string name;
         /// <summary>Full path used by fullPathHash; "Base Layer." + name when not set.</summary>
         public string path;
+        int? m_PathHash;
         public float length = 1f;
         public float speed = 1f;
         public bool loop;
@@ -165,6 +167,13 @@ namespace UnityEngine
         public List<AnimatorTransition> transitions = new List<AnimatorTransition>();
 
         internal string FullPath { get { return path ?? "Base Layer." + name; } }
+
+        /// <summary>The hash of the full path, unless the host gives the one the game looks for.</summary>
+        public int fullPathHash
+        {
+            get { return m_PathHash ?? Animator.StringToHash(FullPath); }
+            set { m_PathHash = value; }
+        }
 
         /// <summary>Leaves for <paramref name="destination"/> (null: exits the state machine) when the trigger is
         /// set or the bool has <paramref name="value"/>; with no parameter, at the end of this state.</summary>
@@ -409,6 +418,7 @@ namespace UnityEngine
             {
                 m_Name = s.name,
                 m_Path = s.FullPath,
+                m_PathHash = s.fullPathHash,
                 m_Length = len,
                 m_Speed = s.speed,
                 m_Loop = s.loop,
