@@ -10,7 +10,7 @@ namespace UnityEngine
 {
     public enum AnimatorControllerParameterType { Float = 1, Int = 3, Bool = 4, Trigger = 9 }
 
-    public enum AnimatorUpdateMode { Normal, AnimatePhysics, UnscaledTime }
+    public enum AnimatorUpdateMode { Normal, UnscaledTime }
 
     public class AnimatorControllerParameter
     {
@@ -71,27 +71,15 @@ namespace UnityEngine
         internal virtual AnimatorController Controller { get { return null; } }
     }
 
-    /// <summary>Swaps clips of another controller; its states are those of the controller it overrides.</summary>
+    /// <summary>Runs the states of the controller it overrides.</summary>
     public class AnimatorOverrideController : RuntimeAnimatorController
     {
         public RuntimeAnimatorController runtimeAnimatorController;
-        readonly Dictionary<AnimationClip, AnimationClip> overrides = new Dictionary<AnimationClip, AnimationClip>();
-
-        public AnimatorOverrideController() { }
-        public AnimatorOverrideController(RuntimeAnimatorController controller) { runtimeAnimatorController = controller; }
-
-        public AnimationClip this[AnimationClip original]
-        {
-            get { AnimationClip c; return original != null && overrides.TryGetValue(original, out c) ? c : original; }
-            set { overrides[original] = value; }
-        }
 
         internal override AnimatorController Controller
         {
             get { return runtimeAnimatorController != null ? runtimeAnimatorController.Controller : null; }
         }
-
-        internal AnimationClip Resolve(AnimationClip clip) { return this[clip]; }
     }
 
     /// <summary>
@@ -257,7 +245,6 @@ namespace UnityEngine
             }
         }
 
-
         public static int StringToHash(string name)
         {
             if (name == null)
@@ -397,16 +384,10 @@ namespace UnityEngine
         public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex)
         {
             var r = R;
-            var clip = r.current == null ? null : Clip(r.current);
+            var clip = r.current == null ? null : r.current.motion;
             if (clip == null)
                 return new AnimatorClipInfo[0];
             return new[] { new AnimatorClipInfo { m_Clip = clip, m_Weight = 1f } };
-        }
-
-        AnimationClip Clip(AnimatorState s)
-        {
-            var over = _controller as AnimatorOverrideController;
-            return over != null ? over.Resolve(s.motion) : s.motion;
         }
 
         AnimatorStateInfo Info(Run r, AnimatorState s)
@@ -428,7 +409,7 @@ namespace UnityEngine
 
         float StateLength(AnimatorState s)
         {
-            var clip = Clip(s);
+            var clip = s.motion;
             return clip != null ? clip.length : s.length;
         }
 

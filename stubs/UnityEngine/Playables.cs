@@ -38,7 +38,6 @@ namespace UnityEngine.Playables
         public readonly List<OutputData> outputs = new List<OutputData>();
         public bool playing;
         public bool destroyed;
-        public PlayableDirector director;
     }
 
     internal class OutputData
@@ -423,7 +422,6 @@ namespace UnityEngine.Playables
         void BuildGraph()
         {
             graph = PlayableGraph.Create();
-            graph.data.director = this;
             var timeline = m_PlayableAsset as Timeline.TimelineAsset;
             if (timeline != null)
                 evaluator = new Timeline.TimelineAsset.Evaluator(this, timeline, graph);
