@@ -16,7 +16,7 @@ public class Station : GameButton
     public AnchorReference customerPoints;
     [AnchorRef(nameof(CanHostSimpleGames), iconNameFunction = nameof(simpleGameIcon))]
     public AnchorReference simpleGamePoint;
-    [AnimationTrigger(nameof(customerWaitAnimationTriggers))]
+    [AnimationTrigger(nameof(GameParameters.customerWaitAnimationTriggers))]
     public string customerWaitingAnimation;
 
     /// <summary>

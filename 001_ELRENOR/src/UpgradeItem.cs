@@ -262,7 +262,7 @@ public class UpgradeItem : MonoBehaviour {
         button.onClick.AddListener(ClickUnused);
     }
 
-	public void JustUpgradedFeedback(int delay) {
+	public void JustUpgradedFeedback(int delay = 0) {
 		StartCoroutine(UpgradeFeedbackCoroutine(delay));
 	}
 
