@@ -27,9 +27,23 @@ public class SimpleInstancedMaterialControl : MonoBehaviour
 
 	private Coroutine tintRoutine;
 	private Coroutine emissionRoutine;
+	private bool initialized;
 
 	private void Awake()
 	{
+		Initialize();
+	}
+
+	/// <summary>
+	/// A button may ask for its renderer before this Awake ran, so every entry point starts here.
+	/// </summary>
+	private void Initialize()
+	{
+		if (initialized)
+		{
+			return;
+		}
+		initialized = true;
 		tint = defaultTint;
 		CheckForMaterialsToControl();
 	}
@@ -54,6 +68,7 @@ public class SimpleInstancedMaterialControl : MonoBehaviour
 	/// </summary>
 	public void UpdateData()
 	{
+		Initialize();
 		if (renderers == null)
 		{
 			return;
@@ -79,11 +94,13 @@ public class SimpleInstancedMaterialControl : MonoBehaviour
 
 	public Sprite GetSprite()
 	{
+		Initialize();
 		return spriteRenderer ? spriteRenderer.sprite : null;
 	}
 
 	public SpriteRenderer GetSpriteRenderer()
 	{
+		Initialize();
 		return spriteRenderer;
 	}
 
@@ -106,6 +123,7 @@ public class SimpleInstancedMaterialControl : MonoBehaviour
 
 	public void SetObjectVisibility(bool show)
 	{
+		Initialize();
 		if (renderers == null)
 		{
 			return;
