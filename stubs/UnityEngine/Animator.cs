@@ -10,7 +10,7 @@ namespace UnityEngine
 {
     public enum AnimatorControllerParameterType { Float = 1, Int = 3, Bool = 4, Trigger = 9 }
 
-    public enum AnimatorUpdateMode { Normal, AnimatePhysics, UnscaledTime }
+    public enum AnimatorUpdateMode { Normal, UnscaledTime }
 
     public class AnimatorControllerParameter
     {
@@ -30,9 +30,7 @@ namespace UnityEngine
     public class AnimationClip : Motion
     {
         public float length = 1f;
-        public float frameRate = 30f;
         public bool isLooping;
-        public WrapMode wrapMode;
         public bool legacy;
 
         public AnimationClip() { }
@@ -53,22 +51,17 @@ namespace UnityEngine
     {
         internal string m_Name;
         internal string m_Path;
-        internal string m_Tag;
+        internal int m_PathHash;
         internal float m_NormalizedTime;
         internal float m_Length;
         internal float m_Speed;
         internal bool m_Loop;
 
         public bool IsName(string name) { return name == m_Name || name == m_Path; }
-        public bool IsTag(string tag) { return tag == m_Tag; }
-        public int fullPathHash { get { return Animator.StringToHash(m_Path); } }
-        public int shortNameHash { get { return Animator.StringToHash(m_Name); } }
-        public int nameHash { get { return fullPathHash; } }
-        public int tagHash { get { return Animator.StringToHash(m_Tag); } }
+        public int fullPathHash { get { return m_PathHash; } }
         public float normalizedTime { get { return m_NormalizedTime; } }
         public float length { get { return m_Length; } }
         public float speed { get { return m_Speed; } }
-        public float speedMultiplier { get { return 1f; } }
         public bool loop { get { return m_Loop; } }
     }
 
@@ -78,27 +71,15 @@ namespace UnityEngine
         internal virtual AnimatorController Controller { get { return null; } }
     }
 
-    /// <summary>Swaps clips of another controller; its states are those of the controller it overrides.</summary>
+    /// <summary>Runs the states of the controller it overrides.</summary>
     public class AnimatorOverrideController : RuntimeAnimatorController
     {
         public RuntimeAnimatorController runtimeAnimatorController;
-        readonly Dictionary<AnimationClip, AnimationClip> overrides = new Dictionary<AnimationClip, AnimationClip>();
-
-        public AnimatorOverrideController() { }
-        public AnimatorOverrideController(RuntimeAnimatorController controller) { runtimeAnimatorController = controller; }
-
-        public AnimationClip this[AnimationClip original]
-        {
-            get { AnimationClip c; return original != null && overrides.TryGetValue(original, out c) ? c : original; }
-            set { overrides[original] = value; }
-        }
 
         internal override AnimatorController Controller
         {
             get { return runtimeAnimatorController != null ? runtimeAnimatorController.Controller : null; }
         }
-
-        internal AnimationClip Resolve(AnimationClip clip) { return this[clip]; }
     }
 
     /// <summary>
@@ -154,7 +135,7 @@ namespace UnityEngine
         internal AnimatorState Find(int hash)
         {
             foreach (var s in states)
-                if (Animator.StringToHash(s.name) == hash || Animator.StringToHash(s.FullPath) == hash)
+                if (Animator.StringToHash(s.name) == hash || s.fullPathHash == hash)
                     return s;
             return null;
         }
@@ -165,7 +146,7 @@ namespace UnityEngine
         public string name;
         /// <summary>Full path used by fullPathHash; "Base Layer." + name when not set.</summary>
         public string path;
-        public string tag = "";
+        int? m_PathHash;
         public float length = 1f;
         public float speed = 1f;
         public bool loop;
@@ -174,6 +155,13 @@ namespace UnityEngine
         public List<AnimatorTransition> transitions = new List<AnimatorTransition>();
 
         internal string FullPath { get { return path ?? "Base Layer." + name; } }
+
+        /// <summary>The hash of the full path, unless the host gives the one the game looks for.</summary>
+        public int fullPathHash
+        {
+            get { return m_PathHash ?? Animator.StringToHash(FullPath); }
+            set { m_PathHash = value; }
+        }
 
         /// <summary>Leaves for <paramref name="destination"/> (null: exits the state machine) when the trigger is
         /// set or the bool has <paramref name="value"/>; with no parameter, at the end of this state.</summary>
@@ -206,7 +194,6 @@ namespace UnityEngine
         public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
         public virtual void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
         public virtual void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
-        public virtual void OnStateMachineEnter(Animator animator, int stateMachinePathHash) { }
         public virtual void OnStateMachineExit(Animator animator, int stateMachinePathHash) { }
         public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex, Animations.AnimatorControllerPlayable controller) { }
         public virtual void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex, Animations.AnimatorControllerPlayable controller) { }
@@ -234,9 +221,6 @@ namespace UnityEngine
         [SerializeField] RuntimeAnimatorController _controller;
         public float speed = 1f;
         public AnimatorUpdateMode updateMode;
-        public bool applyRootMotion;
-        public bool keepAnimatorControllerStateOnDisable;
-        public Avatar avatar;
 
         Run R
         {
@@ -260,9 +244,6 @@ namespace UnityEngine
                 runs.Remove(this);
             }
         }
-
-        public bool isInitialized { get { return R.ctrl != null; } }
-        public bool hasBoundPlayables { get { return false; } }
 
         public static int StringToHash(string name)
         {
@@ -352,8 +333,6 @@ namespace UnityEngine
             if (r.ints.ContainsKey(id))
                 r.ints[id] = value;
         }
-        public int GetInteger(string name) { return GetInteger(StringToHash(name)); }
-        public int GetInteger(int id) { int v; return R.ints.TryGetValue(id, out v) ? v : 0; }
 
         void SetBoolValue(int id, bool value)
         {
@@ -385,11 +364,6 @@ namespace UnityEngine
             Play(stateHashName, layer);
         }
 
-        public void CrossFadeInFixedTime(string stateName, float fixedTransitionDuration, int layer = -1)
-        {
-            Play(stateName, layer);
-        }
-
         /// <summary>Back to the default state and the parameters' default values.</summary>
         public void Rebind()
         {
@@ -407,26 +381,13 @@ namespace UnityEngine
             return Info(r, r.current);
         }
 
-        public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex)
-        {
-            return default(AnimatorStateInfo);
-        }
-
-        public bool IsInTransition(int layerIndex) { return false; }
-
         public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex)
         {
             var r = R;
-            var clip = r.current == null ? null : Clip(r.current);
+            var clip = r.current == null ? null : r.current.motion;
             if (clip == null)
                 return new AnimatorClipInfo[0];
             return new[] { new AnimatorClipInfo { m_Clip = clip, m_Weight = 1f } };
-        }
-
-        AnimationClip Clip(AnimatorState s)
-        {
-            var over = _controller as AnimatorOverrideController;
-            return over != null ? over.Resolve(s.motion) : s.motion;
         }
 
         AnimatorStateInfo Info(Run r, AnimatorState s)
@@ -438,7 +399,7 @@ namespace UnityEngine
             {
                 m_Name = s.name,
                 m_Path = s.FullPath,
-                m_Tag = s.tag,
+                m_PathHash = s.fullPathHash,
                 m_Length = len,
                 m_Speed = s.speed,
                 m_Loop = s.loop,
@@ -448,14 +409,13 @@ namespace UnityEngine
 
         float StateLength(AnimatorState s)
         {
-            var clip = Clip(s);
+            var clip = s.motion;
             return clip != null ? clip.length : s.length;
         }
 
         void OnEnable()
         {
-            if (!keepAnimatorControllerStateOnDisable)
-                Rebind();
+            Rebind();
         }
 
         void IFrameTick.FrameTick()
@@ -566,7 +526,4 @@ namespace UnityEngine
         }
     }
 
-    public class Avatar : Object
-    {
-    }
 }
