@@ -38,7 +38,7 @@ public class AskForCheckoutState : CharacterState
             // walks to the farthest exit.
             CheckoutStation.Instance.RemoveCustomerFromQueue( _customer );
             _context.ClearStateQueue();
-            MoveToParam moveParams = new MoveToParam( new NavmeshPoint( CustomerSpawner.GetFarthestExitPoint( _context ), NavmeshPoint.SpaceParam.WorldSpace ) );
+            MoveToParam moveParams = new MoveToParam( new NavmeshPoint( CustomerSpawner.GetFarthestExitPoint( _context, true ), NavmeshPoint.SpaceParam.WorldSpace ) );
             _machine.changeState( moveParams );
         }
     }

@@ -188,7 +188,7 @@ public class AskForServiceState : CharacterState
 
 
         // Called last, once the mood changes and the finished event have run.
-        _customer.ValidateCurrentOrder(doneStationMood: 0);
+        _customer.ValidateCurrentOrder(0);
     }
 
     protected void OnHeroFinishedWorking( GameButton button )

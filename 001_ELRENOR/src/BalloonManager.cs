@@ -234,7 +234,7 @@ public class BalloonManager : Singleton<BalloonManager>
     {
         PhoneBalloon.PhoneBalloonType currentPhoneBalloonType = phoneBalloonType;
         // Any type other than Send uses the receive prefab.
-        PhoneBalloon prefab = currentPhoneBalloonType == PhoneBalloon.PhoneBalloonType.Send ? Parameters.phoneBalloonSendPrefab : Parameters.phoneBalloonReceivePrefab;
+        PhoneBalloon prefab = currentPhoneBalloonType == PhoneBalloon.PhoneBalloonType.Sender ? Parameters.phoneBalloonSendPrefab : Parameters.phoneBalloonReceivePrefab;
         
         PhoneBalloon phoneBalloon = CreateBalloonInNewCanvas(worldPosition, prefab, false);
         phoneBalloon.SetText(textValue);
@@ -246,7 +246,7 @@ public class BalloonManager : Singleton<BalloonManager>
         Canvas parentCanvas)
     {
         PhoneBalloon.PhoneBalloonType currentPhoneBalloonType = phoneBalloonType;
-        PhoneBalloon prefab = currentPhoneBalloonType == PhoneBalloon.PhoneBalloonType.Send ? Parameters.phoneBalloonSendPrefab : Parameters.phoneBalloonReceivePrefab;
+        PhoneBalloon prefab = currentPhoneBalloonType == PhoneBalloon.PhoneBalloonType.Sender ? Parameters.phoneBalloonSendPrefab : Parameters.phoneBalloonReceivePrefab;
         
         PhoneBalloon phoneBalloon = CreateBalloonInExistingCanvas(worldPosition, prefab, false, parentCanvas);
         phoneBalloon.SetText(textValue);

@@ -295,7 +295,7 @@ public class BarCustomCheckoutState : CharacterState
         MoveToParam moveToParam = new MoveToParam(Singleton<CustomerSpawner>.Instance.exitPoints);
         _customer.MoveTo(moveToParam);
 
-        Core.ParamForState<ExitState> param = new Core.ParamForState<ExitState>();
+        ELRENOR.Core.ParamForState<ExitState> param = new ELRENOR.Core.ParamForState<ExitState>();
         _customer.EnqueueStateParam(param);
 
         if (_customer.Character.fakeCustomersList.Count > 0)

@@ -324,13 +324,13 @@ public class BuyUpgradeTabbedPopup : PhonePopup
             {
                 freeUpgardeItem.RefreshUI();
                 freeUpgardeItem.AnimateMaxed();
-                freeUpgardeItem.JustUpgradedFeedback();
+                freeUpgardeItem.JustUpgradedFeedback(0);
             }
             else
             {
                 upgradeItem.RefreshUI();
                 upgradeItem.AnimateMaxed();
-                upgradeItem.JustUpgradedFeedback();
+                upgradeItem.JustUpgradedFeedback(0);
             }
 
             if (Shop.Instance.ShowingMapTutorial)

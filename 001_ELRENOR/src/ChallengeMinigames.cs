@@ -40,7 +40,7 @@ public class ChallengeMinigames : ChallengeBase
 			while (isRunning)
 			{
 				currentGameIndex += UnityEngine.Random.Range(1, gamesToLaunch.Length);
-				gamesToLaunch.Modulo(currentGameIndex).Run(playMusic: false);
+				gamesToLaunch.Modulo(currentGameIndex).Run(null, true);
 				waitForEndOfGame.ResetEvent();
 				yield return waitForEndOfGame;
 

@@ -38,6 +38,7 @@ public class CoctailController : Singleton<CoctailController>
         RedIce,
         SingleColorGlass1,
         SingleColorGlass2,
+        Empty,
     }
 
     /// <summary>

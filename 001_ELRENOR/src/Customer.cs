@@ -875,7 +875,7 @@ public class Customer : CharacterBehaviour
         ClearStateQueue();
 
         currentStation = null;
-        MoveToParam moveTo = new MoveToParam(new NavmeshPoint(CustomerSpawner.GetFarthestExitPoint(this), NavmeshPoint.SpaceParam.WorldSpace));
+        MoveToParam moveTo = new MoveToParam(new NavmeshPoint(CustomerSpawner.GetFarthestExitPoint(this, true), NavmeshPoint.SpaceParam.WorldSpace));
         if (nearestExitPoint)
             moveTo = new MoveToParam(new NavmeshPoint(CustomerSpawner.Instance.GetFirstExitPoint(this), NavmeshPoint.SpaceParam.WorldSpace));
         if (this.Parameters.MC)

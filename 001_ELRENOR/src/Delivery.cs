@@ -9,12 +9,12 @@ public class Delivery
     /// Keeps values saved under the old field names.
     /// </summary>
     [FormerlySerializedAs("giveAnimation")] [SerializeField]
-    public TimedAnimation deliveryManExchangeAnimation = null;
+    public TimedAnimation deliveryManExchangeAnimation = default;
 
     [FormerlySerializedAs("takeAnimation")] [SerializeField]
-    public TimedAnimation heroExchangeAnimation = null;
+    public TimedAnimation heroExchangeAnimation = default;
 
-    [SerializeField] public TimedAnimation stockAnimation = null;
+    [SerializeField] public TimedAnimation stockAnimation = default;
     public AnchorPoint stockPosition { get; set; }
 
     [SerializeField] public int giveTime = 0;

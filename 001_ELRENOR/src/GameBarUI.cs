@@ -108,7 +108,7 @@ public class GameBarUI : BaseWindow
         // Opens the menu only if none is showing, so duplicate pause events open one menu.
         if (PauseMenu.Menu == null)
         {
-            PauseMenu.OnPauseClicked();
+            PauseMenu.OnPauseClicked(true);
         }
     }
 

@@ -248,7 +248,7 @@ public class Hero : CharacterBehaviour
 			return;
 
 		transform.position = CheckoutStation.Instance.heroPoints.WorldPosition;
-		SetLookAt(new Vector3(0, 0, -100), snap: true);
+		SetLookAt(new Vector3(0, 0, -100), true);
 	}
 
 	private void OnLevelLoaded(LevelComposition composition)
@@ -685,7 +685,7 @@ public class Hero : CharacterBehaviour
 			if (cs)
 			{
 				transformCached.position = cs.heroPoints[0].WorldPosition;
-				SetLookAt(transformCached.position + Vector3.down, snap: false);
+				SetLookAt(transformCached.position + Vector3.down, false);
 			}
 		}
 	}
@@ -701,7 +701,7 @@ public class Hero : CharacterBehaviour
 	[CheatFunction(CheatCategory.Data, true)]
 	static void DeleteAllPlayerData()
 	{
-		TMPPopupDialog dialog = PopupManager.PopWindow<TMPPopupDialog>(PopupManager.popupList.dialogPopup, force: false, stackable: false);
+		TMPPopupDialog dialog = PopupManager.PopWindow<TMPPopupDialog>(PopupManager.popupList.dialogPopup, false, false);
 		dialog.Init(clicked =>
 		{
 			dialog.Close(() =>

@@ -311,7 +311,7 @@ public abstract class ItemButton : ServiceButton
             transform.position,
             movingSpriteTransitionDuration,
             1f,
-            endCallback: () => { OnRestockGhostArrivedOnButton(ghost, restock.quantity); }
+            () => { OnRestockGhostArrivedOnButton(ghost, restock.quantity); }
         );
     }
 

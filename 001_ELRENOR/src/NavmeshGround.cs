@@ -29,7 +29,7 @@ public class NavmeshGround : MonoBehaviour
             // Projections from other loaded scenes are skipped so only this scene's ground is
             // regenerated.
             if(n.gameObject.scene != gameObject.scene) return;
-            n.GenerateNavMesh();
+            n.GenerateNavMesh(LDSharedSettings.Instance, gameObject);
         });
         // Built after every projection is regenerated, so the surface uses the updated geometry.
         ns.BuildNavMesh();

@@ -75,13 +75,13 @@ public class PhotoMinigameWindow : MiniGameWindow
 
     private void InitSliders()
     {
-        sliderHorizontal.Initialize();
+        sliderHorizontal.Initialize(null);
         // Syncing the slider to the picture before subscribing means this first SetProgress cannot
         // call back into the handlers.
         sliderHorizontal.SetProgress(GetHorizontalPictureVal());
         sliderHorizontal.OnProgressChange += OnHorizontalSliderValueChanged;
 
-        sliderVerical.Initialize();
+        sliderVerical.Initialize(null);
         sliderVerical.SetProgress(GetVericalalPictureVal());
         sliderVerical.OnProgressChange += OnVerticalSliderValueChanged;
     }

@@ -9,7 +9,7 @@ public class TutorialMood : CustomerMood
 
     private void OnEnable()
     {
-        InitWithHeartsAndCustomer(startHearts, tutorialMaxHearts);
+        InitWithHeartsAndCustomer(startHearts, tutorialMaxHearts, null);
     }
 
     public void IncreaseMood()

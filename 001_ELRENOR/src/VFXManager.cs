@@ -413,11 +413,11 @@ public class VFXManager : Singleton<VFXManager> {
         {
             // With a tutorial after the intro, only the shop music plays here. Level music is left
             // to whatever follows the tutorial.
-            Singleton<MusicManager>.Instance.InterruptWithMusic(ScriptableObjectSingleton<GameParameters>.Instance.enteringShopMusic, loop: true);
+            Singleton<MusicManager>.Instance.InterruptWithMusic(ScriptableObjectSingleton<GameParameters>.Instance.enteringShopMusic, true);
         }
         else
         {
-            Singleton<MusicManager>.Instance.Play(ScriptableObjectSingleton<GameParameters>.Instance.enteringShopMusic, loop: true);
+            Singleton<MusicManager>.Instance.Play(ScriptableObjectSingleton<GameParameters>.Instance.enteringShopMusic, true);
             // The shop music plays first, and the location music replaces it 2 s later.
             StartCoroutine(PlayLevelMusicDelayed(levelCompo.balancing.location.locationMusic));
         }
@@ -427,7 +427,7 @@ public class VFXManager : Singleton<VFXManager> {
     {
         // This waits in real seconds, not level time, so it still runs when level time is paused.
         yield return new WaitForSeconds(2);
-        Singleton<MusicManager>.Instance.Play(music, loop: true);
+        Singleton<MusicManager>.Instance.Play(music, true);
     }
 
     void OnStartOfShop()
@@ -731,7 +731,7 @@ public class VFXManager : Singleton<VFXManager> {
     {
         var text = Localization.Localize("gamePlay_vfxText_endOfService");
         CreateMessageFeedbackTextVFX(text, 1000, new Sprite[] { Singleton<VFXManager>.Instance.endOfServiceIcon }, false, messageFeedbackVFXAnchor.position);
-        Singleton<MusicManager>.Instance.InterruptWithMusic(ScriptableObjectSingleton<GameParameters>.Instance.endOfServiceMusic, loop: true);
+        Singleton<MusicManager>.Instance.InterruptWithMusic(ScriptableObjectSingleton<GameParameters>.Instance.endOfServiceMusic, true);
     }
 
     void OnQuickAssign(Customer aCustomer)

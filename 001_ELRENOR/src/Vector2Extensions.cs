@@ -19,4 +19,12 @@ public static class Vector2Extensions
     {
         return IsAlmost(value, 0f);
     }
+
+    /// <summary>
+    /// The vector as a point in the XY plane at depth z: (x, y, z).
+    /// </summary>
+    public static Vector3 ToXY(this Vector2 vector, float z)
+    {
+        return new Vector3(vector.x, vector.y, z);
+    }
 }

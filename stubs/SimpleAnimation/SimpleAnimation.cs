@@ -38,6 +38,8 @@ public class SimpleAnimation : MonoBehaviour
     }
 
     public bool playAutomatically = true;
+    // the clip set on the component itself; the character's debug view shows it
+    public AnimationClip clip;
 
     private readonly List<ClipState> m_States = new List<ClipState>();
     private PlayableGraph m_Graph;

@@ -37,15 +37,6 @@ namespace UnityEngine.AI
             m_Corners = new Vector3[0];
             m_Status = NavMeshPathStatus.PathInvalid;
         }
-
-        /// <summary>Length of the path along its corners.</summary>
-        public float GetLength(int unused = 0)
-        {
-            float len = 0f;
-            for (int i = 1; i < m_Corners.Length; i++)
-                len += Vector3.Distance(m_Corners[i - 1], m_Corners[i]);
-            return len;
-        }
     }
 
     public static class NavMesh

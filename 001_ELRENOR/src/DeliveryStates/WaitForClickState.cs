@@ -28,7 +28,7 @@ namespace DeliveryStates
             // With a product request a service balloon timed to cancelDelay is shown; otherwise an
             // objective balloon.
             balloon = delivery.productRequest
-                ? Singleton<BalloonManager>.Instance.CreateServiceBalloon(position, delivery.productRequest, ServiceBalloonType.Common).OverrideEndTime(delivery.cancelDelay)
+                ? (Balloon)Singleton<BalloonManager>.Instance.CreateServiceBalloon(position, delivery.productRequest, ServiceBalloonType.Common).OverrideEndTime(delivery.cancelDelay)
                 : Singleton<BalloonManager>.Instance.CreateObjectiveBalloon(position, delivery.owner);
 
             delivery.owner.pointable.enabled = true;

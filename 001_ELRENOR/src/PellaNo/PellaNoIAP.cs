@@ -109,7 +109,7 @@ namespace PellaNo {
 				Promotion.ClosedCallbackDelegate promotionClosedCallback = _promotionClosedCallback;
 				// A cancel may be followed by a promotion; its own callback finishes the paywall
 				// later.
-				bool shouldShow = Promotion.enforce(PromotionEvent.PayWallCancel(), promotionClosedCallback);
+				bool shouldShow = Promotion.enforce(PromotionEvent.PayWallCancel(), promotionClosedCallback, IntPtr.Zero);
 				if(shouldShow) {
 					return;
 				}
