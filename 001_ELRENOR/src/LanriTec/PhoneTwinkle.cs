@@ -292,8 +292,8 @@ namespace LanriTec
 			for (int i = 0; i < messages.Count; i++)
 			{
 				// Messages from the selected profile use the left bubble, all others the right.
-				var balloonType = messages[i].Sender == selectedProfile.Correspondent.Name ? PhoneBalloon.PhoneBalloonType.LeftSender : PhoneBalloon.PhoneBalloonType.RightReceiver;
-				var messageSenderName = balloonType == PhoneBalloon.PhoneBalloonType.LeftSender ? selectedProfile.Correspondent.LocalizedName : chatCorrespondentName;
+				var balloonType = messages[i].Sender == selectedProfile.Correspondent.Name ? PhoneBalloon.PhoneBalloonType.Sender : PhoneBalloon.PhoneBalloonType.Reciver;
+				var messageSenderName = balloonType == PhoneBalloon.PhoneBalloonType.Sender ? selectedProfile.Correspondent.LocalizedName : chatCorrespondentName;
 				AddPhoneBalloonMessage(balloonType, messages[i].LocalizedText, messageSenderName);
 			}
 			StartCoroutine(AdjustMessagesContent());
@@ -301,8 +301,8 @@ namespace LanriTec
 
 		private PhoneTwinkleMessageBubble AddPhoneBalloonMessage(PhoneBalloon.PhoneBalloonType phoneBalloonType, string balloonText, string senderName)
 		{
-			var messageBubble = Instantiate(phoneBalloonType == PhoneBalloon.PhoneBalloonType.LeftSender ? senderMessagePrefab : receiverMessagePrefab, messagesContent);
-			messageBubble.Init(phoneBalloonType == PhoneBalloon.PhoneBalloonType.LeftSender ? profileAvatarImage.sprite : chatCorrespondentAvatarSprite, senderName, balloonText);
+			var messageBubble = Instantiate(phoneBalloonType == PhoneBalloon.PhoneBalloonType.Sender ? senderMessagePrefab : receiverMessagePrefab, messagesContent);
+			messageBubble.Init(phoneBalloonType == PhoneBalloon.PhoneBalloonType.Sender ? profileAvatarImage.sprite : chatCorrespondentAvatarSprite, senderName, balloonText);
 			return messageBubble;
 		}
 
