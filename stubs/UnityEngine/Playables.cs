@@ -38,6 +38,7 @@ namespace UnityEngine.Playables
         public readonly List<OutputData> outputs = new List<OutputData>();
         public bool playing;
         public bool destroyed;
+        public object resolver;
     }
 
     internal class OutputData
@@ -211,6 +212,8 @@ namespace UnityEngine.Playables
         public static PlayableGraph Create(string name) { return Create(); }
 
         public bool IsValid() { return data != null && !data.destroyed; }
+        /// <summary>The director that plays the graph (null for a graph made by hand).</summary>
+        public object GetResolver() { return data?.resolver; }
         public bool IsPlaying() { return IsValid() && data.playing; }
 
         internal PlayableNode NewNode(PlayableBehaviour behaviour, int inputCount)
@@ -422,6 +425,7 @@ namespace UnityEngine.Playables
         void BuildGraph()
         {
             graph = PlayableGraph.Create();
+            graph.data.resolver = this;
             var timeline = m_PlayableAsset as Timeline.TimelineAsset;
             if (timeline != null)
                 evaluator = new Timeline.TimelineAsset.Evaluator(this, timeline, graph);
