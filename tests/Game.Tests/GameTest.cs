@@ -1,0 +1,29 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+// The engine stand-in and the game's singletons are static: tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// Base of the tests: each starts on an empty engine, with its own PlayerPrefs folder, and leaves none behind.
+    /// </summary>
+    public abstract class GameTest : IDisposable
+    {
+        protected GameTest()
+        {
+            Host.LogToConsole = false;
+            Host.PersistentDataPath = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+            Host.Reset();
+        }
+
+        public virtual void Dispose()
+        {
+            Host.Reset();
+            try { Directory.Delete(Host.PersistentDataPath, true); } catch (IOException) { }
+        }
+    }
+}
