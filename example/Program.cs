@@ -1,0 +1,75 @@
+// The start: does what the engine does when the game is launched. It registers the scenes and the Resources assets
+// (built in code, see Scenes.cs), loads scene 0 and runs frames, printing the game's log and the events it raises.
+using System;
+using ELRENOR;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+namespace Example
+{
+    public static class Program
+    {
+        public static int Main(string[] args)
+        {
+            GameScenes.Register();
+            Trace();
+            SceneManager.LoadScene(0);
+
+            // The first launch plays the game's intro, then the first level.
+            if (!Host.RunUntil(() => LevelScheduler.Instance && LevelScheduler.Instance.GetResultPopup(), 3000))
+                return Fail("no level result");
+            Host.RunSeconds(2);
+            var popup = LevelScheduler.Instance.GetResultPopup();
+            Print("result: score " + AutoSingleton<ScoreSystem>.Instance.GetScore() + ", stars " + AutoSingleton<ScoreSystem>.Instance.GetStarsReached());
+            Host.Click(popup.transform.Find("Continue").gameObject);
+            if (!Host.RunUntil(() => Location.GetCurrentLocation() == LevelsManifest.Instance.GetLocations()[0] && !LevelScheduler.Instance, 600))
+                return Fail("no world map");
+            Host.RunSeconds(2);
+            Print("world map");
+            foreach (var e in Host.Exceptions)
+                Console.Error.WriteLine(e);
+            return Host.Exceptions.Count == 0 ? 0 : 1;
+        }
+
+        static int Fail(string why)
+        {
+            Print("FAILED: " + why);
+            return 1;
+        }
+
+        static void Print(string what)
+        {
+            Console.WriteLine("[{0,6:0.00}s] {1}", Time.unscaledTime, what);
+        }
+
+        /// <summary>Prints the scenes as they load and the game events that mark the way.</summary>
+        static void Trace()
+        {
+            SceneManager.sceneLoaded += (scene, mode) => Print("scene loaded: " + scene.name);
+            var e = GameEventSystem.Events;
+            e.requestOpenLoadingScreen.AddListener(() => Print("requestOpenLoadingScreen"));
+            e.loadingScreenOpened.AddListener(() => Print("loadingScreenOpened"));
+            e.requestCloseLoadingScreen.AddListener(() => Print("requestCloseLoadingScreen"));
+            e.startingLocationLoad.AddListener(l => Print("startingLocationLoad " + l.name));
+            e.gameIntroStarted.AddListener(from => Print("gameIntroStarted " + from));
+            e.gameIntroFinished.AddListener(() => Print("gameIntroFinished"));
+            e.levelLoaded.AddListener(l => Print("levelLoaded " + l.Name));
+            e.levelReady.AddListener(l => Print("levelReady " + l.Name));
+            e.cinematicRequested.AddListener(() => Print("cinematicRequested"));
+            e.introFinished.AddListener(() => Print("introFinished"));
+            e.openShop.AddListener(() => Print("openShop"));
+            e.shoppingFinished.AddListener(() => Print("shoppingFinished"));
+            e.startOfShift.AddListener(l => Print("startOfShift " + l.Name));
+            e.spawnCustomer.AddListener(c => Print("spawnCustomer " + c));
+            e.customerSpawned.AddListener(c => Print("customerSpawned " + c.name));
+            e.customerExit.AddListener(c => Print("customerExit " + (c ? c.name : "")));
+            e.scoreChanged.AddListener(s => Print("scoreChanged " + s));
+            e.endOfShift.AddListener(() => Print("endOfShift"));
+            e.levelFinished.AddListener(() => Print("levelFinished"));
+            e.onResultScreen.AddListener(b => Print("onResultScreen " + b.name));
+            e.endOfShiftContinuePressed.AddListener(() => Print("endOfShiftContinuePressed"));
+            e.outroFinished.AddListener(() => Print("outroFinished"));
+            e.levelLeft.AddListener(() => Print("levelLeft"));
+        }
+    }
+}
