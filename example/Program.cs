@@ -15,8 +15,9 @@ namespace Example
             Trace();
             SceneManager.LoadScene(0);
 
-            // The first launch plays the game's intro, then the first level.
-            if (!Host.RunUntil(() => LevelScheduler.Instance && LevelScheduler.Instance.GetResultPopup(), 3000))
+            // The first launch plays the game's intro, then the first level: the player finds Carl the mouse
+            // whenever he shows up, until the shift ends.
+            if (!Host.RunUntil(() => { FindCarl(); return LevelScheduler.Instance && LevelScheduler.Instance.GetResultPopup(); }, 3000))
                 return Fail("no level result");
             Host.RunSeconds(2);
             var popup = LevelScheduler.Instance.GetResultPopup();
@@ -29,6 +30,17 @@ namespace Example
             foreach (var e in Host.Exceptions)
                 Console.Error.WriteLine(e);
             return Host.Exceptions.Count == 0 ? 0 : 1;
+        }
+
+        /// <summary>Clicks Carl the mouse if he is showing.</summary>
+        public static void FindCarl()
+        {
+            var carl = UnityEngine.Object.FindObjectOfType<FindTheMouseGame>();
+            if (carl && carl.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("Shown"))
+            {
+                Print("clicking Carl");
+                Host.ClickAt(PlaneProj.GetMainCamera().WorldToScreenPoint(carl.transform.position));
+            }
         }
 
         static int Fail(string why)
@@ -63,6 +75,7 @@ namespace Example
             e.spawnCustomer.AddListener(c => Print("spawnCustomer " + c));
             e.customerSpawned.AddListener(c => Print("customerSpawned " + c.name));
             e.customerExit.AddListener(c => Print("customerExit " + (c ? c.name : "")));
+            e.mouseFound.AddListener(m => Print("mouseFound"));
             e.scoreChanged.AddListener(s => Print("scoreChanged " + s));
             e.endOfShift.AddListener(() => Print("endOfShift"));
             e.levelFinished.AddListener(() => Print("levelFinished"));
