@@ -1,6 +1,7 @@
 // The start: does what the engine does when the game is launched. It registers the scenes and the Resources assets
 // (built in code, see Scenes.cs), loads scene 0 and runs frames, printing the game's log and the events it raises.
 using System;
+using System.IO;
 using ELRENOR;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -10,6 +11,14 @@ namespace Example
     public static class Program
     {
         public static int Main(string[] args)
+        {
+            // Each run is a new player's first launch: progress (PlayerPrefs) goes to a folder of its own.
+            Host.PersistentDataPath = Path.Combine(Path.GetTempPath(), "game-start-" + Guid.NewGuid().ToString("N"));
+            try { return Start(); }
+            finally { try { Directory.Delete(Host.PersistentDataPath, true); } catch (IOException) { } }
+        }
+
+        static int Start()
         {
             GameScenes.Register();
             Trace();
@@ -25,8 +34,9 @@ namespace Example
             Host.Click(popup.transform.Find("Continue").gameObject);
             if (!Host.RunUntil(() => Location.GetCurrentLocation() == LevelsManifest.Instance.GetLocations()[0] && !LevelScheduler.Instance, 600))
                 return Fail("no world map");
-            Host.RunSeconds(2);
-            Print("world map");
+            Host.RunSeconds(4);
+            foreach (var node in UnityEngine.Object.FindObjectsOfType<WorldMapDayButton_UI>())
+                Print(Describe(node));
             foreach (var e in Host.Exceptions)
                 Console.Error.WriteLine(e);
             return Host.Exceptions.Count == 0 ? 0 : 1;
@@ -41,6 +51,17 @@ namespace Example
                 Print("clicking Carl");
                 Host.ClickAt(PlaneProj.GetMainCamera().WorldToScreenPoint(carl.transform.position));
             }
+        }
+
+        /// <summary>What a level's node on the world map shows.</summary>
+        public static string Describe(WorldMapDayButton_UI node)
+        {
+            int stars = 0;
+            while (node.transform.Find("Star" + (stars + 1)) is Transform star && star.gameObject.activeSelf)
+                stars++;
+            // a node being unlocked plays its unlock animation
+            bool unlocked = !node.transform.Find("lockedButton").gameObject.activeSelf || node.GetComponent<Animator>().enabled;
+            return string.Format("world map: day {0} {1}, {2} star(s)", node.GetBalancing().levelNumber, unlocked ? "open" : "locked", stars);
         }
 
         static int Fail(string why)
@@ -83,6 +104,7 @@ namespace Example
             e.endOfShiftContinuePressed.AddListener(() => Print("endOfShiftContinuePressed"));
             e.outroFinished.AddListener(() => Print("outroFinished"));
             e.levelLeft.AddListener(() => Print("levelLeft"));
+            e.firstResultPlayed.AddListener(b => Print("firstResultPlayed " + b.name));
         }
     }
 }
