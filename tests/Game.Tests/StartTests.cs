@@ -1,0 +1,69 @@
+using ELRENOR;
+using Example;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>The game started as the engine starts it: scene 0, then frames (example/).</summary>
+    public class StartTests : GameTest
+    {
+        public override void Dispose()
+        {
+            GameEventSystem.UnregisterFromAllEvents(this);
+            base.Dispose();
+        }
+
+        [Fact]
+        public void AReturningPlayerStartsOnTheWorldMapWithTheLevelsOpenToHim()
+        {
+            PlayerData.SaveInt(GameStart.PLAYED_INTRO_KEY, 1);
+            GameScenes.Register();
+            SceneManager.LoadScene(0);
+
+            Assert.True(Host.RunUntil(() => MainScreenController.Instance, 600));
+            Host.RunSeconds(2);
+            Assert.Empty(Host.Exceptions);
+            Assert.Same(LevelsManifest.Instance.GetLocations()[0], Location.GetCurrentLocation());
+            Assert.False(LevelScheduler.Instance);
+            Assert.Equal("Closed", State(GameObject.Find("LoadingCanvas").GetComponent<Animator>()));
+            var days = Object.FindObjectsOfType<WorldMapDayButton_UI>();
+            Assert.Equal(new[] { "world map: day 1 open, 0 star(s)", "world map: day 2 locked, 0 star(s)" },
+                System.Array.ConvertAll(days, Program.Describe));
+        }
+
+        [Fact]
+        public void AFirstLaunchPlaysTheIntroThenTheFirstLevelToItsResult()
+        {
+            bool introFinished = false, finished = false;
+            using (GameEventSystem.Context(this))
+            {
+                GameEventSystem.Events.gameIntroFinished.AddListener(() => introFinished = true);
+                GameEventSystem.Events.levelFinished.AddListener(() => finished = true);
+            }
+            GameScenes.Register();
+            SceneManager.LoadScene(0);
+
+            Assert.True(Host.RunUntil(() => { Program.FindCarl(); return LevelScheduler.Instance && LevelScheduler.Instance.GetResultPopup(); }, 3000));
+            Host.RunSeconds(2);
+            Assert.Empty(Host.Exceptions);
+            Assert.True(introFinished && finished);
+            var level = LevelScheduler.Instance.CurrentLevel;
+            Assert.Equal(1, level.levelNumber);
+            Assert.True(LevelScheduler.Instance.GetResultPopup() is EndOfShiftPopup popup && popup.isActiveAndEnabled);
+            int score = AutoSingleton<ScoreSystem>.Instance.GetScore();
+            Assert.Equal(GameParameters.Instance.scoreForFindingMouse, score);
+            Assert.Equal(LevelScheduler.GetStarsObtained(level, score), ScoreSystem.GetLevelResult(level).starsReached);
+            Assert.Equal(1, ScoreSystem.GetLevelResult(level).starsReached);
+        }
+
+        static string State(Animator animator)
+        {
+            foreach (var name in new[] { "Closed", "Open", "Opened", "Close" })
+                if (animator.GetCurrentAnimatorStateInfo(0).IsName(name))
+                    return name;
+            return null;
+        }
+    }
+}
