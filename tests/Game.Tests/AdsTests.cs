@@ -13,8 +13,6 @@ namespace Game.Tests
         {
             GameEventSystem.UnregisterFromAllEvents(this);
             base.Dispose();
-            // IAPManager keeps its SDK object, with its DontDestroyOnLoad coroutine starter, for the whole process
-            typeof(IAPManager).GetField("_iap", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         }
 
         [Fact]

@@ -14,6 +14,7 @@ namespace Game.Tests
         public void LevelsPastTheFreeOnesStayBehindThePaywallWhichAnswersUnpaid()
         {
             Host.Build(() => new GameObject("Config").AddComponent<Config>().isDisableSDKs = false);
+            IAPManager.Init();
             int free = IAPManager.NumberOfFreeLevels;
             var lastFree = Host.CreateAsset<LevelBalancing>(b => b.levelNumber = free);
             var firstPaid = Host.CreateAsset<LevelBalancing>(b => b.levelNumber = free + 1);
