@@ -37,6 +37,7 @@ namespace Example
             Host.RunSeconds(4);
             foreach (var node in UnityEngine.Object.FindObjectsOfType<WorldMapDayButton_UI>())
                 Print(Describe(node));
+            Application.Quit();
             foreach (var e in Host.Exceptions)
                 Console.Error.WriteLine(e);
             return Host.Exceptions.Count == 0 ? 0 : 1;
