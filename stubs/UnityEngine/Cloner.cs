@@ -116,6 +116,29 @@ namespace UnityEngine
             }
         }
 
+        // As the engine's serializer does for a new component or asset: a serialized string, array, list or serializable
+        // class field of the game's types that is still null gets an empty value (strings "", nested classes filled too).
+        internal static void FillSerialized(object obj, int depth = 0)
+        {
+            if (depth > 7) return;
+            foreach (var f in SerializedFields(obj.GetType()))
+            {
+                if (IsStub(f.DeclaringType) || f.GetValue(obj) != null) continue;
+                var ft = f.FieldType;
+                object v = null;
+                if (ft == typeof(string)) v = "";
+                else if (ft.IsArray && ft.GetArrayRank() == 1) v = Array.CreateInstance(ft.GetElementType(), 0);
+                else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) v = Activator.CreateInstance(ft);
+                else if (ft.IsClass && !ft.IsAbstract && !ft.IsGenericTypeDefinition && ft.IsSerializable && !typeof(Object).IsAssignableFrom(ft)
+                         && !typeof(Delegate).IsAssignableFrom(ft) && ft.GetConstructor(Type.EmptyTypes) != null)
+                {
+                    v = Activator.CreateInstance(ft);
+                    FillSerialized(v, depth + 1);
+                }
+                if (v != null) f.SetValue(obj, v);
+            }
+        }
+
         static void CopyFields(object src, object dst, Dictionary<object, object> map, int depth)
         {
             if (src is ISerializationCallbackReceiver before) Call(before.OnBeforeSerialize);

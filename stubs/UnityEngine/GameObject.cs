@@ -78,6 +78,7 @@ namespace UnityEngine
                 return transform;
             }
             var c = (Component)Activator.CreateInstance(componentType, true);
+            Cloner.FillSerialized(c);
             c.m_GameObject = this;
             m_Components.Add(c);
             Host.ComponentAdded(c);

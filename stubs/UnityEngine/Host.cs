@@ -153,6 +153,7 @@ namespace UnityEngine
         public static T CreateAsset<T>(Action<T> setup = null) where T : ScriptableObject
         {
             var so = (T)Activator.CreateInstance(typeof(T), true);
+            Cloner.FillSerialized(so);
             so.name = typeof(T).Name;
             setup?.Invoke(so);
             if (so is ISerializationCallbackReceiver r)

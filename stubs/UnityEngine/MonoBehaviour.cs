@@ -63,6 +63,7 @@ namespace UnityEngine
         public static ScriptableObject CreateInstance(Type type)
         {
             var so = (ScriptableObject)Activator.CreateInstance(type, true);
+            Cloner.FillSerialized(so);
             so.name = "";
             Host.AwakeAsset(so);
             return so;
