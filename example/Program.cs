@@ -30,7 +30,8 @@ namespace Example
                 return Fail("no level result");
             Host.RunSeconds(2);
             var popup = LevelScheduler.Instance.GetResultPopup();
-            Print("result: score " + AutoSingleton<ScoreSystem>.Instance.GetScore() + ", stars " + AutoSingleton<ScoreSystem>.Instance.GetStarsReached());
+            Print(popup.GetType().Name + " open: score " + AutoSingleton<ScoreSystem>.Instance.GetScore() + ", stars " + AutoSingleton<ScoreSystem>.Instance.GetStarsReached()
+                  + "; the player clicks Continue");
             Host.Click(popup.transform.Find("Continue").gameObject);
             if (!Host.RunUntil(() => Location.GetCurrentLocation() == LevelsManifest.Instance.GetLocations()[0] && !LevelScheduler.Instance, 600))
                 return Fail("no world map");
@@ -95,8 +96,6 @@ namespace Example
             e.shoppingFinished.AddListener(() => Print("shoppingFinished"));
             e.startOfShift.AddListener(l => Print("startOfShift " + l.Name));
             e.spawnCustomer.AddListener(c => Print("spawnCustomer " + c));
-            e.customerSpawned.AddListener(c => Print("customerSpawned " + c.name));
-            e.customerExit.AddListener(c => Print("customerExit " + (c ? c.name : "")));
             e.mouseFound.AddListener(m => Print("mouseFound"));
             e.scoreChanged.AddListener(s => Print("scoreChanged " + s));
             e.endOfShift.AddListener(() => Print("endOfShift"));
