@@ -1,7 +1,7 @@
 // The start: does what the engine does when the game is launched. It registers the scenes and the Resources assets
 // (built in code, see Scenes.cs), loads scene 0 and runs frames, printing the game's log and the events it raises.
 using System;
-using System.IO;
+using System.Collections.Generic;
 using ELRENOR;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -12,28 +12,16 @@ namespace Example
     {
         public static int Main(string[] args)
         {
-            // Each run is a new player's first launch: progress (PlayerPrefs) goes to a folder of its own.
-            Host.PersistentDataPath = Path.Combine(Path.GetTempPath(), "game-start-" + Guid.NewGuid().ToString("N"));
-            try { return Start(); }
-            finally { try { Directory.Delete(Host.PersistentDataPath, true); } catch (IOException) { } }
-        }
-
-        static int Start()
-        {
+            // Progress (PlayerPrefs) is kept in the engine's persistent data folder from one run to the next.
             GameScenes.Register();
             Trace();
             SceneManager.LoadScene(0);
 
-            // The first launch plays the game's intro, then the first level: the player finds Carl the mouse
-            // whenever he shows up, until the shift ends.
-            if (!Host.RunUntil(() => { FindCarl(); return LevelScheduler.Instance && LevelScheduler.Instance.GetResultPopup(); }, 3000))
-                return Fail("no level result");
-            Host.RunSeconds(2);
-            var popup = LevelScheduler.Instance.GetResultPopup();
-            Print(popup.GetType().Name + " open: score " + AutoSingleton<ScoreSystem>.Instance.GetScore() + ", stars " + AutoSingleton<ScoreSystem>.Instance.GetStarsReached()
-                  + "; the player clicks Continue");
-            Host.Click(popup.transform.Find("Continue").gameObject);
-            if (!Host.RunUntil(() => Location.GetCurrentLocation() == LevelsManifest.Instance.GetLocations()[0] && !LevelScheduler.Instance, 600))
+            // The first launch plays the game's intro, then the first level: the player serves the customers and finds
+            // Carl the mouse whenever he shows up, until the shift ends. A later launch starts on the world map.
+            if (!Host.RunUntil(() => { Play(); return LevelScheduler.Instance && LevelScheduler.Instance.GetResultPopup() || MainScreenController.Instance; }, 3000))
+                return Fail("no level result and no world map");
+            if (LevelScheduler.Instance && !ShowResult())
                 return Fail("no world map");
             Host.RunSeconds(4);
             foreach (var node in UnityEngine.Object.FindObjectsOfType<WorldMapDayButton_UI>())
@@ -42,6 +30,38 @@ namespace Example
             foreach (var e in Host.Exceptions)
                 Console.Error.WriteLine(e);
             return Host.Exceptions.Count == 0 ? 0 : 1;
+        }
+
+        /// <summary>The level's result; the player clicks Continue and goes back to the world map.</summary>
+        static bool ShowResult()
+        {
+            Host.RunSeconds(2);
+            var popup = LevelScheduler.Instance.GetResultPopup();
+            Print(popup.GetType().Name + " open: score " + AutoSingleton<ScoreSystem>.Instance.GetScore() + ", stars " + AutoSingleton<ScoreSystem>.Instance.GetStarsReached()
+                  + "; the player clicks Continue");
+            Host.Click(popup.transform.Find("Continue").gameObject);
+            return Host.RunUntil(() => Location.GetCurrentLocation() == LevelsManifest.Instance.GetLocations()[0] && !LevelScheduler.Instance, 600);
+        }
+
+        static readonly Dictionary<Customer, Station> served = new Dictionary<Customer, Station>();
+
+        /// <summary>Plays the shift as a player does: clicks the station where a customer waits for the hero, the till
+        /// when a customer waits to check out, and Carl the mouse when he shows.</summary>
+        public static void Play()
+        {
+            FindCarl();
+            foreach (var station in UnityEngine.Object.FindObjectsOfType<Station>())
+            {
+                var till = station as CheckoutStation;
+                Customer customer = till ? (till.FirstCustomerIsReadyToCheckout() ? till.GetFirstCustomerInQueue() : null)
+                    : station.IsOccupied() && station.GetOccupant().RequiresHero() ? station.GetOccupant() : null;
+                Station clicked;
+                if (!customer || served.TryGetValue(customer, out clicked) && clicked == station)
+                    continue;
+                served[customer] = station;
+                Print(customer.name + " waits at " + station.name + " (" + customer.mood.GetTotalHearts() + " heart(s)): clicking " + station.name);
+                Host.ClickAt(PlaneProj.GetMainCamera().WorldToScreenPoint(station.transform.position));
+            }
         }
 
         /// <summary>Clicks Carl the mouse if he is showing.</summary>
@@ -96,6 +116,14 @@ namespace Example
             e.shoppingFinished.AddListener(() => Print("shoppingFinished"));
             e.startOfShift.AddListener(l => Print("startOfShift " + l.Name));
             e.spawnCustomer.AddListener(c => Print("spawnCustomer " + c));
+            e.customerSpawned.AddListener(c => Print("customerSpawned " + c.name));
+            e.heroArrivedAtDestination.AddListener(d => Print("heroArrivedAtDestination " + d.name));
+            e.workStarting.AddListener(b => Print("workStarting " + b.name));
+            e.workFinished.AddListener(b => Print("workFinished " + b.name));
+            e.customerFinishedWork.AddListener(c => Print("customerFinishedWork " + c.name + " (" + c.mood.GetTotalHearts() + " heart(s))"));
+            e.customerHeartCheckedout.AddListener(c => Print("customerHeartCheckedout " + c.name));
+            e.customerCheckout.AddListener(c => Print("customerCheckout " + c.name));
+            e.customerExit.AddListener(c => Print("customerExit " + c.name));
             e.mouseFound.AddListener(m => Print("mouseFound"));
             e.scoreChanged.AddListener(s => Print("scoreChanged " + s));
             e.endOfShift.AddListener(() => Print("endOfShift"));

@@ -130,9 +130,9 @@ namespace UnityEngine
                 else if (ft.IsArray && ft.GetArrayRank() == 1) v = Array.CreateInstance(ft.GetElementType(), 0);
                 else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) v = Activator.CreateInstance(ft);
                 else if (ft.IsClass && !ft.IsAbstract && !ft.IsGenericTypeDefinition && ft.IsSerializable && !typeof(Object).IsAssignableFrom(ft)
-                         && !typeof(Delegate).IsAssignableFrom(ft) && ft.GetConstructor(Type.EmptyTypes) != null)
+                         && !typeof(Delegate).IsAssignableFrom(ft))
                 {
-                    v = Activator.CreateInstance(ft);
+                    v = New(ft);
                     FillSerialized(v, depth + 1);
                 }
                 if (v != null) f.SetValue(obj, v);

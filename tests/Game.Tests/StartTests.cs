@@ -34,28 +34,35 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AFirstLaunchPlaysTheIntroThenTheFirstLevelToItsResult()
+        public void AFirstLaunchPlaysTheIntroThenTheFirstLevelWhoseCustomersAreServedToItsResult()
         {
             bool introFinished = false, finished = false;
+            int checkedOut = 0, hearts = 0;
             using (GameEventSystem.Context(this))
             {
                 GameEventSystem.Events.gameIntroFinished.AddListener(() => introFinished = true);
                 GameEventSystem.Events.levelFinished.AddListener(() => finished = true);
+                GameEventSystem.Events.customerHeartCheckedout.AddListener(c => hearts++);
+                GameEventSystem.Events.customerCheckout.AddListener(c => checkedOut++);
             }
             GameScenes.Register();
             SceneManager.LoadScene(0);
 
-            Assert.True(Host.RunUntil(() => { Program.FindCarl(); return LevelScheduler.Instance && LevelScheduler.Instance.GetResultPopup(); }, 3000));
+            Assert.True(Host.RunUntil(() => { Program.Play(); return LevelScheduler.Instance && LevelScheduler.Instance.GetResultPopup(); }, 3000));
             Host.RunSeconds(2);
             Assert.Empty(Host.Exceptions);
             Assert.True(introFinished && finished);
             var level = LevelScheduler.Instance.CurrentLevel;
             Assert.Equal(1, level.levelNumber);
             Assert.True(LevelScheduler.Instance.GetResultPopup() is EndOfShiftPopup popup && popup.isActiveAndEnabled);
+            // both customers were served at the desk and checked out at the till, each heart paying its points
+            Assert.Equal(2, checkedOut);
+            Assert.Equal(6, hearts);
+            Assert.Empty(Object.FindObjectsOfType<Customer>());
             int score = AutoSingleton<ScoreSystem>.Instance.GetScore();
-            Assert.Equal(GameParameters.Instance.scoreForFindingMouse, score);
+            Assert.Equal(GameParameters.Instance.scoreForFindingMouse + hearts * GameParameters.Instance.heartPoints, score);
             Assert.Equal(LevelScheduler.GetStarsObtained(level, score), ScoreSystem.GetLevelResult(level).starsReached);
-            Assert.Equal(1, ScoreSystem.GetLevelResult(level).starsReached);
+            Assert.Equal(3, ScoreSystem.GetLevelResult(level).starsReached);
         }
 
         static string State(Animator animator)
