@@ -28,8 +28,6 @@ namespace RestockShelfMiniGame
             if (finalPositions == null)
             {
                 finalPositions = new Vector3[finalPositionsParent.childCount];
-                // Rotations are never shuffled, so after a shuffle item i takes position i from
-                // the shuffled order but rotation i from the authored order.
                 finalRotations = new Quaternion[finalPositionsParent.childCount];
                 for (int i = 0; i < finalPositionsParent.childCount; i++)
                 {
@@ -47,7 +45,9 @@ namespace RestockShelfMiniGame
 
             if (preset.randomizeFinalPosition)
             {
-                finalPositions = finalPositions.OrderBy(x => UnityEngine.Random.value).ToArray();
+                int[] order = Enumerable.Range(0, finalPositions.Length).OrderBy(x => UnityEngine.Random.value).ToArray();
+                finalPositions = order.Select(x => finalPositions[x]).ToArray();
+                finalRotations = order.Select(x => finalRotations[x]).ToArray();
             }
             
             // The preset must have no more items than there are spawn and final slots, since both
