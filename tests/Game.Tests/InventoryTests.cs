@@ -34,6 +34,7 @@ namespace Game.Tests
         public override void Dispose()
         {
             GameEventSystem.UnregisterFromAllEvents(this);
+            LevelScheduler.StopCurrentLevel();
             base.Dispose();
         }
 
@@ -89,6 +90,80 @@ namespace Game.Tests
             GameEventSystem.Events.heroMistake.Invoke(null);
             Assert.Equal(0, inventory.NumberOfReservations());
             Assert.Equal(new[] { coffee, null, null, null }, Held());
+            Assert.Empty(Host.Exceptions);
+        }
+    
+        // ---- compounds ----
+
+        static IngredientButton Ingredient(string name, CompoundAssembler assembler)
+        {
+            IngredientButton button = null;
+            Host.Build(() =>
+            {
+                button = new GameObject(name).AddComponent<IngredientButton>();
+                button.parentAssembler = assembler;
+                Levels.Set(button, "availableUpgrades", new List<ShopUpgrade>());
+            });
+            return button;
+        }
+
+        static CompoundRecipe Recipe(Product result, params IngredientButton[] steps)
+        {
+            var recipe = new CompoundRecipe { result = new LootObject(result) };
+            foreach (var b in steps)
+                recipe.steps.Add(new CompoundRecipe.Step { button = b, balloonSprite = new Sprite() });
+            return recipe;
+        }
+
+        // As the hero does it: asks the button, then finishes working on it.
+        static bool Work(IngredientButton button)
+        {
+            if (!button.CanHeroWorkOnButton(Hero.Instance))
+                return false;
+            GameEventSystem.Events.workFinished.Invoke(button);
+            return true;
+        }
+
+        [Fact]
+        public void ACompoundIsBuiltStepByStepIntoItsReservedSlot()
+        {
+            Play(2);
+            var sandwich = Host.CreateAsset<Product>();
+            var toast = Host.CreateAsset<Product>();
+            CompoundAssembler assembler = null;
+            Host.Build(() => assembler = new GameObject("Counter").AddComponent<CompoundAssembler>());
+            var bread = Ingredient("Bread", assembler);
+            var ham = Ingredient("Ham", assembler);
+            var cheese = Ingredient("Cheese", assembler);
+            var recipes = new List<CompoundRecipe> { Recipe(sandwich, bread, ham, cheese), Recipe(toast, bread, cheese) };
+            Levels.Set(assembler, "recipes", recipes);
+            var consumed = 0;
+            using (GameEventSystem.Context(this))
+                GameEventSystem.Events.compoundConsumed.AddListener(a => consumed++);
+
+            // Only a first step starts a compound; it reserves a slot whose preview follows the steps.
+            Assert.False(Work(ham));
+            Assert.True(Work(bread));
+            var slot = inventory.GetSlotAt(0);
+            Assert.True(slot.IsReserved());
+            Assert.Same(sandwich, slot.product);
+            Assert.Same(recipes[0].steps[0].balloonSprite, slot.GetPreviewSprite());
+            Assert.False(Work(bread));
+
+            // Cheese now makes it a toast, which it finishes.
+            Assert.True(Work(cheese));
+            Assert.True(slot.IsFull());
+            Assert.Same(toast, slot.product);
+            Assert.Equal(1, consumed);
+
+            // A new one takes the next slot; leaving for anything but an ingredient cancels it.
+            Assert.True(Work(bread));
+            Assert.True(Work(ham));
+            Assert.Same(recipes[0].steps[1].balloonSprite, inventory.GetSlotAt(1).GetPreviewSprite());
+            GameEventSystem.Events.heroStartsMoving.Invoke(null);
+            Assert.Equal(new[] { toast, null }, Held());
+            Assert.False(Work(cheese));
+            Assert.True(Work(bread));
             Assert.Empty(Host.Exceptions);
         }
     }
