@@ -102,7 +102,6 @@ namespace Game.Tests
             {
                 button = new GameObject(name).AddComponent<IngredientButton>();
                 button.parentAssembler = assembler;
-                Levels.Set(button, "availableUpgrades", new List<ShopUpgrade>());
             });
             return button;
         }

@@ -14,7 +14,7 @@ namespace Game.Tests
         public ShopTests()
         {
             foreach (int price in new[] { 50, 80 })
-                ovenLevels.Add(Host.CreateAsset<ShopUpgrade>(u => { u.price = price; u.inGameSprite = new Sprite(); u.bonuses = new List<Bonus>(); }));
+                ovenLevels.Add(Host.CreateAsset<ShopUpgrade>(u => { u.price = price; u.inGameSprite = new Sprite(); }));
             using (GameEventSystem.Context(this))
             {
                 GameEventSystem.Events.upgradeBought.AddListener(bought.Add);
@@ -51,8 +51,6 @@ namespace Game.Tests
             var o = new GameObject("Oven", typeof(SpriteRenderer)).AddComponent<BuyableObject>();
             Levels.Set(o, "spriteRenderer", o.GetComponent<SpriteRenderer>());
             o.AvailableUpgrades = ovenLevels;
-            o.Upgradables = new List<Station>();
-            o.ButtonUpgradables = new List<GameButton>();
         }
 
         static BuyableObject Oven => GameObject.Find("Oven").GetComponent<BuyableObject>();
