@@ -12,6 +12,7 @@ namespace Game.Tests
         public override void Dispose()
         {
             GameEventSystem.UnregisterFromAllEvents(this);
+            LevelScheduler.StopCurrentLevel();
             base.Dispose();
         }
 
