@@ -117,6 +117,7 @@ namespace Example
             e.startOfShift.AddListener(l => Print("startOfShift " + l.Name));
             e.spawnCustomer.AddListener(c => Print("spawnCustomer " + c));
             e.customerSpawned.AddListener(c => Print("customerSpawned " + c.name));
+            e.onServiceBalloonCreated.AddListener(b => Print("onServiceBalloonCreated"));
             e.heroArrivedAtDestination.AddListener(d => Print("heroArrivedAtDestination " + d.name));
             e.workStarting.AddListener(b => Print("workStarting " + b.name));
             e.workFinished.AddListener(b => Print("workFinished " + b.name));
