@@ -1,0 +1,191 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using ELRENOR;
+using UnityEngine;
+using UnityEngine.Playables;
+using UnityEngine.Timeline;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>A level's intro cinematic: a timeline of the game's own tracks played by its director controller.</summary>
+    public class CinematicTests : GameTest
+    {
+        readonly List<string> events = new List<string>();
+        PlayableDirector director;
+        Transform model, props;
+
+        public CinematicTests()
+        {
+            Host.RegisterResource("Parameters/GameParameters", Host.CreateAsset<GameParameters>());
+            Host.RegisterResource("Parameters/ApplicationParameters", Host.CreateAsset<ApplicationParameters>(a =>
+                a.supportedRatios = new[] { new ApplicationParameters.sScreenRatio { width = 16, height = 9, cameraZoom = 6 } }));
+            using (GameEventSystem.Context(this))
+            {
+                var e = GameEventSystem.Events;
+                e.introStarted.AddListener(inGame => events.Add("introStarted"));
+                e.requestCloseLoadingScreen.AddListener(() => events.Add("requestCloseLoadingScreen"));
+                e.introFinished.AddListener(() => events.Add("introFinished"));
+                e.startOfShift.AddListener(l => events.Add("startOfShift"));
+            }
+        }
+
+        public override void Dispose()
+        {
+            GameEventSystem.UnregisterFromAllEvents(this);
+            base.Dispose();
+        }
+
+        static void Set(object target, string field, object value)
+        {
+            target.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).SetValue(target, value);
+        }
+
+        /// <summary>The intro: Ella turns east for a second; the props' first child goes off and the second on for
+        /// <paramref name="length"/> seconds.</summary>
+        static TimelineAsset Intro(double length = 2)
+        {
+            var timeline = Host.CreateAsset<TimelineAsset>();
+            var ella = timeline.CreateTrack<GroupTrack>(null, "Ella");
+            var look = timeline.CreateTrack<CineLookAtTrack>(ella, "LookAt").CreateClip<CineLookAtClip>();
+            ((CineLookAtClip)look.asset).direction = CineLookAtClip.lookAtDirection.east;
+            look.duration = 1;
+            var propsGroup = timeline.CreateTrack<GroupTrack>(null, "Props");
+            var show = timeline.CreateTrack<CineChildrenActivationTrack>(propsGroup, "Show").CreateClip<CineChildrenActivationClip>();
+            ((CineChildrenActivationClip)show.asset).template.childrenActivation = new List<bool> { false, true };
+            show.duration = length;
+            return timeline;
+        }
+
+        /// <summary>The level's scenes: the managers, the director, the cinematics holder, Ella and the props; then the
+        /// level is played.</summary>
+        LevelScheduler Play(TimelineAsset intro, TimelineAsset tutorial = null, Action<GameObject> scene = null)
+        {
+            var level = new LevelComposition { balancing = Host.CreateAsset<LevelBalancing>(b => { b.name = "Level1"; b.showShop = false; }) };
+            LevelScheduler scheduler = null;
+            Host.Build(() =>
+            {
+                Set(new GameObject("Shop").AddComponent<Shop>(), "AllShopUpgrades", Host.CreateAsset<AllShopUpgrades>());
+                new GameObject("BalloonManager").AddComponent<BalloonManager>();
+                var canvas = new GameObject("MainCanvas", typeof(RectTransform));
+                canvas.tag = "MainCanvas";
+                canvas.AddComponent<Canvas>();
+                var cameras = new GameObject("Main Camera").AddComponent<CameraGroup>();
+                Set(cameras, "cameras", new[] { cameras.gameObject.AddComponent<Camera>() });
+                Set(cameras, "cameraMask", Child(canvas, "CameraMask").AddComponent<Image>());
+
+                var cine = new GameObject("Cinematics");
+                director = cine.AddComponent<PlayableDirector>();
+                director.playOnAwake = false;
+                cine.AddComponent<CineDirectorController>();
+                var holder = new GameObject("LD").AddComponent<CinematicsHolder>();
+                Set(holder, "introAsset", intro);
+                Set(holder, "tutorialAfterStoryAsset", tutorial);
+
+                var ella = new GameObject("Ella");
+                model = new GameObject("Model").transform;
+                model.SetParent(ella.transform);
+                var character = ella.AddComponent<Character>();
+                Set(character, "characterTransform", model);
+                character.characterAnimator = ella.AddComponent<Animator>();
+                ella.AddComponent<CinematicCharacter>();
+
+                props = new GameObject("Props").transform;
+                new GameObject("Box").transform.SetParent(props);
+                new GameObject("Gift").transform.SetParent(props);
+                props.GetChild(1).gameObject.SetActive(false);
+                scene?.Invoke(canvas);
+                scheduler = new GameObject("LevelScheduler").AddComponent<LevelScheduler>();
+            });
+            scheduler.Play(level);
+            return scheduler;
+        }
+
+        static GameObject Child(GameObject parent, string name)
+        {
+            var go = new GameObject(name, typeof(RectTransform));
+            go.transform.SetParent(parent.transform, false);
+            return go;
+        }
+
+        [Fact]
+        public void TheIntroTimelinePlaysItsTracksThenTheShiftStarts()
+        {
+            Play(Intro());
+
+            Assert.True(Host.RunUntil(() => director.time > 0.5, 60));
+            Assert.Equal(new[] { "introStarted", "requestCloseLoadingScreen" }, events);
+            Assert.False(props.GetChild(0).gameObject.activeSelf);
+            Assert.True(props.GetChild(1).gameObject.activeSelf);
+            Assert.True(CineDirectorController.CinePlaying);
+
+            Assert.True(Host.RunUntil(() => events.Contains("startOfShift"), 200));
+            Assert.Empty(Host.Exceptions);
+            Assert.Equal(new[] { "introStarted", "requestCloseLoadingScreen", "introFinished", "startOfShift" }, events);
+            Assert.False(CineDirectorController.CinePlaying);
+            Assert.True(Vector3.Angle(model.forward, Vector3.right) < 1f);
+        }
+    
+        [Fact]
+        public void WithoutAnIntroTimelineTheShiftStartsAtOnce()
+        {
+            Play(null);
+
+            Assert.True(Host.RunUntil(() => events.Contains("startOfShift"), 30));
+            Assert.Empty(Host.Exceptions);
+            Assert.Equal(new[] { "requestCloseLoadingScreen", "introFinished", "startOfShift" }, events);
+            Assert.Null(director.playableAsset);
+            Assert.False(props.GetChild(1).gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void TheSkipButtonEndsTheIntroAndTheShiftStarts()
+        {
+            Skip skip = null;
+            Play(Intro(20), scene: canvas =>
+            {
+                var panel = Child(canvas, "Skip");
+                skip = panel.AddComponent<Skip>();
+                Set(skip, "MainPanel", Child(panel, "MainPanel"));
+                Set(skip, "SkipCutSceneButton", Child(panel, "SkipCutScene").AddComponent<Button>());
+                Set(skip, "SkipDialogButton", Child(panel, "SkipDialog").AddComponent<Button>());
+                Set(skip, "skipButtonCanvasGroup", panel.AddComponent<CanvasGroup>());
+                Set(skip, "clickToContinue", Child(panel, "ClickToContinue"));
+                Set(skip, "DialogSkipPanel", Child(panel, "DialogSkipPanel"));
+                Set(skip, "skipScreenTapImage", panel.AddComponent<Image>());
+            });
+            var button = skip.transform.Find("SkipCutScene").gameObject;
+
+            Assert.True(Host.RunUntil(() => Host.CanBeReached(button), 150));
+            Assert.True(Host.Click(button));
+            Assert.True(Host.RunUntil(() => events.Contains("startOfShift"), 60));
+            Assert.Empty(Host.Exceptions);
+            Assert.Equal(new[] { "introStarted", "requestCloseLoadingScreen", "introFinished", "startOfShift" }, events);
+            Assert.True(Time.time < 5);
+            Assert.False(CineDirectorController.CinePlaying);
+        }
+
+        [Fact]
+        public void ATutorialFollowsTheStoryOnceAndIsThenRememberedAsWatched()
+        {
+            var tutorial = Intro(1);
+            var skipDisabled = new List<bool>();
+            using (GameEventSystem.Context(this))
+            {
+                GameEventSystem.Events.tutorialStarted.AddListener(() => events.Add("tutorialStarted"));
+                GameEventSystem.Events.tutorialFinished.AddListener(() => events.Add("tutorialFinished"));
+                GameEventSystem.Events.timelineSkipDisable.AddListener(skipDisabled.Add);
+            }
+            var scheduler = Play(Intro(), tutorial);
+
+            Assert.True(Host.RunUntil(() => events.Contains("startOfShift"), 300));
+            Assert.Empty(Host.Exceptions);
+            Assert.Equal(new[] { "introStarted", "requestCloseLoadingScreen", "tutorialStarted", "introFinished", "tutorialFinished", "startOfShift" }, events);
+            Assert.Same(tutorial, director.playableAsset);
+            Assert.Equal(new[] { true }, skipDisabled);
+            Assert.True(scheduler.WasTutorialWatched());
+        }
+    }
+}
