@@ -69,6 +69,10 @@ namespace Game.Tests
             {
                 Set(new GameObject("Shop").AddComponent<Shop>(), "AllShopUpgrades", Host.CreateAsset<AllShopUpgrades>());
                 new GameObject("BalloonManager").AddComponent<BalloonManager>();
+                var audio = new GameObject("Audio");
+                audio.AddComponent<AudioManager>().masterMixer = new UnityEngine.Audio.AudioMixer();
+                audio.AddComponent<MusicManager>();
+                audio.AddComponent<SFXSingletonPlayer>();
                 var canvas = new GameObject("MainCanvas", typeof(RectTransform));
                 canvas.tag = "MainCanvas";
                 canvas.AddComponent<Canvas>();
@@ -186,6 +190,71 @@ namespace Game.Tests
             Assert.Same(tutorial, director.playableAsset);
             Assert.Equal(new[] { true }, skipDisabled);
             Assert.True(scheduler.WasTutorialWatched());
+        }
+    
+        /// <summary>The timeline's overlay dialog clip.</summary>
+        class OverlayClip : PlayableAsset
+        {
+            public OverlayDialog dialog;
+
+            public override Playable CreatePlayable(PlayableGraph graph, GameObject owner)
+            {
+                var playable = ScriptPlayable<CinematicOverlayDialogBehaviour>.Create(graph);
+                playable.GetBehaviour().Dialog = dialog;
+                return playable;
+            }
+        }
+
+        class OverlayTrack : TrackAsset
+        {
+        }
+
+        [Fact]
+        public void AnOverlayDialogHoldsTheIntroUntilItsLastLineIsTapped()
+        {
+            var intro = Intro();
+            var track = intro.CreateTrack<OverlayTrack>(intro.CreateTrack<GroupTrack>(null, "Props"), "Overlay");
+            var dialog = Host.CreateAsset<OverlayDialog>(d =>
+            {
+                d.DialogTimeline.Add(new CharacterDialogStep { Text = "Hello" });
+                d.DialogTimeline.Add(new CharacterDialogStep { Text = "Bye" });
+            });
+            track.CreateClip(Host.CreateAsset<OverlayClip>(c => c.dialog = dialog), 0.5, 0.1);
+            Host.RegisterResource("Parameters/PopupList", Host.CreateAsset<PopupList>(l =>
+            {
+                using (Host.PrefabScope())
+                {
+                    var go = new GameObject("OverlayDialogPopup", typeof(RectTransform), typeof(Canvas), typeof(GraphicRaycaster), typeof(Animator));
+                    var popup = l.overlayDialogPopup = go.AddComponent<OverlayDialogPopup>();
+                    Set(popup, "overlayAnimator", go.GetComponent<Animator>());
+                    Set(popup, "characterNameRect", Child(go, "Name").GetComponent<RectTransform>());
+                    Set(popup, "textArea", Child(go, "Text").AddComponent<TMPro.TextMeshProUGUI>());
+                    Host.AddPersistentListener(Child(go, "Tap").AddComponent<Button>().onClick, popup, nameof(OverlayDialogPopup.FastForward));
+                }
+            }));
+            Play(intro);
+
+            Assert.True(Host.RunUntil(() => UnityEngine.Object.FindObjectOfType<OverlayDialogPopup>(), 60));
+            var shown = UnityEngine.Object.FindObjectOfType<OverlayDialogPopup>();
+            Host.Run(30);
+            double held = director.time;
+            Assert.Equal(PlayState.Paused, director.state);
+            Assert.True(CinematicOverlayDialogBehaviour.OverlayDialogOn);
+            Assert.Equal(0f, GameObject.Find("Ella").GetComponent<Animator>().speed);
+            Assert.Equal("Hello", shown.transform.Find("Text").GetComponent<TMPro.TextMeshProUGUI>().text);
+            var tap = shown.transform.Find("Tap").gameObject;
+            Assert.True(Host.Click(tap));
+            Host.Run(10);
+            Assert.Equal("Bye", shown.transform.Find("Text").GetComponent<TMPro.TextMeshProUGUI>().text);
+            Assert.Equal(held, director.time);
+
+            Assert.True(Host.Click(tap));
+            Assert.True(Host.RunUntil(() => events.Contains("startOfShift"), 200));
+            Assert.Empty(Host.Exceptions);
+            Assert.False(shown);
+            Assert.False(CinematicOverlayDialogBehaviour.OverlayDialogOn);
+            Assert.Equal(1f, GameObject.Find("Ella").GetComponent<Animator>().speed);
+            Assert.Equal(new[] { "introStarted", "requestCloseLoadingScreen", "introFinished", "startOfShift" }, events);
         }
     }
 }
