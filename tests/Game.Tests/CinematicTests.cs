@@ -77,6 +77,7 @@ namespace Game.Tests
                 canvas.tag = "MainCanvas";
                 canvas.AddComponent<Canvas>();
                 var cameras = new GameObject("Main Camera").AddComponent<CameraGroup>();
+                cameras.gameObject.AddComponent<PlaneProj>();
                 Set(cameras, "cameras", new[] { cameras.gameObject.AddComponent<Camera>() });
                 Set(cameras, "cameraMask", Child(canvas, "CameraMask").AddComponent<Image>());
 
@@ -93,6 +94,7 @@ namespace Game.Tests
                 model.SetParent(ella.transform);
                 var character = ella.AddComponent<Character>();
                 Set(character, "characterTransform", model);
+                Set(character, "balloonAnchor", model);
                 character.characterAnimator = ella.AddComponent<Animator>();
                 ella.AddComponent<CinematicCharacter>();
 
@@ -105,6 +107,21 @@ namespace Game.Tests
             });
             scheduler.Play(level);
             return scheduler;
+        }
+
+        /// <summary>The skip panel over the cinematics: skip the cut scene, skip a dialog.</summary>
+        static Skip SkipPanel(GameObject canvas)
+        {
+            var panel = Child(canvas, "Skip");
+            var skip = panel.AddComponent<Skip>();
+            Set(skip, "MainPanel", Child(panel, "MainPanel"));
+            Set(skip, "SkipCutSceneButton", Child(panel, "SkipCutScene").AddComponent<Button>());
+            Set(skip, "SkipDialogButton", Child(panel, "SkipDialog").AddComponent<Button>());
+            Set(skip, "skipButtonCanvasGroup", panel.AddComponent<CanvasGroup>());
+            Set(skip, "clickToContinue", Child(panel, "ClickToContinue"));
+            Set(skip, "DialogSkipPanel", Child(panel, "DialogSkipPanel"));
+            Set(skip, "skipScreenTapImage", panel.AddComponent<Image>());
+            return skip;
         }
 
         static GameObject Child(GameObject parent, string name)
@@ -148,18 +165,7 @@ namespace Game.Tests
         public void TheSkipButtonEndsTheIntroAndTheShiftStarts()
         {
             Skip skip = null;
-            Play(Intro(20), scene: canvas =>
-            {
-                var panel = Child(canvas, "Skip");
-                skip = panel.AddComponent<Skip>();
-                Set(skip, "MainPanel", Child(panel, "MainPanel"));
-                Set(skip, "SkipCutSceneButton", Child(panel, "SkipCutScene").AddComponent<Button>());
-                Set(skip, "SkipDialogButton", Child(panel, "SkipDialog").AddComponent<Button>());
-                Set(skip, "skipButtonCanvasGroup", panel.AddComponent<CanvasGroup>());
-                Set(skip, "clickToContinue", Child(panel, "ClickToContinue"));
-                Set(skip, "DialogSkipPanel", Child(panel, "DialogSkipPanel"));
-                Set(skip, "skipScreenTapImage", panel.AddComponent<Image>());
-            });
+            Play(Intro(20), scene: canvas => skip = SkipPanel(canvas));
             var button = skip.transform.Find("SkipCutScene").gameObject;
 
             Assert.True(Host.RunUntil(() => Host.CanBeReached(button), 150));
@@ -254,6 +260,59 @@ namespace Game.Tests
             Assert.False(shown);
             Assert.False(CinematicOverlayDialogBehaviour.OverlayDialogOn);
             Assert.Equal(1f, GameObject.Find("Ella").GetComponent<Animator>().speed);
+            Assert.Equal(new[] { "introStarted", "requestCloseLoadingScreen", "introFinished", "startOfShift" }, events);
+        }
+    
+        [Fact]
+        public void ADialogHoldsTheIntroWithItsBalloonUntilItIsSkipped()
+        {
+            Host.RegisterResource("Localization", Host.CreateAsset<Localization>(l =>
+            {
+                l.supportedLanguages = new[] { SystemLanguage.English };
+                Set(l, "languages", new[] { new Localization.LanguageTexts { language = SystemLanguage.English,
+                    entries = new[] { new Localization.Entry { key = "intro_hi", text = "Hi there" } } } });
+            }));
+            Host.RegisterResource("Parameters/BalloonParameters", Host.CreateAsset<BalloonParameters>(p =>
+            {
+                p.pointers = new BalloonParameters.BalloonPointer[1];
+                using (Host.PrefabScope())
+                {
+                    var go = new GameObject("DialogBalloon", typeof(RectTransform));
+                    var c = new AnimatorController();
+                    c.AddParameter("Open", AnimatorControllerParameterType.Trigger);
+                    c.AddParameter("Close", AnimatorControllerParameterType.Trigger);
+                    var closed = c.AddState("Closed");
+                    var open = c.AddState("Open");
+                    var destroy = c.AddState("Destroy", 0.2f, ScriptableObject.CreateInstance<BalloonDestroyedState>());
+                    closed.AddTransition(open, "Open");
+                    open.AddTransition(destroy, "Close");
+                    destroy.AddExitTransition();
+                    go.AddComponent<Animator>().runtimeAnimatorController = c;
+                    var balloon = p.dialogBalloonPrefab = go.AddComponent<DialogBalloon>();
+                    balloon.dialogText = Child(go, "Text").AddComponent<TMPro.TextMeshProUGUI>();
+                    balloon.textRect = balloon.dialogText.rectTransform;
+                    balloon.sizeFitter = balloon.balloonRect = Child(go, "Fitter").GetComponent<RectTransform>();
+                }
+            }));
+            var intro = Intro();
+            var line = intro.CreateTrack<CinematicDialogTrack>(intro.CreateTrack<GroupTrack>(null, "Ella"), "Dialog").CreateClip<CinematicDialogClip>();
+            line.start = 0.5;
+            ((CinematicDialogClip)line.asset).localizationId = "intro_hi";
+            Skip skip = null;
+            Play(intro, scene: canvas => skip = SkipPanel(canvas));
+
+            Assert.True(Host.RunUntil(() => UnityEngine.Object.FindObjectOfType<DialogBalloon>(), 60));
+            var shown = UnityEngine.Object.FindObjectOfType<DialogBalloon>();
+            Host.Run(30);
+            Assert.Equal(PlayState.Paused, director.state);
+            Assert.Equal("Hi there", shown.dialogText.text);
+            var button = skip.transform.Find("SkipDialog").gameObject;
+            Assert.True(Host.Click(button));
+
+            Assert.Equal(PlayState.Playing, director.state);
+            Assert.True(Host.RunUntil(() => events.Contains("startOfShift"), 200));
+            Assert.Empty(Host.Exceptions);
+            Assert.False(shown);
             Assert.Equal(new[] { "introStarted", "requestCloseLoadingScreen", "introFinished", "startOfShift" }, events);
         }
     }
