@@ -61,9 +61,11 @@ namespace Game.Tests
 
         /// <summary>The level's scenes: the managers, the director, the cinematics holder, Ella and the props; then the
         /// level is played.</summary>
-        LevelScheduler Play(TimelineAsset intro, TimelineAsset tutorial = null, Action<GameObject> scene = null)
+        LevelScheduler Play(TimelineAsset intro, TimelineAsset tutorial = null, Action<GameObject> scene = null, TimelineAsset outro = null)
         {
             var level = new LevelComposition { balancing = Host.CreateAsset<LevelBalancing>(b => { b.name = "Level1"; b.showShop = false; }) };
+            var lobby = Host.CreateAsset<Location>(l => l.levels.Add(level));
+            Host.RegisterResource("LevelsManifest", Host.CreateAsset<LevelsManifest>(m => Set(m, "locations", new[] { lobby })));
             LevelScheduler scheduler = null;
             Host.Build(() =>
             {
@@ -88,6 +90,7 @@ namespace Game.Tests
                 var holder = new GameObject("LD").AddComponent<CinematicsHolder>();
                 Set(holder, "introAsset", intro);
                 Set(holder, "tutorialAfterStoryAsset", tutorial);
+                Set(holder, "outroAsset", outro);
 
                 var ella = new GameObject("Ella");
                 model = new GameObject("Model").transform;
@@ -314,6 +317,29 @@ namespace Game.Tests
             Assert.Empty(Host.Exceptions);
             Assert.False(shown);
             Assert.Equal(new[] { "introStarted", "requestCloseLoadingScreen", "introFinished", "startOfShift" }, events);
+        }
+    
+        [Fact]
+        public void AfterTheResultTheOutroTimelinePlaysAndEnds()
+        {
+            using (GameEventSystem.Context(this))
+            {
+                GameEventSystem.Events.outroStarted.AddListener(inGame => events.Add("outroStarted"));
+                GameEventSystem.Events.outroFinished.AddListener(() => events.Add("outroFinished"));
+            }
+            Play(null, outro: Intro());
+            Assert.True(Host.RunUntil(() => events.Contains("startOfShift"), 30));
+            events.Clear();
+
+            // the result popup's Continue button
+            GameEventSystem.Events.endOfShiftContinuePressed.Invoke();
+            Assert.True(Host.RunUntil(() => director.time > 0.5, 60));
+            Assert.True(CineDirectorController.CinePlaying);
+            Assert.True(props.GetChild(1).gameObject.activeSelf);
+            Assert.True(Host.RunUntil(() => events.Contains("outroFinished"), 200));
+            Assert.Empty(Host.Exceptions);
+            Assert.Equal(new[] { "outroStarted", "requestCloseLoadingScreen", "outroFinished" }, events);
+            Assert.False(CineDirectorController.CinePlaying);
         }
     }
 }
