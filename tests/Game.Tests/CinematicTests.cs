@@ -16,6 +16,7 @@ namespace Game.Tests
         readonly List<string> events = new List<string>();
         PlayableDirector director;
         Transform model, props;
+        SkinnedMeshRenderer head;
 
         public CinematicTests()
         {
@@ -43,7 +44,7 @@ namespace Game.Tests
             target.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).SetValue(target, value);
         }
 
-        /// <summary>The intro: Ella turns east for a second; the props' first child goes off and the second on for
+        /// <summary>The intro: Ella turns east and smiles for a second; the props' first child goes off and the second on for
         /// <paramref name="length"/> seconds.</summary>
         static TimelineAsset Intro(double length = 2)
         {
@@ -52,6 +53,10 @@ namespace Game.Tests
             var look = timeline.CreateTrack<CineLookAtTrack>(ella, "LookAt").CreateClip<CineLookAtClip>();
             ((CineLookAtClip)look.asset).direction = CineLookAtClip.lookAtDirection.east;
             look.duration = 1;
+            var face = timeline.CreateTrack<CineCharacterExpressionTrack>(ella, "Face").CreateClip<CineCharacterExpressionClip>();
+            ((CineCharacterExpressionClip)face.asset).template.facialExpression =
+                Host.CreateAsset<FacialExpression>(f => f.settings = new FacialExpression.Settings { mouthSmile = 100 });
+            face.duration = 1;
             var propsGroup = timeline.CreateTrack<GroupTrack>(null, "Props");
             var show = timeline.CreateTrack<CineChildrenActivationTrack>(propsGroup, "Show").CreateClip<CineChildrenActivationClip>();
             ((CineChildrenActivationClip)show.asset).template.childrenActivation = new List<bool> { false, true };
@@ -100,6 +105,11 @@ namespace Game.Tests
                 Set(character, "balloonAnchor", model);
                 character.characterAnimator = ella.AddComponent<Animator>();
                 ella.AddComponent<CinematicCharacter>();
+                head = new GameObject("Head").AddComponent<SkinnedMeshRenderer>();
+                head.transform.SetParent(ella.transform);
+                head.sharedMesh = new Mesh { blendShapeCount = 18 };
+                head.sharedMaterial = new Material((Shader)null);
+                Set(character, "headSkinnedMeshRenderer", head);
 
                 props = new GameObject("Props").transform;
                 new GameObject("Box").transform.SetParent(props);
@@ -143,6 +153,7 @@ namespace Game.Tests
             Assert.Equal(new[] { "introStarted", "requestCloseLoadingScreen" }, events);
             Assert.False(props.GetChild(0).gameObject.activeSelf);
             Assert.True(props.GetChild(1).gameObject.activeSelf);
+            Assert.Equal(100f, head.GetBlendShapeWeight(FacialExpression.mouthSmileIndex));
             Assert.True(CineDirectorController.CinePlaying);
 
             Assert.True(Host.RunUntil(() => events.Contains("startOfShift"), 200));
