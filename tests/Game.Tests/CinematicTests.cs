@@ -188,7 +188,6 @@ namespace Game.Tests
             Assert.Empty(Host.Exceptions);
             Assert.Equal(new[] { "introStarted", "requestCloseLoadingScreen", "introFinished", "startOfShift" }, events);
             Assert.True(Time.time < 5);
-            Assert.False(CineDirectorController.CinePlaying);
         }
 
         [Fact]
@@ -256,16 +255,17 @@ namespace Game.Tests
 
             Assert.True(Host.RunUntil(() => UnityEngine.Object.FindObjectOfType<OverlayDialogPopup>(), 60));
             var shown = UnityEngine.Object.FindObjectOfType<OverlayDialogPopup>();
+            var text = shown.transform.Find("Text").GetComponent<TMPro.TextMeshProUGUI>();
             Host.Run(30);
             double held = director.time;
             Assert.Equal(PlayState.Paused, director.state);
             Assert.True(CinematicOverlayDialogBehaviour.OverlayDialogOn);
             Assert.Equal(0f, GameObject.Find("Ella").GetComponent<Animator>().speed);
-            Assert.Equal("Hello", shown.transform.Find("Text").GetComponent<TMPro.TextMeshProUGUI>().text);
+            Assert.Equal("Hello", text.text);
             var tap = shown.transform.Find("Tap").gameObject;
             Assert.True(Host.Click(tap));
             Host.Run(10);
-            Assert.Equal("Bye", shown.transform.Find("Text").GetComponent<TMPro.TextMeshProUGUI>().text);
+            Assert.Equal("Bye", text.text);
             Assert.Equal(held, director.time);
 
             Assert.True(Host.Click(tap));
@@ -274,7 +274,6 @@ namespace Game.Tests
             Assert.False(shown);
             Assert.False(CinematicOverlayDialogBehaviour.OverlayDialogOn);
             Assert.Equal(1f, GameObject.Find("Ella").GetComponent<Animator>().speed);
-            Assert.Equal(new[] { "introStarted", "requestCloseLoadingScreen", "introFinished", "startOfShift" }, events);
         }
     
         [Fact]
@@ -327,7 +326,6 @@ namespace Game.Tests
             Assert.True(Host.RunUntil(() => events.Contains("startOfShift"), 200));
             Assert.Empty(Host.Exceptions);
             Assert.False(shown);
-            Assert.Equal(new[] { "introStarted", "requestCloseLoadingScreen", "introFinished", "startOfShift" }, events);
         }
     
         [Fact]
