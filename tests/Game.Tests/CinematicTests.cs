@@ -66,9 +66,16 @@ namespace Game.Tests
 
         /// <summary>The level's scenes: the managers, the director, the cinematics holder, Ella and the props; then the
         /// level is played.</summary>
-        LevelScheduler Play(TimelineAsset intro, TimelineAsset tutorial = null, Action<GameObject> scene = null, TimelineAsset outro = null)
+        LevelScheduler Play(TimelineAsset intro, TimelineAsset tutorial = null, Action<GameObject> scene = null, TimelineAsset outro = null,
+            List<PlayableScriptableObject> inGame = null)
         {
-            var level = new LevelComposition { balancing = Host.CreateAsset<LevelBalancing>(b => { b.name = "Level1"; b.showShop = false; }) };
+            var level = new LevelComposition { balancing = Host.CreateAsset<LevelBalancing>(b =>
+            {
+                b.name = "Level1";
+                b.showShop = false;
+                b.serviceDuration = 60000;
+                b.IngamePlayableData = inGame;
+            }) };
             var lobby = Host.CreateAsset<Location>(l => l.levels.Add(level));
             Host.RegisterResource("LevelsManifest", Host.CreateAsset<LevelsManifest>(m => Set(m, "locations", new[] { lobby })));
             LevelScheduler scheduler = null;
@@ -86,6 +93,7 @@ namespace Game.Tests
                 var cameras = new GameObject("Main Camera").AddComponent<CameraGroup>();
                 cameras.gameObject.AddComponent<PlaneProj>();
                 Set(cameras, "cameras", new[] { cameras.gameObject.AddComponent<Camera>() });
+                cameras.GetComponent<Camera>().orthographic = true;
                 Set(cameras, "cameraMask", Child(canvas, "CameraMask").AddComponent<Image>());
 
                 var cine = new GameObject("Cinematics");
@@ -349,6 +357,51 @@ namespace Game.Tests
             Assert.Empty(Host.Exceptions);
             Assert.Equal(new[] { "outroStarted", "requestCloseLoadingScreen", "outroFinished" }, events);
             Assert.False(CineDirectorController.CinePlaying);
+        }
+    
+        [Fact]
+        public void ATimelineSummonedInTheShiftPlaysOverItAndAnIndexWithoutOneIsIgnored()
+        {
+            using (GameEventSystem.Context(this))
+                GameEventSystem.Events.inGameCinematicFinished.AddListener(() => events.Add("inGameCinematicFinished"));
+            var scene = Host.CreateAsset<PlayableScriptableObject>(p => p.playable = Intro());
+            Play(null, inGame: new List<PlayableScriptableObject> { null, scene });
+            Assert.True(Host.RunUntil(() => events.Contains("startOfShift"), 30));
+            events.Clear();
+
+            CineDirectorController.Instance.SummonEventPlayable(0);
+            CineDirectorController.Instance.SummonEventPlayable(2);
+            Host.Run(10);
+            Assert.False(CineDirectorController.CinePlaying);
+            Assert.Null(director.playableAsset);
+
+            CineDirectorController.Instance.SummonEventPlayable(1);
+            Assert.True(Host.RunUntil(() => director.time > 0.5, 60));
+            Assert.True(CineDirectorController.CinePlaying && LevelScheduler.Instance.IsPlayingGameplayEvent());
+            Assert.True(props.GetChild(1).gameObject.activeSelf);
+            Assert.True(Host.RunUntil(() => events.Contains("inGameCinematicFinished"), 200));
+            Assert.Empty(Host.Exceptions);
+            Assert.Equal(new[] { "introStarted", "inGameCinematicFinished" }, events);
+            Assert.False(CineDirectorController.CinePlaying || LevelScheduler.Instance.IsPlayingGameplayEvent());
+        }
+
+        [Fact]
+        public void ATrackWhoseObjectIsMissingOrLacksItsComponentIsLeftOutAndTheIntroStillEnds()
+        {
+            var errors = new List<string>();
+            Application.LogCallback log = (message, stack, type) => { if (type == LogType.Error) errors.Add(message); };
+            Application.logMessageReceived += log;
+            var intro = Intro();
+            intro.CreateTrack<CineLookAtTrack>(intro.CreateTrack<GroupTrack>(null, "Carl"), "LookAt").CreateClip<CineLookAtClip>();
+            intro.CreateTrack<CineLookAtTrack>(intro.CreateTrack<GroupTrack>(null, "Props"), "LookAt").CreateClip<CineLookAtClip>();
+            Play(intro);
+
+            Assert.True(Host.RunUntil(() => events.Contains("startOfShift"), 200));
+            Application.logMessageReceived -= log;
+            Assert.Empty(Host.Exceptions);
+            Assert.Equal(new[] { "Director controller couldn't find an object named 'Carl'", "Track 'LookAt' found no CharacterBehaviour on 'Props'" }, errors);
+            Assert.True(Vector3.Angle(model.forward, Vector3.right) < 1f);
+            Assert.True(props.GetChild(1).gameObject.activeSelf);
         }
     }
 }
