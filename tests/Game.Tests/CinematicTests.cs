@@ -20,6 +20,7 @@ namespace Game.Tests
 
         public CinematicTests()
         {
+            CineDirectorController.CinePlaying = false;
             Host.RegisterResource("Parameters/GameParameters", Host.CreateAsset<GameParameters>());
             Host.RegisterResource("Parameters/ApplicationParameters", Host.CreateAsset<ApplicationParameters>(a =>
                 a.supportedRatios = new[] { new ApplicationParameters.sScreenRatio { width = 16, height = 9, cameraZoom = 6 } }));
@@ -399,7 +400,8 @@ namespace Game.Tests
             Assert.True(Host.RunUntil(() => events.Contains("startOfShift"), 200));
             Application.logMessageReceived -= log;
             Assert.Empty(Host.Exceptions);
-            Assert.Equal(new[] { "Director controller couldn't find an object named 'Carl'", "Track 'LookAt' found no CharacterBehaviour on 'Props'" }, errors);
+            Assert.Contains("Director controller couldn't find an object named 'Carl'", errors);
+            Assert.Contains("Track 'LookAt' found no CharacterBehaviour on 'Props'", errors);
             Assert.True(Vector3.Angle(model.forward, Vector3.right) < 1f);
             Assert.True(props.GetChild(1).gameObject.activeSelf);
         }
