@@ -24,6 +24,7 @@ namespace Game.Tests
                         Set(m, name, Child(m.gameObject, name));
                     Set(m, "buildNumberText", Child(m.gameObject, "Build").AddComponent<TextMeshProUGUI>());
                 });
+                l.Blocker = Window<UI_Blocker>("Blocker", b => Set(b, "backgroundImage", b.gameObject.AddComponent<Image>()));
                 l.CreditsPopup = Window<CreditsPopup>("Credits", c =>
                 {
                     Set(c, "isFullScreen", true);
@@ -142,6 +143,23 @@ namespace Game.Tests
             Assert.Equal(new PopupBaseWindow[] { menu }, PopupManager.stack);
             Assert.True(menu.canvas.enabled);
             Assert.False(credits);
+        }
+    
+        [Fact]
+        public void AWindowThatUsesTheBlockerOpensItBeneathItselfAndClosesItWithItself()
+        {
+            Set(PopupManager.popupList.pauseMenu, "usesBlocker", true);
+            var menu = PopupManager.PopWindow(PopupManager.popupList.pauseMenu);
+            Host.Run(3);
+            var blocker = Object.FindObjectOfType<UI_Blocker>();
+            Assert.Equal(new PopupBaseWindow[] { blocker, menu }, PopupManager.stack);
+            Assert.True(blocker.transform.GetSiblingIndex() < menu.transform.GetSiblingIndex());
+
+            menu.Close();
+            Host.RunSeconds(1);
+            Assert.Empty(Host.Exceptions);
+            Assert.Empty(PopupManager.stack);
+            Assert.False(blocker.isActiveAndEnabled);
         }
     }
 }
