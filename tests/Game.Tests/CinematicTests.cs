@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>A level's intro cinematic: a timeline of the game's own tracks played by its director controller.</summary>
+    /// <summary>A level's cinematics: timelines of the game's own tracks played by its director controller.</summary>
     public class CinematicTests : GameTest
     {
         readonly List<string> events = new List<string>();
