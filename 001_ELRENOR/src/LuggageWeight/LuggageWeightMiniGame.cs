@@ -21,7 +21,7 @@ namespace LuggageWeight
 
         public override void InitMiniGameWindow(MiniGame owner, Customer customer)
         {
-            BaseInit<MiniGamePreset>(owner, customer);
+            BaseInit<MiniGamePreset, BaseMinigameState<LuggageWeightMiniGame>, LuggageWeightMiniGame>(owner, customer);
 
             luggage.miniGameWindow = this;
             luggage.InitLuggage();
