@@ -39,8 +39,8 @@ namespace InformationDevice
             destination.text = flight.selectedDestination.name;
             flag.sprite      = flight.selectedDestination.flag;
             boardTime.text   = flight.selectedBoardTime.timeText;
-            myTexts          = GetComponentsInChildren<TextMeshProUGUI>();
-            myButton         = GetComponentInChildren<Button>();
+            myTexts          = GetComponentsInChildren<TextMeshProUGUI>(true);
+            myButton         = GetComponentInChildren<Button>(true);
             myIndex          = index;
             myGame           = game;
             // Without a Button the entry shows data but never reports clicks.
