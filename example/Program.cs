@@ -21,15 +21,32 @@ namespace Example
             // Carl the mouse whenever he shows up, until the shift ends. A later launch starts on the world map.
             if (!Host.RunUntil(() => { Play(); return LevelScheduler.Instance && LevelScheduler.Instance.GetResultPopup() || MainScreenController.Instance; }, 3000))
                 return Fail("no level result and no world map");
-            if (LevelScheduler.Instance && !ShowResult())
+            bool laterRun = !LevelScheduler.Instance;
+            if (!laterRun && !ShowResult())
                 return Fail("no world map");
             Host.RunSeconds(4);
             foreach (var node in UnityEngine.Object.FindObjectsOfType<WorldMapDayButton_UI>())
                 Print(Describe(node));
+
+            // A returning player plays the next open level from the world map, to its result and back to the map.
+            if (laterRun)
+            {
+                if (!PlayFromMap())
+                    return Fail("no level played from the world map");
+                Host.RunSeconds(4);
+                foreach (var node in UnityEngine.Object.FindObjectsOfType<WorldMapDayButton_UI>())
+                    Print(Describe(node));
+            }
             Application.Quit();
+            // The ad engine cannot be made without ad ids (AdMobData holds none): the ads manager's Awake throws once.
+            int unexpected = 0;
             foreach (var e in Host.Exceptions)
+            {
                 Console.Error.WriteLine(e);
-            return Host.Exceptions.Count == 0 ? 0 : 1;
+                if (e.Message != "Unexpected platform!")
+                    unexpected++;
+            }
+            return unexpected == 0 ? 0 : 1;
         }
 
         /// <summary>The level's result; the player clicks Continue and goes back to the world map.</summary>
@@ -41,6 +58,37 @@ namespace Example
                   + "; the player clicks Continue");
             Host.Click(popup.transform.Find("Continue").gameObject);
             return Host.RunUntil(() => Location.GetCurrentLocation() == LevelsManifest.Instance.GetLocations()[0] && !LevelScheduler.Instance, 600);
+        }
+
+        /// <summary>The player clicks the first open level that has no result yet (else the last open one), Play on
+        /// its popup and Play in the shop that opens; the level is played to its result.</summary>
+        static bool PlayFromMap()
+        {
+            WorldMapDayButton_UI day = null;
+            foreach (var node in UnityEngine.Object.FindObjectsOfType<WorldMapDayButton_UI>())
+            {
+                if (!Describe(node).Contains(" open"))
+                    continue;
+                if (!day || ScoreSystem.HasLevelResult(day.GetBalancing()) && (!ScoreSystem.HasLevelResult(node.GetBalancing()) || node.GetBalancing().levelNumber > day.GetBalancing().levelNumber))
+                    day = node;
+            }
+            // the nodes take no click while the map moves to the node it focuses on
+            if (!Host.RunUntil(() => Array.TrueForAll(day.GetComponentsInParent<CanvasGroup>(), g => g.interactable), 1200))
+                return false;
+            Print("the player clicks day " + day.GetBalancing().levelNumber);
+            Host.Click(day.transform.Find("Button").gameObject);
+            WorldMapLevelPopup popup = null;
+            if (!Host.RunUntil(() => popup = UnityEngine.Object.FindObjectOfType<WorldMapLevelPopup>(), 600))
+                return false;
+            Print("WorldMapLevelPopup open: day " + popup.transform.Find("levelNumberText").GetComponent<TMPro.TextMeshProUGUI>().text + "; the player clicks Play");
+            Host.Click(popup.transform.Find("Play").gameObject);
+            BuyUpgradeTabbedPopup shop = null;
+            if (!Host.RunUntil(() => shop = UnityEngine.Object.FindObjectOfType<BuyUpgradeTabbedPopup>(), 600))
+                return false;
+            Print("shop open (" + shop.transform.Find("currentLocationText").GetComponent<TMPro.TextMeshProUGUI>().text + "); the player clicks Play");
+            Host.Click(shop.transform.Find("Play").gameObject);
+            served.Clear();
+            return Host.RunUntil(() => { Play(); return LevelScheduler.Instance && LevelScheduler.Instance.GetResultPopup(); }, 3000) && ShowResult();
         }
 
         static readonly Dictionary<Customer, Station> served = new Dictionary<Customer, Station>();
@@ -83,7 +131,8 @@ namespace Example
                 stars++;
             // a node being unlocked plays its unlock animation
             bool unlocked = !node.transform.Find("lockedButton").gameObject.activeSelf || node.GetComponent<Animator>().enabled;
-            return string.Format("world map: day {0} {1}, {2} star(s)", node.GetBalancing().levelNumber, unlocked ? "open" : "locked", stars);
+            string state = node.transform.Find("paywallButton").gameObject.activeSelf ? "behind the paywall" : unlocked ? "open" : "locked";
+            return string.Format("world map: day {0} {1}, {2} star(s)", node.GetBalancing().levelNumber, state, stars);
         }
 
         static int Fail(string why)
@@ -134,6 +183,10 @@ namespace Example
             e.outroFinished.AddListener(() => Print("outroFinished"));
             e.levelLeft.AddListener(() => Print("levelLeft"));
             e.firstResultPlayed.AddListener(b => Print("firstResultPlayed " + b.name));
+            e.OnAdStarted.AddListener(b => Print("OnAdStarted " + b.name));
+            e.OnAdWatched.AddListener(() => Print("OnAdWatched"));
+            e.OnAdUnavailable.AddListener(b => Print("OnAdUnavailable " + (b ? b.name : "")));
+            e.OnPaywallShowed.AddListener(() => Print("OnPaywallShowed"));
         }
     }
 }
