@@ -13,6 +13,7 @@ namespace Example
         public static int Main(string[] args)
         {
             // Progress (PlayerPrefs) is kept in the engine's persistent data folder from one run to the next.
+            GameScenes.WithAds = true;
             GameScenes.Register();
             Trace();
             SceneManager.LoadScene(0);
@@ -62,7 +63,7 @@ namespace Example
 
         /// <summary>The player clicks the first open level that has no result yet (else the last open one), Play on
         /// its popup and Play in the shop that opens; the level is played to its result.</summary>
-        static bool PlayFromMap()
+        public static bool PlayFromMap()
         {
             WorldMapDayButton_UI day = null;
             foreach (var node in UnityEngine.Object.FindObjectsOfType<WorldMapDayButton_UI>())
@@ -76,7 +77,7 @@ namespace Example
             if (!Host.RunUntil(() => Array.TrueForAll(day.GetComponentsInParent<CanvasGroup>(), g => g.interactable), 1200))
                 return false;
             Print("the player clicks day " + day.GetBalancing().levelNumber);
-            Host.Click(day.transform.Find("Button").gameObject);
+            Host.Click(day.transform.Find("unlockedButton").gameObject);
             WorldMapLevelPopup popup = null;
             if (!Host.RunUntil(() => popup = UnityEngine.Object.FindObjectOfType<WorldMapLevelPopup>(), 600))
                 return false;

@@ -387,10 +387,12 @@ public class WorldMapDayButton_UI : ELRENORMono, IMagnifyable
 		}
 
 		// A level may still sit behind the paywall after its prerequisite is done, so it switches
-		// to the paywall look instead of unlocking.
+		// to the paywall look instead of unlocking, and gives back the chapter controls.
 		if (!IAPManager.IsLevelFree(balancing))
 		{
 			SetForPaywallLevel();
+			if (!MainScreenController.Instance.IsTutorialPlaying())
+				MainScreenController.Instance.SetInteractableChaptersControl(true);
 			yield break;
 		}
 
