@@ -67,12 +67,8 @@ namespace Example
         {
             WorldMapDayButton_UI day = null;
             foreach (var node in UnityEngine.Object.FindObjectsOfType<WorldMapDayButton_UI>())
-            {
-                if (!Describe(node).Contains(" open"))
-                    continue;
-                if (!day || ScoreSystem.HasLevelResult(day.GetBalancing()) && (!ScoreSystem.HasLevelResult(node.GetBalancing()) || node.GetBalancing().levelNumber > day.GetBalancing().levelNumber))
+                if (Describe(node).Contains(" open") && (!day || ScoreSystem.HasLevelResult(day.GetBalancing())))
                     day = node;
-            }
             // the nodes take no click while the map moves to the node it focuses on
             if (!Host.RunUntil(() => Array.TrueForAll(day.GetComponentsInParent<CanvasGroup>(), g => g.interactable), 1200))
                 return false;
@@ -184,10 +180,6 @@ namespace Example
             e.outroFinished.AddListener(() => Print("outroFinished"));
             e.levelLeft.AddListener(() => Print("levelLeft"));
             e.firstResultPlayed.AddListener(b => Print("firstResultPlayed " + b.name));
-            e.OnAdStarted.AddListener(b => Print("OnAdStarted " + b.name));
-            e.OnAdWatched.AddListener(() => Print("OnAdWatched"));
-            e.OnAdUnavailable.AddListener(b => Print("OnAdUnavailable " + (b ? b.name : "")));
-            e.OnPaywallShowed.AddListener(() => Print("OnPaywallShowed"));
         }
     }
 }
