@@ -118,7 +118,7 @@ namespace SearchMiniGame
             foreach (SearchableObject go in toFind)
             {
                 Vector2 directionToGo = (Vector2)(go.transform.position - detectionPointPosition);
-                // Squared distance, to skip a root per object; it is compared with nearest and
+                // Squared distance; it is compared with nearest and
                 // rooted once after the loop.
                 float distanceToGo = directionToGo.sqrMagnitude;
 
@@ -127,9 +127,7 @@ namespace SearchMiniGame
                     nearestDistance = distanceToGo;
                     nearestObject = go;
                 }
-                // Compares a squared distance with an unsquared product; with detectionDistance 1
-                // and factor 5, alpha reaches alphaAtDistance1 at squared distance 5.
-                var clampedIndicatorDistance = Mathf.Clamp01(distanceToGo / (detectionDistance * alphaDistanceDetectionFactor));
+                var clampedIndicatorDistance = Mathf.Clamp01(Mathf.Sqrt(distanceToGo) / (detectionDistance * alphaDistanceDetectionFactor));
                 var alpha = Mathf.Lerp(alphaAtDistance0, alphaAtDistance1, clampedIndicatorDistance);
                 go.indicator.SetAlpha(alpha);
             }
