@@ -208,9 +208,8 @@ public class AudioManager : MonoBehaviour {
 
     private void OnApplicationFocus(bool hasFocus)
     {
-        // Losing focus mutes the master; on regain the stored value is sent to the mixer without a
-        // decibel conversion.
-        float dbValue = !hasFocus? ValueToDecibel(0) : GetGlobalVolume();
+        // Losing focus mutes the master; on regain the stored value is sent to the mixer.
+        float dbValue = ValueToDecibel(!hasFocus? 0 : GetGlobalVolume());
         masterMixer.SetFloat(globalMasterVolumeParameter, dbValue);
     }
 
