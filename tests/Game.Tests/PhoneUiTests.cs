@@ -1,0 +1,148 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using ELRENOR;
+using Example;
+using LanriTec;
+using TMPro;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>The phone on the world map (example/): its app buttons open the apps' popups.</summary>
+    public class PhoneUiTests : GameTest
+    {
+        public override void Dispose()
+        {
+            GameEventSystem.UnregisterFromAllEvents(this);
+            base.Dispose();
+        }
+
+        static void Set(object target, string field, object value)
+        {
+            target.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(target, value);
+        }
+
+        static GameObject Child(GameObject parent, string name, params System.Type[] components)
+        {
+            return Host.CreateChild(parent.transform, name, components.Prepend(typeof(RectTransform)).ToArray());
+        }
+
+        static MainScreenController MainScreen()
+        {
+            PlayerData.SaveInt(GameStart.PLAYED_INTRO_KEY, 1);
+            GameScenes.Register();
+            SceneManager.LoadScene(0);
+            Assert.True(Host.RunUntil(() => MainScreenController.Instance, 600));
+            Host.RunSeconds(1);
+            return MainScreenController.Instance;
+        }
+
+        /// <summary>The app's button on the phone's home screen, loaded with the main screen.</summary>
+        static PhoneAppButton AppButton(PhonePopup.PhoneApp app)
+        {
+            PhoneAppButton appButton = null;
+            Host.Build(() =>
+            {
+                var go = new GameObject(app + "Button", typeof(RectTransform), typeof(Image));
+                var badge = Child(go, "Badge", typeof(CanvasGroup), typeof(TextMeshProUGUI)).AddComponent<NotificationCounter>();
+                Set(badge, "canvasGroup", badge.GetComponent<CanvasGroup>());
+                Set(badge, "countText", badge.GetComponent<TextMeshProUGUI>());
+                badge.gameObject.SetActive(false);
+                appButton = go.AddComponent<PhoneAppButton>();
+                Set(appButton, "appType", app);
+                Set(appButton, "button", go.AddComponent<Button>());
+                Set(appButton, "notifObject", badge);
+                Set(appButton, "lockObject", Child(go, "Lock"));
+                Set(appButton, "smallParticleVFX", Host.CreatePrefab("Particle", typeof(RectTransform)));
+                Set(appButton, "buttonAnimator", go.AddComponent<Animator>());
+            });
+            return appButton;
+        }
+
+        /// <summary>Snapgram's popup: a feed scrolled post by post, three in view, the centred one counting as the page.</summary>
+        static PhoneSnapgram SnapgramPopup()
+        {
+            using (Host.PrefabScope())
+            {
+                var go = new GameObject("PhoneSnapgram", typeof(RectTransform), typeof(CanvasGroup));
+                var popup = go.AddComponent<PhoneSnapgram>();
+                var post = new GameObject("Post", typeof(RectTransform), typeof(Image), typeof(Button));
+                var item = post.AddComponent<SnapgramPostItem>();
+                Set(item, "rect", post.GetComponent<RectTransform>());
+                Set(item, "pictureImage", Child(post, "Picture", typeof(Image)).GetComponent<Image>());
+                Set(item, "lockedGroup", Child(post, "Locked"));
+                Set(item, "button", post.GetComponent<Button>());
+                post.AddComponent<ScrollObject>().RectTransform = post.GetComponent<RectTransform>();
+                Set(popup, "snapgramPostPrefab", item);
+
+                var view = Child(go, "Scroll", typeof(ScrollRect));
+                var content = Child(view, "Content", typeof(GridLayoutGroup));
+                var scroll = view.AddComponent<HorizontalScroll>();
+                scroll.ScrollObjects = new List<ScrollObject>();
+                scroll.ScrollRect = view.GetComponent<ScrollRect>();
+                scroll.ScrollRect.content = content.GetComponent<RectTransform>();
+                scroll.Center = Child(view, "Center").GetComponent<RectTransform>();
+                scroll.Grid = content;
+                scroll.GridLayoutGroup = content.GetComponent<GridLayoutGroup>();
+                scroll.GridLayoutGroup.cellSize = new Vector2(300, 300);
+                scroll.DragRect = scroll.ScrollRect.content;
+                scroll.VisibleObjectsAmount = 1;
+                scroll.itemsRightWindowAmount = 2;
+                scroll.FocusOnBorder = true;
+                scroll.ScrollSpeed = 0.3f;
+                Set(popup, "scroll", scroll);
+                Set(popup, "postsContainer", scroll.DragRect);
+                Set(popup, "page", Child(go, "Page", typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>());
+                Set(popup, "sideMaskLeft", Child(go, "MaskLeft", typeof(Image)).GetComponent<Image>());
+                Set(popup, "sideMaskRight", Child(go, "MaskRight", typeof(Image)).GetComponent<Image>());
+                var zoom = Child(go, "Zoom", typeof(Image));
+                zoom.SetActive(false);
+                Set(popup, "zoomObject", zoom);
+                Set(popup, "zoomImage", zoom.GetComponent<Image>());
+                return popup;
+            }
+        }
+
+        [Fact]
+        public void SnapgramOpensFromThePhoneOnItsUnlockedPostsAndReadsThemAll()
+        {
+            var main = MainScreen();
+            var levels = Enumerable.Range(1, 4).Select(n => Host.CreateAsset<LevelBalancing>(b => b.levelNumber = n)).ToList();
+            SnapgramManager.Instance.GetAllPosts().AddRange(levels.Select(l => new SnapgramPostInfo { Level = l }));
+            GameEventSystem.Events.OnSnapgramPostUnlocked.Invoke(levels[1]);
+            GameEventSystem.Events.OnSnapgramPostUnlocked.Invoke(levels[2]);
+            PopupManager.popupList.PhoneSnapgramPopup = SnapgramPopup();
+            var button = AppButton(PhonePopup.PhoneApp.Snapgram);
+            Assert.Equal(2, button.NotificationCount);
+
+            main.OnSnapgramButtonPressed(button);
+            Host.RunSeconds(1);
+            Assert.Empty(Host.Exceptions);
+            var popup = Object.FindObjectOfType<PhoneSnapgram>();
+            Assert.True(popup && popup.isActiveAndEnabled);
+            var posts = popup.GetComponentsInChildren<SnapgramPostItem>();
+            Assert.Equal(new[] { false, true, true, false }, posts.Select(p => p.Unlocked));
+            Assert.Equal(new[] { true, false, false, true }, posts.Select(p => p.transform.Find("Locked").gameObject.activeSelf));
+            // the centred post is the page: the first and last posts are only seen beside another
+            Assert.Equal("2/2", popup.GetComponentsInChildren<TextMeshProUGUI>().Single(t => t.name == "Page").text);
+            Assert.Equal(0, button.NotificationCount);
+            Assert.Equal(0, AppButton(PhonePopup.PhoneApp.Snapgram).NotificationCount);
+
+            // a locked post does not zoom; an unlocked one does
+            var zoom = popup.transform.Find("Zoom").gameObject;
+            Host.Click(posts[0].gameObject);
+            Assert.False(zoom.activeSelf);
+            Host.Click(posts[1].gameObject);
+            Assert.True(zoom.activeSelf);
+
+            popup.Close();
+            Host.RunSeconds(1);
+            Assert.False(popup);
+            Assert.Empty(Host.Exceptions);
+        }
+    }
+}
