@@ -262,12 +262,11 @@ public class MainScreenController : ELRENORMono
             return;
         }
 
-        // Chapters wrap with the count fixed at 6 here, so Left from chapter 1 previews chapter 6
-        // and Right from chapter 6 previews chapter 1. OpenChapter wraps on chapters.Count, so the
-        // two agree only while the list holds six chapters.
+        // Chapters wrap as in OpenChapter, so Left from chapter 1 previews the last chapter and
+        // Right from the last chapter previews chapter 1.
         previewChapter = (currentPreviewType == PreviewType.Left
-            ? (currentChapter == 1 ? 6 : currentChapter - 1)
-            : (currentChapter == 6 ? 1 : currentChapter + 1));
+            ? (currentChapter == 1 ? chapters.Count : currentChapter - 1)
+            : (currentChapter == chapters.Count ? 1 : currentChapter + 1));
 
         RectTransform src2 = chapters[previewChapter - 1].LevelNodesContainer.GetComponent<RectTransform>();
         // Walking children from the last one down and calling SetAsFirstSibling on each keeps the

@@ -17,6 +17,7 @@ namespace Game.Tests
     {
         public override void Dispose()
         {
+            SceneManager.sceneLoaded -= AddChapter;
             GameEventSystem.UnregisterFromAllEvents(this);
             base.Dispose();
         }
@@ -39,6 +40,43 @@ namespace Game.Tests
             Assert.True(Host.RunUntil(() => MainScreenController.Instance, 600));
             Host.RunSeconds(1);
             return MainScreenController.Instance;
+        }
+
+        /// <summary>A second chapter on the world map, as a map of two chapters holds it.</summary>
+        static void AddChapter(Scene scene, LoadSceneMode mode)
+        {
+            var main = Object.FindObjectOfType<MainScreenController>();
+            if (!main)
+                return;
+            var chapters = (List<MainScreenController.ChapterInfo>)typeof(MainScreenController).GetField("chapters", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(main);
+            Host.Build(() =>
+            {
+                var chapter = new GameObject("Chapter2", typeof(RectTransform)).AddComponent<LevelNodesContainer>();
+                chapter.ChapterId = 2;
+                var hotel = new GameObject("Hotel2").AddComponent<HotelExterior>();
+                chapters.Add(new MainScreenController.ChapterInfo { LevelNodesContainer = chapter, hotelExterior = hotel, Colors = new List<Color> { Color.red } });
+            });
+        }
+
+        [Fact]
+        public void OverscrollingTheLevelNodesPreviewsThenOpensTheChapterBeside()
+        {
+            SceneManager.sceneLoaded += AddChapter;
+            var main = MainScreen();
+            var nodes = GameObject.Find("LevelNodes").GetComponent<ScrollRect>();
+            var days = nodes.content.GetComponentsInChildren<WorldMapDayButton_UI>();
+            Assert.Equal(2, days.Length);
+
+            // dragged past its start, the strip shows the chapter before: the first chapter's is the last one
+            nodes.horizontalNormalizedPosition = -0.1f;
+            Host.Step();
+            Assert.Empty(Host.Exceptions);
+            nodes.horizontalNormalizedPosition = -0.3f;
+            Host.RunSeconds(2);
+            Assert.Empty(Host.Exceptions);
+            Assert.Equal(2, main.CurrentChapter);
+            Assert.Empty(nodes.content.GetComponentsInChildren<WorldMapDayButton_UI>());
+            Assert.All(days, d => Assert.Equal("Chapter1", d.transform.parent.name));
         }
 
         /// <summary>The app's button on the phone's home screen, loaded with the main screen.</summary>
