@@ -9,6 +9,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
+using Name = TwinkleCorrespondent.TwinkleCorrespondentName;
 
 namespace Game.Tests
 {
@@ -143,6 +144,98 @@ namespace Game.Tests
                 Set(popup, "zoomImage", zoom.GetComponent<Image>());
                 return popup;
             }
+        }
+
+        static T Prefab<T>(string name, params string[] parts) where T : MonoBehaviour
+        {
+            using (Host.PrefabScope())
+            {
+                var go = new GameObject(name, typeof(RectTransform), typeof(Image), typeof(Button));
+                var c = go.AddComponent<T>();
+                foreach (var part in parts)
+                {
+                    var field = typeof(T).GetField(part, BindingFlags.NonPublic | BindingFlags.Instance);
+                    var type = field.FieldType;
+                    Set(c, part, type == typeof(Button) ? go.GetComponent<Button>() : type == typeof(GameObject) ? (object)Child(go, part) : Child(go, part, type).GetComponent(type));
+                }
+                return c;
+            }
+        }
+
+        /// <summary>Twinkle's popup: a tab per profile, the profile's chats and the chosen chat's messages.</summary>
+        static PhoneTwinkle TwinklePopup(params TwinkleCorrespondent[] profiles)
+        {
+            using (Host.PrefabScope())
+            {
+                var go = new GameObject("PhoneTwinkle", typeof(RectTransform), typeof(CanvasGroup));
+                var popup = go.AddComponent<PhoneTwinkle>();
+                Set(popup, "chatEntryPrefab", Prefab<PhoneTwinkleChatEntry>("Entry", "avatarImage", "nameText", "selectedObject", "button"));
+                foreach (var bubble in new[] { "sender", "receiver" })
+                    Set(popup, bubble + "MessagePrefab", Prefab<PhoneTwinkleMessageBubble>(bubble, "avatarImage", "senderNameText", "messageText"));
+                var messages = Child(go, "Messages", typeof(ScrollRect));
+                var content = Child(messages, "Content", typeof(ContentSizeFitter));
+                messages.GetComponent<ScrollRect>().content = content.GetComponent<RectTransform>();
+                Set(popup, "messagesScrollView", messages.GetComponent<ScrollRect>());
+                Set(popup, "messagesContent", content.GetComponent<RectTransform>());
+                Set(popup, "messagesScrollRect", messages.GetComponent<RectTransform>());
+                Set(popup, "chatsContent", Child(go, "Chats").GetComponent<RectTransform>());
+                foreach (var image in new[] { "profileAvatarImage", "messagesTopMask", "messagesBottomMask" })
+                    Set(popup, image, Child(go, image, typeof(Image)).GetComponent<Image>());
+                Set(popup, "profileNameText", Child(go, "ProfileName", typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>());
+                Set(popup, "availableProfiles", profiles.Select(p => new PhoneTwinkle.ProfileInfo { Correspondent = p }).ToList());
+                Set(popup, "profileTabs", profiles.Select(p =>
+                {
+                    var tab = Prefab<PhoneTwinkleProfileTab>("Tab" + p.Name, "avatarImage", "selectedObject", "lockObject", "notificationObject", "button");
+                    tab.transform.SetParent(go.transform, false);
+                    return tab;
+                }).ToList());
+                return popup;
+            }
+        }
+
+        static string Text(Component owner, string part)
+        {
+            return owner.transform.Find(part).GetComponent<TextMeshProUGUI>().text;
+        }
+
+        static TwinkleChat.TwinkleDialog Dialog(TwinkleCorrespondent other, params Name[] senders)
+        {
+            var messages = senders.Select((n, i) => new TwinkleChat.TwinkleDialog.TwinkleMessageInfo { Sender = n, TextLocKey = "message" + i }).ToList();
+            return new TwinkleChat.TwinkleDialog { OtherCorrespondent = other, Messages = messages };
+        }
+
+        [Fact]
+        public void TwinkleOpensOnTheUnlockedChatsOfItsFirstProfileWithTheirMessages()
+        {
+            var main = MainScreen();
+            var people = new[] { Name.Ella, Name.Charlie, Name.Sandra }.Select(n => Host.CreateAsset<TwinkleCorrespondent>(c => { c.Name = n; c.NameLocKey = n.ToString(); })).ToArray();
+            var chats = new List<TwinkleChat>
+            {
+                new TwinkleChat { Id = "a", HeroCorrespondent = people[0], Dialogs = new List<TwinkleChat.TwinkleDialog> { Dialog(people[1], Name.Ella, Name.Charlie) } },
+                new TwinkleChat { Id = "b", HeroCorrespondent = people[0], Dialogs = new List<TwinkleChat.TwinkleDialog> { Dialog(people[2], Name.Sandra) } },
+            };
+            Set(TwinkleManager.Instance, "chats", chats);
+            GameEventSystem.Events.OnTwinkleChatUnlocked.Invoke("a");
+            var read = new List<string>();
+            GameEventSystem.Events.twinkleAnalytics.AddListener(read.Add, this);
+            PopupManager.popupList.PhoneTwinklePopup = TwinklePopup(people[0], people[1]);
+            var button = AppButton(PhonePopup.PhoneApp.Twinkle);
+            Assert.Equal(1, button.NotificationCount);
+
+            main.OnTwinkleButtonPressed(button);
+            Host.RunSeconds(1);
+            Assert.Empty(Host.Exceptions);
+            var popup = Object.FindObjectOfType<PhoneTwinkle>();
+            Assert.True(popup && popup.isActiveAndEnabled);
+            // Ella's chat with Charlie, its messages in Ella's bubble then Charlie's; Sandra's chat is still locked
+            Assert.Equal(new[] { "Charlie" }, popup.GetComponentsInChildren<PhoneTwinkleChatEntry>().Select(e => Text(e, "nameText")));
+            Assert.Equal(new[] { "sender(Clone): Ella message0", "receiver(Clone): Charlie message1" },
+                popup.GetComponentsInChildren<PhoneTwinkleMessageBubble>().Select(b => b.name + ": " + Text(b, "senderNameText") + " " + Text(b, "messageText")));
+            Assert.Equal(new[] { "Charlie" }, read);
+            // Charlie heads no chat yet: his tab stays locked
+            Assert.Equal(new[] { true, false }, popup.GetComponentsInChildren<PhoneTwinkleProfileTab>().Select(t => t.GetComponent<Button>().interactable));
+            Assert.Equal(0, AppButton(PhonePopup.PhoneApp.Twinkle).NotificationCount);
+            Assert.False(TwinkleManager.Instance.HasNewChats(Name.Ella));
         }
 
         [Fact]
