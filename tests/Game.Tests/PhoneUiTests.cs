@@ -156,7 +156,10 @@ namespace Game.Tests
                 {
                     var field = typeof(T).GetField(part, BindingFlags.NonPublic | BindingFlags.Instance);
                     var type = field.FieldType;
-                    Set(c, part, type == typeof(Button) ? go.GetComponent<Button>() : type == typeof(GameObject) ? (object)Child(go, part) : Child(go, part, type).GetComponent(type));
+                    var child = type == typeof(Button) ? go : type == typeof(RectTransform) || type == typeof(GameObject) ? Child(go, part) : Child(go, part, type);
+                    Set(c, part, type == typeof(GameObject) ? (object)child : child.GetComponent(type));
+                    if (type == typeof(TierIcon))
+                        Set(child.GetComponent<TierIcon>(), "tierImage", child.AddComponent<Image>());
                 }
                 return c;
             }
@@ -236,6 +239,67 @@ namespace Game.Tests
             Assert.Equal(new[] { true, false }, popup.GetComponentsInChildren<PhoneTwinkleProfileTab>().Select(t => t.GetComponent<Button>().interactable));
             Assert.Equal(0, AppButton(PhonePopup.PhoneApp.Twinkle).NotificationCount);
             Assert.False(TwinkleManager.Instance.HasNewChats(Name.Ella));
+        }
+
+        /// <summary>Storybook's popup: one post at a time, a post per reputation tier.</summary>
+        static PhoneStorybook StorybookPopup()
+        {
+            using (Host.PrefabScope())
+            {
+                var go = new GameObject("PhoneStorybook", typeof(RectTransform), typeof(CanvasGroup));
+                var popup = go.AddComponent<PhoneStorybook>();
+                var post = Prefab<StorybookPostItem>("Post", "rect", "unlockedTierGroup", "lockedTierGroup", "cardElla", "ellaStatusText",
+                    "tierCurrentGroup", "tierNextGroup", "tierIconCurr", "tierIconNext", "tierTitleCurrText", "tierTitleNextText", "tierLikesCurrText",
+                    "tierLikesNextText", "gaugeFill", "gaugeKnob", "gaugeKnobStartPoint", "gaugeKnobEndPoint", "likesHolder", "likesText", "rewardGroup",
+                    "rewardLockedGroup", "rewardImage", "rewardImageBg", "rewardDescriptionText", "rewardTierTitleText", "gaugeParticles", "gaugeScalePulse", "rewardUnlockVfx");
+                Set(post, "rect", post.GetComponent<RectTransform>());
+                post.gameObject.AddComponent<FadeInOut>();
+                Set(popup, "storybookPostPrefab", post);
+                Set(popup, "postsContainer", Child(go, "Posts").GetComponent<RectTransform>());
+                Set(popup, "pageText", Child(go, "Page", typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>());
+                Set(popup, "grandTotalLikesText", Child(go, "Likes", typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>());
+                return popup;
+            }
+        }
+
+        static string Page(PhonePopup popup)
+        {
+            return Text(popup, "Page");
+        }
+
+        [Fact]
+        public void StorybookShowsThePostsOfTheCompletedTiersThenOpensOnTheLast()
+        {
+            var main = MainScreen();
+            var tiers = SmcManager.Instance.SmcSettings.SmcTiers;
+            tiers.Add(new SmcTier { Name = "Tier2", MaxScore = 300 });
+            tiers.Add(new SmcTier { Name = "Tier3", MaxScore = 600 });
+            StorybookManager.Instance.GetAllPosts().AddRange(Enumerable.Range(0, 3).Select(i => new StorybookPostInfo { SmcIndex = i }));
+            SmcManager.Instance.SmcScore = 700;
+            for (int i = 0; i < 3; i++)
+                GameEventSystem.Events.OnStorybookPostUnlocked.Invoke(string.Empty);
+            PopupManager.popupList.PhoneStorybookPopup = StorybookPopup();
+            var button = AppButton(PhonePopup.PhoneApp.Storybook);
+            Assert.Equal(3, button.NotificationCount);
+
+            // the first opening fills each post's likes in turn, up to the last
+            main.OnStorybookButtonPressed(button);
+            Host.RunSeconds(1);
+            var popup = Object.FindObjectOfType<PhoneStorybook>();
+            Assert.Equal("1/3", Page(popup));
+            Host.RunSeconds(12);
+            Assert.Empty(Host.Exceptions);
+            Assert.Equal("3/3", Page(popup));
+            Assert.Equal("700", Text(popup, "Likes"));
+            Assert.Equal(0, AppButton(PhonePopup.PhoneApp.Storybook).NotificationCount);
+            popup.Close();
+            Host.RunSeconds(1);
+
+            // all tiers completed, it opens again on the last post
+            main.OnStorybookButtonPressed(button);
+            Host.RunSeconds(1);
+            Assert.Equal("3/3", Page(Object.FindObjectOfType<PhoneStorybook>()));
+            Assert.Empty(Host.Exceptions);
         }
 
         [Fact]

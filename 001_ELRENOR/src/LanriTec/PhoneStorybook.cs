@@ -167,8 +167,7 @@ namespace LanriTec
 		}
 
 		/// <summary>
-		/// Returns the first post whose next tier is above currentLikes; when none is, returns 0,
-		/// not the last post.
+		/// Returns the first post whose next tier is above currentLikes; when none is, the last post.
 		/// </summary>
 		private int LastUnlockedPostItemIndex(int currentLikes)
 		{
@@ -179,7 +178,7 @@ namespace LanriTec
 					return i;
 				}
 			}
-			return 0;
+			return postItems.Count - 1;
 		}
 
 		private bool IsNewlyUnlockedPost()
