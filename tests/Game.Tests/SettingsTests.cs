@@ -77,7 +77,7 @@ namespace Game.Tests
             Assert.Equal(0f, Volume(mixer, Master));
             Assert.Empty(Host.Exceptions);
 
-            Application.Quit();
+            // the sliders' values are written at once: they are there when the game starts again
             Host.Reset();
             mixer = Audio();
             Assert.Equal(-20f, Volume(mixer, Music), 3);
