@@ -80,7 +80,7 @@ namespace Game.Tests
             Assert.All(days, d => Assert.Equal("Chapter1", d.transform.parent.name));
         }
 
-        /// <summary>The app's button on the phone's home screen, loaded with the main screen.</summary>
+        /// <summary>The app's button on the phone's home screen, loaded with the main screen, which it asks to open the app.</summary>
         static PhoneAppButton AppButton(PhonePopup.PhoneApp app)
         {
             PhoneAppButton appButton = null;
@@ -98,6 +98,7 @@ namespace Game.Tests
                 Set(appButton, "lockObject", Child(go, "Lock"));
                 Set(appButton, "smallParticleVFX", Host.CreatePrefab("Particle", typeof(RectTransform)));
                 Set(appButton, "buttonAnimator", go.AddComponent<Animator>());
+                Host.AddPersistentListener(go.GetComponent<Button>().onClick, MainScreenController.Instance, "On" + app + "ButtonPressed", appButton);
             });
             return appButton;
         }
@@ -210,7 +211,7 @@ namespace Game.Tests
         [Fact]
         public void TwinkleOpensOnTheUnlockedChatsOfItsFirstProfileWithTheirMessages()
         {
-            var main = MainScreen();
+            MainScreen();
             var people = new[] { Name.Ella, Name.Charlie, Name.Sandra }.Select(n => Host.CreateAsset<TwinkleCorrespondent>(c => { c.Name = n; c.NameLocKey = n.ToString(); })).ToArray();
             var chats = new List<TwinkleChat>
             {
@@ -225,7 +226,7 @@ namespace Game.Tests
             var button = AppButton(PhonePopup.PhoneApp.Twinkle);
             Assert.Equal(1, button.NotificationCount);
 
-            main.OnTwinkleButtonPressed(button);
+            Assert.True(Host.Click(button.gameObject));
             Host.RunSeconds(1);
             Assert.Empty(Host.Exceptions);
             var popup = Object.FindObjectOfType<PhoneTwinkle>();
@@ -270,7 +271,7 @@ namespace Game.Tests
         [Fact]
         public void StorybookShowsThePostsOfTheCompletedTiersThenOpensOnTheLast()
         {
-            var main = MainScreen();
+            MainScreen();
             var tiers = SmcManager.Instance.SmcSettings.SmcTiers;
             tiers.Add(new SmcTier { Name = "Tier2", MaxScore = 300 });
             tiers.Add(new SmcTier { Name = "Tier3", MaxScore = 600 });
@@ -283,7 +284,7 @@ namespace Game.Tests
             Assert.Equal(3, button.NotificationCount);
 
             // the first opening fills each post's likes in turn, up to the last
-            main.OnStorybookButtonPressed(button);
+            Assert.True(Host.Click(button.gameObject));
             Host.RunSeconds(1);
             var popup = Object.FindObjectOfType<PhoneStorybook>();
             Assert.Equal("1/3", Page(popup));
@@ -296,7 +297,7 @@ namespace Game.Tests
             Host.RunSeconds(1);
 
             // all tiers completed, it opens again on the last post
-            main.OnStorybookButtonPressed(button);
+            Assert.True(Host.Click(button.gameObject));
             Host.RunSeconds(1);
             Assert.Equal("3/3", Page(Object.FindObjectOfType<PhoneStorybook>()));
             Assert.Empty(Host.Exceptions);
@@ -305,16 +306,21 @@ namespace Game.Tests
         [Fact]
         public void SnapgramOpensFromThePhoneOnItsUnlockedPostsAndReadsThemAll()
         {
-            var main = MainScreen();
+            MainScreen();
             var levels = Enumerable.Range(1, 4).Select(n => Host.CreateAsset<LevelBalancing>(b => b.levelNumber = n)).ToList();
             SnapgramManager.Instance.GetAllPosts().AddRange(levels.Select(l => new SnapgramPostInfo { Level = l }));
+            PopupManager.popupList.PhoneSnapgramPopup = SnapgramPopup();
+            // no post unlocked yet: the app stays locked
+            Host.Click(AppButton(PhonePopup.PhoneApp.Snapgram).gameObject);
+            Host.RunSeconds(1);
+            Assert.False(Object.FindObjectOfType<PhoneSnapgram>());
+
             GameEventSystem.Events.OnSnapgramPostUnlocked.Invoke(levels[1]);
             GameEventSystem.Events.OnSnapgramPostUnlocked.Invoke(levels[2]);
-            PopupManager.popupList.PhoneSnapgramPopup = SnapgramPopup();
             var button = AppButton(PhonePopup.PhoneApp.Snapgram);
             Assert.Equal(2, button.NotificationCount);
 
-            main.OnSnapgramButtonPressed(button);
+            Assert.True(Host.Click(button.gameObject));
             Host.RunSeconds(1);
             Assert.Empty(Host.Exceptions);
             var popup = Object.FindObjectOfType<PhoneSnapgram>();
