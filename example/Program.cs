@@ -13,7 +13,6 @@ namespace Example
         public static int Main(string[] args)
         {
             // Progress (PlayerPrefs) is kept in the engine's persistent data folder from one run to the next.
-            GameScenes.WithAds = true;
             GameScenes.Register();
             Trace();
             SceneManager.LoadScene(0);

@@ -20,6 +20,12 @@ namespace Game.Tests
             Host.Reset();
         }
 
+        /// <summary>The game's AdsManager throws once in Awake, for AdMobData holds no ad ids; nothing else may throw.</summary>
+        protected static void AssertNoExceptionButTheAdEngines()
+        {
+            Assert.All(Host.Exceptions, e => Assert.Equal("Unexpected platform!", e.Message));
+        }
+
         public virtual void Dispose()
         {
             Host.Reset();

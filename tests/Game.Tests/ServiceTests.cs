@@ -32,7 +32,7 @@ namespace Game.Tests
             SceneManager.LoadScene(0);
 
             Assert.True(Host.RunUntil(() => LevelScheduler.Instance && LevelScheduler.Instance.GetResultPopup(), 3000));
-            Assert.Empty(Host.Exceptions);
+            AssertNoExceptionButTheAdEngines();
             // the second one, finding the desk taken, waits on the bench until the first one leaves it
             Assert.Equal(new[] { 2, 2, 0, 2, 1 }, new[] { angry, left, checkedOut, drops, benched });
             Assert.Equal(0, AutoSingleton<ScoreSystem>.Instance.GetScore());

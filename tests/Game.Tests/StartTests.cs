@@ -25,7 +25,7 @@ namespace Game.Tests
 
             Assert.True(Host.RunUntil(() => MainScreenController.Instance, 600));
             Host.RunSeconds(2);
-            Assert.Empty(Host.Exceptions);
+            AssertNoExceptionButTheAdEngines();
             Assert.Same(LevelsManifest.Instance.GetLocations()[0], Location.GetCurrentLocation());
             Assert.False(LevelScheduler.Instance);
             Assert.Equal("Closed", State(GameObject.Find("LoadingCanvas").GetComponent<Animator>()));
@@ -51,7 +51,7 @@ namespace Game.Tests
 
             Assert.True(Host.RunUntil(() => { Program.Play(); return LevelScheduler.Instance && LevelScheduler.Instance.GetResultPopup(); }, 3000));
             Host.RunSeconds(2);
-            Assert.Empty(Host.Exceptions);
+            AssertNoExceptionButTheAdEngines();
             Assert.True(introFinished && finished);
             var level = LevelScheduler.Instance.CurrentLevel;
             Assert.Equal(1, level.levelNumber);

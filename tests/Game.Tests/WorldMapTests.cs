@@ -19,7 +19,6 @@ namespace Game.Tests
         {
             GameEventSystem.UnregisterFromAllEvents(this);
             LevelScheduler.StopCurrentLevel();
-            GameScenes.WithAds = false;
             base.Dispose();
         }
 
@@ -37,7 +36,6 @@ namespace Game.Tests
         public void AReturningPlayerPlaysTheNextOpenDayFromTheMapToItsResultAndComesBackToTheMap()
         {
             PlayerData.SaveInt(GameStart.PLAYED_INTRO_KEY, 1);
-            GameScenes.WithAds = true;
             GameScenes.Register();
             SceneManager.LoadScene(0);
             Assert.True(Host.RunUntil(() => MainScreenController.Instance, 600));
@@ -87,7 +85,7 @@ namespace Game.Tests
             Host.RunSeconds(4);
             Assert.False(LevelScheduler.Instance);
             Assert.EndsWith("behind the paywall, 0 star(s)", Map()[1]);
-            Assert.Empty(Host.Exceptions);
+            AssertNoExceptionButTheAdEngines();
 
             // bought, it opens
             PellaNoTest_setFullGameUnlocked(true);
