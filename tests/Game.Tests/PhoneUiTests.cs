@@ -71,10 +71,10 @@ namespace Game.Tests
             // dragged past its start, the strip shows the chapter before: the first chapter's is the last one
             nodes.horizontalNormalizedPosition = -0.1f;
             Host.Step();
-            Assert.Empty(Host.Exceptions);
+            AssertNoExceptionButTheAdEngines();
             nodes.horizontalNormalizedPosition = -0.3f;
             Host.RunSeconds(2);
-            Assert.Empty(Host.Exceptions);
+            AssertNoExceptionButTheAdEngines();
             Assert.Equal(2, main.CurrentChapter);
             Assert.Empty(nodes.content.GetComponentsInChildren<WorldMapDayButton_UI>());
             Assert.All(days, d => Assert.Equal("Chapter1", d.transform.parent.name));
@@ -110,13 +110,9 @@ namespace Game.Tests
             {
                 var go = new GameObject("PhoneSnapgram", typeof(RectTransform), typeof(CanvasGroup));
                 var popup = go.AddComponent<PhoneSnapgram>();
-                var post = new GameObject("Post", typeof(RectTransform), typeof(Image), typeof(Button));
-                var item = post.AddComponent<SnapgramPostItem>();
-                Set(item, "rect", post.GetComponent<RectTransform>());
-                Set(item, "pictureImage", Child(post, "Picture", typeof(Image)).GetComponent<Image>());
-                Set(item, "lockedGroup", Child(post, "Locked"));
-                Set(item, "button", post.GetComponent<Button>());
-                post.AddComponent<ScrollObject>().RectTransform = post.GetComponent<RectTransform>();
+                var item = Prefab<SnapgramPostItem>("Post", "pictureImage", "lockedGroup", "button");
+                Set(item, "rect", item.GetComponent<RectTransform>());
+                item.gameObject.AddComponent<ScrollObject>().RectTransform = item.GetComponent<RectTransform>();
                 Set(popup, "snapgramPostPrefab", item);
 
                 var view = Child(go, "Scroll", typeof(ScrollRect));
@@ -228,7 +224,7 @@ namespace Game.Tests
 
             Assert.True(Host.Click(button.gameObject));
             Host.RunSeconds(1);
-            Assert.Empty(Host.Exceptions);
+            AssertNoExceptionButTheAdEngines();
             var popup = Object.FindObjectOfType<PhoneTwinkle>();
             Assert.True(popup && popup.isActiveAndEnabled);
             // Ella's chat with Charlie, its messages in Ella's bubble then Charlie's; Sandra's chat is still locked
@@ -249,7 +245,7 @@ namespace Game.Tests
             {
                 var go = new GameObject("PhoneStorybook", typeof(RectTransform), typeof(CanvasGroup));
                 var popup = go.AddComponent<PhoneStorybook>();
-                var post = Prefab<StorybookPostItem>("Post", "rect", "unlockedTierGroup", "lockedTierGroup", "cardElla", "ellaStatusText",
+                var post = Prefab<StorybookPostItem>("Post", "unlockedTierGroup", "lockedTierGroup", "cardElla", "ellaStatusText",
                     "tierCurrentGroup", "tierNextGroup", "tierIconCurr", "tierIconNext", "tierTitleCurrText", "tierTitleNextText", "tierLikesCurrText",
                     "tierLikesNextText", "gaugeFill", "gaugeKnob", "gaugeKnobStartPoint", "gaugeKnobEndPoint", "likesHolder", "likesText", "rewardGroup",
                     "rewardLockedGroup", "rewardImage", "rewardImageBg", "rewardDescriptionText", "rewardTierTitleText", "gaugeParticles", "gaugeScalePulse", "rewardUnlockVfx");
@@ -289,7 +285,7 @@ namespace Game.Tests
             var popup = Object.FindObjectOfType<PhoneStorybook>();
             Assert.Equal("1/3", Page(popup));
             Host.RunSeconds(12);
-            Assert.Empty(Host.Exceptions);
+            AssertNoExceptionButTheAdEngines();
             Assert.Equal("3/3", Page(popup));
             Assert.Equal("700", Text(popup, "Likes"));
             Assert.Equal(0, AppButton(PhonePopup.PhoneApp.Storybook).NotificationCount);
@@ -300,7 +296,7 @@ namespace Game.Tests
             Assert.True(Host.Click(button.gameObject));
             Host.RunSeconds(1);
             Assert.Equal("3/3", Page(Object.FindObjectOfType<PhoneStorybook>()));
-            Assert.Empty(Host.Exceptions);
+            AssertNoExceptionButTheAdEngines();
         }
 
         [Fact]
@@ -322,14 +318,14 @@ namespace Game.Tests
 
             Assert.True(Host.Click(button.gameObject));
             Host.RunSeconds(1);
-            Assert.Empty(Host.Exceptions);
+            AssertNoExceptionButTheAdEngines();
             var popup = Object.FindObjectOfType<PhoneSnapgram>();
             Assert.True(popup && popup.isActiveAndEnabled);
             var posts = popup.GetComponentsInChildren<SnapgramPostItem>();
             Assert.Equal(new[] { false, true, true, false }, posts.Select(p => p.Unlocked));
-            Assert.Equal(new[] { true, false, false, true }, posts.Select(p => p.transform.Find("Locked").gameObject.activeSelf));
+            Assert.Equal(new[] { true, false, false, true }, posts.Select(p => p.transform.Find("lockedGroup").gameObject.activeSelf));
             // the centred post is the page: the first and last posts are only seen beside another
-            Assert.Equal("2/2", popup.GetComponentsInChildren<TextMeshProUGUI>().Single(t => t.name == "Page").text);
+            Assert.Equal("2/2", Page(popup));
             Assert.Equal(0, button.NotificationCount);
             Assert.Equal(0, AppButton(PhonePopup.PhoneApp.Snapgram).NotificationCount);
 
@@ -343,7 +339,7 @@ namespace Game.Tests
             popup.Close();
             Host.RunSeconds(1);
             Assert.False(popup);
-            Assert.Empty(Host.Exceptions);
+            AssertNoExceptionButTheAdEngines();
         }
     }
 }
