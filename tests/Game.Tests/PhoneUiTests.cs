@@ -198,6 +198,16 @@ namespace Game.Tests
             return owner.transform.Find(part).GetComponent<TextMeshProUGUI>().text;
         }
 
+        static PhoneTwinkleChatEntry[] Entries(PhoneTwinkle popup)
+        {
+            return popup.GetComponentsInChildren<PhoneTwinkleChatEntry>();
+        }
+
+        static IEnumerable<string> Bubbles(PhoneTwinkle popup)
+        {
+            return popup.GetComponentsInChildren<PhoneTwinkleMessageBubble>().Select(b => b.name + ": " + Text(b, "senderNameText") + " " + Text(b, "messageText"));
+        }
+
         static TwinkleChat.TwinkleDialog Dialog(TwinkleCorrespondent other, params Name[] senders)
         {
             var messages = senders.Select((n, i) => new TwinkleChat.TwinkleDialog.TwinkleMessageInfo { Sender = n, TextLocKey = "message" + i }).ToList();
@@ -213,14 +223,16 @@ namespace Game.Tests
             {
                 new TwinkleChat { Id = "a", HeroCorrespondent = people[0], Dialogs = new List<TwinkleChat.TwinkleDialog> { Dialog(people[1], Name.Ella, Name.Charlie) } },
                 new TwinkleChat { Id = "b", HeroCorrespondent = people[0], Dialogs = new List<TwinkleChat.TwinkleDialog> { Dialog(people[2], Name.Sandra) } },
+                new TwinkleChat { Id = "c", HeroCorrespondent = people[1], Dialogs = new List<TwinkleChat.TwinkleDialog> { Dialog(people[2], Name.Charlie) } },
             };
             Set(TwinkleManager.Instance, "chats", chats);
             GameEventSystem.Events.OnTwinkleChatUnlocked.Invoke("a");
+            GameEventSystem.Events.OnTwinkleChatUnlocked.Invoke("c");
             var read = new List<string>();
             GameEventSystem.Events.twinkleAnalytics.AddListener(read.Add, this);
-            PopupManager.popupList.PhoneTwinklePopup = TwinklePopup(people[0], people[1]);
+            PopupManager.popupList.PhoneTwinklePopup = TwinklePopup(people);
             var button = AppButton(PhonePopup.PhoneApp.Twinkle);
-            Assert.Equal(1, button.NotificationCount);
+            Assert.Equal(2, button.NotificationCount);
 
             Assert.True(Host.Click(button.gameObject));
             Host.RunSeconds(1);
@@ -228,12 +240,22 @@ namespace Game.Tests
             var popup = Object.FindObjectOfType<PhoneTwinkle>();
             Assert.True(popup && popup.isActiveAndEnabled);
             // Ella's chat with Charlie, its messages in Ella's bubble then Charlie's; Sandra's chat is still locked
-            Assert.Equal(new[] { "Charlie" }, popup.GetComponentsInChildren<PhoneTwinkleChatEntry>().Select(e => Text(e, "nameText")));
-            Assert.Equal(new[] { "sender(Clone): Ella message0", "receiver(Clone): Charlie message1" },
-                popup.GetComponentsInChildren<PhoneTwinkleMessageBubble>().Select(b => b.name + ": " + Text(b, "senderNameText") + " " + Text(b, "messageText")));
+            Assert.Equal(new[] { "Charlie" }, Entries(popup).Select(e => Text(e, "nameText")));
+            Assert.Equal(new[] { "sender(Clone): Ella message0", "receiver(Clone): Charlie message1" }, Bubbles(popup));
             Assert.Equal(new[] { "Charlie" }, read);
-            // Charlie heads no chat yet: his tab stays locked
-            Assert.Equal(new[] { true, false }, popup.GetComponentsInChildren<PhoneTwinkleProfileTab>().Select(t => t.GetComponent<Button>().interactable));
+            // Sandra heads no chat yet: her tab stays locked
+            var tabs = popup.GetComponentsInChildren<PhoneTwinkleProfileTab>();
+            Assert.Equal(new[] { true, true, false }, tabs.Select(t => t.GetComponent<Button>().interactable));
+
+            // Charlie's tab: his chat with Ella (from his side) and his own with Sandra, the last one open
+            Host.Click(tabs[1].gameObject);
+            Host.RunSeconds(1);
+            Assert.Equal(new[] { "Ella", "Sandra" }, Entries(popup).Select(e => Text(e, "nameText")));
+            Assert.Equal(new[] { "sender(Clone): Charlie message0" }, Bubbles(popup));
+            Host.Click(Entries(popup)[0].gameObject);
+            Host.RunSeconds(1);
+            Assert.Equal(new[] { "receiver(Clone): Ella message0", "sender(Clone): Charlie message1" }, Bubbles(popup));
+            AssertNoExceptionButTheAdEngines();
             Assert.Equal(0, AppButton(PhonePopup.PhoneApp.Twinkle).NotificationCount);
             Assert.False(TwinkleManager.Instance.HasNewChats(Name.Ella));
         }
