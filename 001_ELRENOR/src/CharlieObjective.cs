@@ -90,7 +90,7 @@ public class CharlieObjective : BaseObjective
 
     protected override bool ShouldUpdate()
     {
-        return isCharlieAfk && base.ShouldUpdate();
+        return isCharlieAfk && !IsFinished && base.ShouldUpdate();
     }
 
     public override void End(bool success)

@@ -1,0 +1,154 @@
+using System.Collections.Generic;
+using ELRENOR;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>A level's objective, driven by the game's events, and what the score makes of its end.</summary>
+    public class ObjectiveTests : GameTest
+    {
+        readonly List<(BaseObjective objective, bool success)> ended = new List<(BaseObjective, bool)>();
+
+        public override void Dispose()
+        {
+            GameEventSystem.UnregisterFromAllEvents(this);
+            LevelScheduler.StopCurrentLevel();
+            base.Dispose();
+        }
+
+        /// <summary>A level holding the objective T (its gauge a popup prefab) with these settings.</summary>
+        T Play<T>(BaseObjectiveSettings settings, System.Action<T> setup = null) where T : BaseObjective
+        {
+            T objective = null;
+            Levels.Start(b => b.ObjectiveSettings = settings, () =>
+            {
+                new GameObject("ScoreSystem").AddComponent<ScoreSystem>();
+                objective = new GameObject(typeof(T).Name).AddComponent<T>();
+                Levels.Set(objective, "gauge", Gauge());
+                objective.progressEvents = new BaseObjective.ProgressEvent[0];
+                setup?.Invoke(objective);
+            });
+            using (GameEventSystem.Context(this))
+                GameEventSystem.Events.objectiveEnded.AddListener(o => ended.Add((o, o.IsSuccessfull)));
+            return objective;
+        }
+
+        static ObjectiveGauge Gauge()
+        {
+            var gauge = Host.CreatePrefab("Gauge", typeof(RectTransform), typeof(ObjectiveGauge));
+            var ui = gauge.GetComponent<ObjectiveGauge>();
+            Levels.Set(ui, "objectiveDescription", Host.CreateChild(gauge.transform, "Text", typeof(RectTransform), typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>());
+            Levels.Set(ui, "objectiveImage", Host.CreateChild(gauge.transform, "Icon", typeof(RectTransform), typeof(Image)).GetComponent<Image>());
+            Levels.Set(ui, "resultImage", Host.CreateChild(gauge.transform, "Result", typeof(RectTransform), typeof(Image)).GetComponent<Image>());
+            Levels.Set(ui, "bracket", Host.CreateChild(gauge.transform, "Bracket", typeof(RectTransform)));
+            ui.progressImage = Host.CreateChild(gauge.transform, "Fill", typeof(RectTransform), typeof(Image)).GetComponent<Image>();
+            return ui;
+        }
+
+        static int Score => AutoSingleton<ScoreSystem>.Instance.GetScore();
+
+        [Fact]
+        public void ServesInARowCountOnlyWholeChainsAndCompleteWithTheObjectiveBonus()
+        {
+            var objective = Play<ServeInARowObjective>(Host.CreateAsset<ServeInARowObjectiveSettings>(s => { s.ServesCount = 2; s.ServiceChainLength = 2; }));
+            Assert.Equal(2, objective.MaxCount);
+            Levels.Set(GameParameters.Instance, "serviceChainComboScore", new[] { 10, 20, 30, 40 });
+            var events = GameEventSystem.Events;
+            events.serviceChainCombo.Invoke(1);
+            events.serviceChainCombo.Invoke(2);
+            events.serviceChainCombo.Invoke(3);
+            Assert.Empty(ended);
+            int before = Score;
+            events.serviceChainCombo.Invoke(4);
+            Assert.Equal(new[] { (objective as BaseObjective, true) }, ended);
+            Assert.Equal(before + GameParameters.Instance.ScoreForServiceChainCombo(4) + objective.scoreForObjective, Score);
+            Assert.True(AutoSingleton<ScoreSystem>.Instance.HasCompletedObjective);
+            events.serviceChainCombo.Invoke(6);
+            Assert.Single(ended);
+            Assert.Empty(Host.Exceptions);
+        }
+
+        [Fact]
+        public void OnlyTheListedCocktailsCountTowardTheCreations()
+        {
+            var objective = Play<CreateCocktailsObjective>(Host.CreateAsset<CreateCocktailsObjectiveSettings>(s =>
+            {
+                s.creationsCount = 2;
+                s.coctailTypes.Add(CoctailController.CoctailType.RedIce);
+            }));
+            var created = GameEventSystem.Events.cocktailCreated;
+            created.Invoke(CoctailController.CoctailType.RedIce);
+            created.Invoke(CoctailController.CoctailType.GreenLime);
+            Assert.Empty(ended);
+            created.Invoke(CoctailController.CoctailType.RedIce);
+            Assert.Equal(new[] { (objective as BaseObjective, true) }, ended);
+            Assert.Equal(objective.scoreForObjective, Score);
+        }
+
+        [Fact]
+        public void KeepInStockFailsWhenAWatchedStockRunsOutWithoutTheBonus()
+        {
+            var objective = Play<KeepInStockObjective>(Host.CreateAsset<KeepInStockObjectiveSettings>(s => s.ProductButtonNames = new List<string> { "Limes" }));
+            var limes = new GameObject("Limes").AddComponent<ProductButton>();
+            var olives = new GameObject("Olives").AddComponent<ProductButton>();
+            limes.hasStock = olives.hasStock = true;
+            limes.maxQuantity = 5;
+            limes.CurrentQuantity = 1;
+            olives.CurrentQuantity = 0;
+            var consumed = GameEventSystem.Events.productButtonConsumed;
+            consumed.Invoke(limes);
+            consumed.Invoke(olives);
+            Assert.Empty(ended);
+            limes.CurrentQuantity = 0;
+            consumed.Invoke(limes);
+            Assert.Equal(new[] { (objective as BaseObjective, false) }, ended);
+            Assert.Equal(0, Score);
+            Assert.False(AutoSingleton<ScoreSystem>.Instance.HasCompletedObjective);
+        }
+
+        [Fact]
+        public void ScatteredItemsAreFoundOnceEachAndOnlyThoseGivenASprite()
+        {
+            var items = new List<GameButton>();
+            var objective = Play<CollectingScatteredItemsObjective>(Host.CreateAsset<CollectingScatteredItemsObjectiveSettings>(s =>
+                s.ItemsSprites = new List<Sprite> { Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), Vector2.zero), Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), Vector2.zero) }),
+                o =>
+                {
+                    for (int i = 0; i < 3; i++)
+                    {
+                        var item = new GameObject("Item" + i);
+                        item.AddComponent<SpriteRenderer>();
+                        items.Add(item.AddComponent<GameButton>());
+                    }
+                    Levels.Set(o, "scatteredObjects", items.GetRange(0, 3));
+                });
+            Assert.Equal(2, objective.MaxCount);
+            Assert.False(items[2].gameObject.activeSelf);
+            items[0].OnClicked();
+            Assert.False(items[0].gameObject.activeSelf);
+            Assert.Empty(ended);
+            items[1].OnClicked();
+            Assert.Equal(new[] { (objective as BaseObjective, true) }, ended);
+            Assert.Equal(objective.scoreForObjective, Score);
+        }
+
+        [Fact]
+        public void CharlieFailsWhenLeftAloneForTheCountdownAndHisReturnRestartsIt()
+        {
+            var objective = Play<CharlieObjective>(null, o => Levels.Set(o, "objectiveCountdownDuration", 2000));
+            Host.RunSeconds(1.5f);
+            GameEventSystem.Events.charlieAfkState.Invoke(false);
+            Host.RunSeconds(3);
+            GameEventSystem.Events.charlieAfkState.Invoke(true);
+            Host.RunSeconds(1.5f);
+            Assert.Empty(ended);
+            Host.RunSeconds(1);
+            Host.RunSeconds(1);
+            // it ends once, not again on every frame after the countdown
+            Assert.Equal(new[] { (objective as BaseObjective, false) }, ended);
+        }
+    }
+}
