@@ -89,15 +89,23 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void KeepInStockFailsWhenAWatchedStockRunsOutWithoutTheBonus()
+        public void KeepInStockFailsWhenAWatchedStockRunsOutAndOtherwiseSucceedsAtTheLevelEnd()
         {
-            var objective = Play<KeepInStockObjective>(Host.CreateAsset<KeepInStockObjectiveSettings>(s => s.ProductButtonNames = new List<string> { "Limes" }));
+            KeepInStockObjective other = null;
+            var objective = Play<KeepInStockObjective>(null, o =>
+            {
+                Levels.Set(o, "productButtonNamesToKeepInStock", new List<string> { "Limes" });
+                Levels.Set(o, "atLevelEnd", BaseObjective.AtLevelEnd.Succeed);
+                other = new GameObject("Other").AddComponent<KeepInStockObjective>();
+                Levels.Set(other, "productButtonNamesToKeepInStock", new List<string> { "Mint" });
+                Levels.Set(other, "atLevelEnd", BaseObjective.AtLevelEnd.Succeed);
+                other.progressEvents = new BaseObjective.ProgressEvent[0];
+            });
             var limes = new GameObject("Limes").AddComponent<ProductButton>();
             var olives = new GameObject("Olives").AddComponent<ProductButton>();
             limes.hasStock = olives.hasStock = true;
             limes.maxQuantity = 5;
             limes.CurrentQuantity = 1;
-            olives.CurrentQuantity = 0;
             var consumed = GameEventSystem.Events.productButtonConsumed;
             consumed.Invoke(limes);
             consumed.Invoke(olives);
@@ -107,6 +115,65 @@ namespace Game.Tests
             Assert.Equal(new[] { (objective as BaseObjective, false) }, ended);
             Assert.Equal(0, Score);
             Assert.False(AutoSingleton<ScoreSystem>.Instance.HasCompletedObjective);
+            // the level's end settles the other one only, with its bonus
+            GameEventSystem.Events.levelFinished.Invoke();
+            Assert.Equal(new[] { (objective as BaseObjective, false), (other, true) }, ended);
+            Assert.Equal(other.scoreForObjective, Score);
+            Assert.True(AutoSingleton<ScoreSystem>.Instance.HasCompletedObjective);
+        }
+
+        [Fact]
+        public void MolesCountOnlyWhenHitWhileShownAndTheLastHitCompletes()
+        {
+            var points = new List<Transform>();
+            var objective = Play<WhackAMoleObjective>(Host.CreateAsset<WhackAMoleObjectiveSettings>(s =>
+            {
+                s.ObjectsToHitCount = 2;
+                s.Objects = new List<WhackAMoleObjectiveSettings.WhackAMoleObjectInfo> { new WhackAMoleObjectiveSettings.WhackAMoleObjectInfo { AppearanceStartDelay = 500, AppearancesDelay = 1000, StayTime = 2000 } };
+            }), o =>
+            {
+                var mole = new GameObject("Mole");
+                mole.AddComponent<SpriteRenderer>();
+                mole.SetActive(false);
+                Levels.Set(o, "whackAMoleObjectPrefab", mole);
+                for (int i = 0; i < 2; i++)
+                {
+                    var point = new GameObject("Hole" + i);
+                    point.transform.position = new Vector3(i * 3, 0, 0);
+                    point.AddComponent<GameButton>().enabled = false;
+                    points.Add(point.transform);
+                }
+                Levels.Set(o, "objectsPoints", new List<Transform>(points));
+            });
+            GameButton Shown() => points.Find(p => p.GetComponent<GameButton>().enabled)?.GetComponent<GameButton>();
+            points[0].GetComponent<GameButton>().OnClicked();
+            Host.RunSeconds(0.6f);
+            var hole = Shown();
+            Assert.NotNull(hole);
+            hole.OnClicked();
+            Assert.Null(Shown());
+            hole.OnClicked();
+            Assert.Empty(ended);
+            Host.RunSeconds(1.1f);
+            Shown().OnClicked();
+            Assert.Equal(new[] { (objective as BaseObjective, true) }, ended);
+            Host.RunSeconds(3);
+            Assert.Null(Shown());
+            Assert.Empty(Host.Exceptions);
+        }
+
+        [Fact]
+        public void OnlyTheAskedProductServedCountsTowardTheServes()
+        {
+            Product tea = Host.CreateAsset<Product>(), coffee = Host.CreateAsset<Product>();
+            var objective = Play<ServeProductsObjective>(Host.CreateAsset<ServeObjectiveSettings>(s => { s.ServesCount = 2; s.product = tea; }));
+            var consumed = GameEventSystem.Events.inventoryProductConsumed;
+            consumed.Invoke(tea);
+            consumed.Invoke(coffee);
+            Assert.Empty(ended);
+            consumed.Invoke(tea);
+            consumed.Invoke(tea);
+            Assert.Equal(new[] { (objective as BaseObjective, true) }, ended);
         }
 
         [Fact]
