@@ -217,5 +217,50 @@ namespace Game.Tests
             // it ends once, not again on every frame after the countdown
             Assert.Equal(new[] { (objective as BaseObjective, false) }, ended);
         }
+
+        [Fact]
+        public void AnEmptiedItemsRestockIsHintedOnceDueUntilRestockedAndATutorialHintAtOnce()
+        {
+            GameObject pointer = null;
+            ProductButton limes = null;
+            RestockButton crate = null;
+            GameButton bell = null;
+            Levels.Start(null, () =>
+            {
+                Levels.Hero();
+                pointer = new GameObject("Pointer");
+                var hints = new GameObject("Hints");
+                Levels.Set(hints.AddComponent<HintManager>(), "hintPointer", pointer);
+                hints.AddComponent<RestockHint>();
+                hints.AddComponent<TutorialHint>();
+                limes = new GameObject("Limes").AddComponent<ProductButton>();
+                limes.hasStock = true;
+                limes.maxQuantity = limes.initialQuantity = 1;
+                limes.gameObject.AddComponent<SpriteRenderer>();
+                Levels.Set(limes, "materialControler", limes.gameObject.AddComponent<SimpleInstancedMaterialControl>());
+                crate = new GameObject("Crate").AddComponent<RestockButton>();
+                crate.transform.position = new Vector3(4, 0, 0);
+                crate.restock = new Restock { itemButtons = new List<ItemButton> { limes }, quantity = 1 };
+                bell = new GameObject("Bell").AddComponent<GameButton>();
+                bell.transform.position = new Vector3(-4, 0, 0);
+            });
+            limes.ConsumeItem();
+            Host.RunSeconds(GameParameters.Instance.restockHintAppearanceDelay / 1000f - 0.2f);
+            Assert.False(pointer.activeSelf);
+            Host.RunSeconds(0.3f);
+            Assert.True(pointer.activeSelf);
+            Assert.Equal(crate.transform.position, pointer.transform.position);
+            crate.restock.Execute();
+            Host.Step();
+            Assert.False(pointer.activeSelf);
+
+            GameEventSystem.Events.tutorialHintRequested.Invoke(bell);
+            Host.Step();
+            Assert.Equal(bell.transform.position, pointer.transform.position);
+            GameEventSystem.Events.tutorialHintCloseRequest.Invoke();
+            Host.Step();
+            Assert.False(pointer.activeSelf);
+            Assert.Empty(Host.Exceptions);
+        }
     }
 }
