@@ -219,6 +219,39 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void DataObjectivesEndByTheirTrackersRule()
+        {
+            Product tea = Host.CreateAsset<Product>(), coffee = Host.CreateAsset<Product>();
+            DataObjective stock = null;
+            var stars = Play<DataObjective>(null, o =>
+            {
+                o.tracker = Host.CreateAsset<ReachXStarsTracker>(t => Levels.Set(t, "maxCount", 2));
+                stock = new GameObject("Stock").AddComponent<DataObjective>();
+                stock.tracker = Host.CreateAsset<KeepStockedTracker>(t => Levels.Set(t, "sources", new[] { tea }));
+                stock.progressEvents = new BaseObjective.ProgressEvent[0];
+            });
+            var score = AutoSingleton<ScoreSystem>.Instance;
+            score.IncreaseScore(150);
+            Assert.Empty(ended);
+            score.IncreaseScore(60);
+            Assert.Equal(new[] { (stars as BaseObjective, true) }, ended);
+            Assert.Equal(210 + stars.scoreForObjective, score.GetScore());
+
+            ProductButton Emptied(Product p)
+            {
+                var b = new GameObject(p.name).AddComponent<ProductButton>();
+                b.hasStock = true;
+                b.loot = new LootObject { product = p };
+                return b;
+            }
+            GameEventSystem.Events.consumeItem.Invoke(Emptied(coffee));
+            Assert.Single(ended);
+            GameEventSystem.Events.consumeItem.Invoke(Emptied(tea));
+            GameEventSystem.Events.levelFinished.Invoke();
+            Assert.Equal(new[] { (stars as BaseObjective, true), (stock, false) }, ended);
+        }
+
+        [Fact]
         public void AnEmptiedItemsRestockIsHintedOnceDueUntilRestockedAndATutorialHintAtOnce()
         {
             GameObject pointer = null;
