@@ -219,6 +219,61 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void CharliesRestFailsWhenCutShortAndSucceedsAtTheLevelEndWhileItsGaugeHolds()
+        {
+            CharlieRestingObjective quick = null;
+            var slow = Play<CharlieRestingObjective>(null, o =>
+            {
+                Levels.Set(o, "objectiveCountdownDuration", 4000);
+                quick = new GameObject("Quick").AddComponent<CharlieRestingObjective>();
+                Levels.Set(quick, "gauge", Gauge());
+                Levels.Set(quick, "objectiveCountdownDuration", 1000);
+                quick.progressEvents = new BaseObjective.ProgressEvent[0];
+                foreach (var c in new[] { o, quick })
+                    Levels.Set(c, "atLevelEnd", BaseObjective.AtLevelEnd.Succeed);
+            });
+            Host.RunSeconds(1);
+            // the slow one's gauge is not full yet when Charlie stops resting: it fails; the quick one's is
+            GameEventSystem.Events.charlieAfkState.Invoke(false);
+            Assert.Equal(new[] { (slow as BaseObjective, false) }, ended);
+            Host.RunSeconds(0.5f);
+            GameEventSystem.Events.charlieAfkState.Invoke(true);
+            GameEventSystem.Events.levelFinished.Invoke();
+            Assert.Equal(new[] { (slow as BaseObjective, false), (quick, true) }, ended);
+            Assert.Equal(quick.scoreForObjective, Score);
+        }
+
+        [Fact]
+        public void HiddenObjectsShowAfterTheDelayAndAreFoundOnceEach()
+        {
+            var found = new List<Pointable>();
+            var objective = Play<HiddenObjectObjective>(null, o =>
+            {
+                for (int i = 0; i < 2; i++)
+                {
+                    var go = new GameObject("Hidden" + i);
+                    found.Add(go.AddComponent<Pointable>());
+                    go.SetActive(false);
+                }
+                Levels.Set(o, "objectsToFind", found.ToArray());
+                Levels.Set(o, "delay", 500);
+            });
+            int events = 0;
+            using (GameEventSystem.Context(this))
+                GameEventSystem.Events.hiddenObjectFound.AddListener(h => events++);
+            Assert.False(found[0].gameObject.activeSelf);
+            Host.RunSeconds(0.6f);
+            Assert.True(found[0].gameObject.activeSelf && found[1].gameObject.activeSelf);
+            found[1].TriggerOnClicked();
+            Assert.False(found[1].gameObject.activeSelf);
+            Assert.Same(found[1].gameObject, objective.lastHiddenFound);
+            Assert.Empty(ended);
+            found[0].TriggerOnClicked();
+            Assert.Equal(new[] { (objective as BaseObjective, true) }, ended);
+            Assert.Equal(2, events);
+        }
+
+        [Fact]
         public void DataObjectivesEndByTheirTrackersRule()
         {
             Product tea = Host.CreateAsset<Product>(), coffee = Host.CreateAsset<Product>();
