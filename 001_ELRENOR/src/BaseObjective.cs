@@ -207,7 +207,7 @@ public abstract class BaseObjective : GameButton
             {
                 progressEvents[i].OnReachedPercentage.Invoke();
             }
-            else if (dp == 0 && previousProgress != 0) // Current progress hit this limit exactly, prevent launching it for 0 progress. 
+            else if (dp == 0 && progress != 0) // Current progress hit this limit exactly, prevent launching it for 0 progress. 
             {
                 progressEvents[i].OnReachedPercentage.Invoke();
             }

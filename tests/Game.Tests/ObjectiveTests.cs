@@ -243,8 +243,18 @@ namespace Game.Tests
             Assert.Equal(quick.scoreForObjective, Score);
         }
 
+        readonly int[] reached = new int[2];
+
+        BaseObjective.ProgressEvent Reached(float percentage)
+        {
+            int i = percentage < 1 ? 0 : 1;
+            var e = new BaseObjective.ProgressEvent { percentage = percentage, OnReachedPercentage = new UnityEngine.Events.UnityEvent() };
+            e.OnReachedPercentage.AddListener(() => reached[i]++);
+            return e;
+        }
+
         [Fact]
-        public void HiddenObjectsShowAfterTheDelayAndAreFoundOnceEach()
+        public void HiddenObjectsShowAfterTheDelayAreFoundOnceEachAndFireTheProgressEventsReached()
         {
             var found = new List<Pointable>();
             var objective = Play<HiddenObjectObjective>(null, o =>
@@ -257,6 +267,7 @@ namespace Game.Tests
                 }
                 Levels.Set(o, "objectsToFind", found.ToArray());
                 Levels.Set(o, "delay", 500);
+                o.progressEvents = new[] { Reached(0.5f), Reached(1f) };
             });
             int events = 0;
             using (GameEventSystem.Context(this))
@@ -268,9 +279,12 @@ namespace Game.Tests
             Assert.False(found[1].gameObject.activeSelf);
             Assert.Same(found[1].gameObject, objective.lastHiddenFound);
             Assert.Empty(ended);
+            // the progress reached fires the event set at that percentage, the first step's too
+            Assert.Equal(new[] { 1, 0 }, reached);
             found[0].TriggerOnClicked();
             Assert.Equal(new[] { (objective as BaseObjective, true) }, ended);
             Assert.Equal(2, events);
+            Assert.Equal(new[] { 1, 1 }, reached);
         }
 
         [Fact]
