@@ -268,6 +268,7 @@ namespace Game.Tests
                 Levels.Set(o, "objectsToFind", found.ToArray());
                 Levels.Set(o, "delay", 500);
                 o.progressEvents = new[] { Reached(0.5f), Reached(1f) };
+                o.scoreForProgress = 10;
             });
             int events = 0;
             using (GameEventSystem.Context(this))
@@ -285,6 +286,8 @@ namespace Game.Tests
             Assert.Equal(new[] { (objective as BaseObjective, true) }, ended);
             Assert.Equal(2, events);
             Assert.Equal(new[] { 1, 1 }, reached);
+            // each step pays its progress points, the end its bonus
+            Assert.Equal(2 * 10 + objective.scoreForObjective, Score);
         }
 
         [Fact]
