@@ -129,9 +129,8 @@ public class EndOfShiftPopup : ResultScreenPopup
         int diamonds = PlayerData.LoadInt(challengeRewardKey, 0);
         diamondsText.text = diamonds.ToString();
 
-        // Adds the stored value every time a result with at least one star is shown, so a
-        // completed objective grants 1 diamond again on each replay.
-        GiveDiamondsToPlayer(diamonds);
+        // Adds the stored value when this run completed the objective.
+        GiveDiamondsToPlayer(AutoSingleton<ScoreSystem>.Instance.HasCompletedObjective ? diamonds : 0);
     }
 
     protected override IEnumerator FillScore()

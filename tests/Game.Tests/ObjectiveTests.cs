@@ -324,6 +324,36 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ALevelsObjectiveDiamondIsGrantedOnceAndNotAgainOnAReplayThatMissesIt()
+        {
+            // the example's first level, its scene holding an objective that succeeds at the level's end when asked
+            bool withObjective = true;
+            using (GameEventSystem.Context(this))
+                GameEventSystem.Events.levelLoaded.AddListener(l => Host.Build(() =>
+                {
+                    var o = new GameObject("Objective").AddComponent<KeepInStockObjective>();
+                    Levels.Set(o, "productButtonNamesToKeepInStock", new List<string>());
+                    Levels.Set(o, "atLevelEnd", withObjective ? BaseObjective.AtLevelEnd.Succeed : BaseObjective.AtLevelEnd.Fail);
+                    o.progressEvents = new BaseObjective.ProgressEvent[0];
+                }));
+            Example.GameScenes.Register();
+            UnityEngine.SceneManagement.SceneManager.LoadScene(0);
+            LevelScheduler played = null;
+            for (int run = 1; run <= 2; run++)
+            {
+                Assert.True(Host.RunUntil(() => { Example.Program.Play(); return LevelScheduler.Instance && LevelScheduler.Instance != played && LevelScheduler.Instance.GetResultPopup(); }, 3000));
+                Host.RunSeconds(2);
+                Assert.Equal(run == 1, AutoSingleton<ScoreSystem>.Instance.HasCompletedObjective);
+                Assert.Equal(3, AutoSingleton<ScoreSystem>.Instance.GetStarsReached());
+                Assert.Equal(1, PlayerData.LoadInt("PlayerDiamonds", 0));
+                withObjective = false;
+                played = LevelScheduler.Instance;
+                LevelScheduler.RestartLevel();
+            }
+            Assert.Empty(Host.Exceptions);
+        }
+
+        [Fact]
         public void AnEmptiedItemsRestockIsHintedOnceDueUntilRestockedAndATutorialHintAtOnce()
         {
             GameObject pointer = null;
