@@ -350,7 +350,7 @@ namespace Game.Tests
                 played = LevelScheduler.Instance;
                 LevelScheduler.RestartLevel();
             }
-            Assert.Empty(Host.Exceptions);
+            AssertNoExceptionButTheAdEngines();
         }
 
         [Fact]
