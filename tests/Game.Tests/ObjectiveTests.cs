@@ -324,7 +324,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ALevelsObjectiveDiamondIsGrantedOnceAndNotAgainOnAReplayThatMissesIt()
+        public void ALevelsObjectiveDiamondIsGrantedWhenCompletedAndNotOnAReplayThatMissesIt()
         {
             // the example's first level, its scene holding an objective that succeeds at the level's end when asked
             bool withObjective = true;
