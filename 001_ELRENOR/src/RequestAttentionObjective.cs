@@ -208,7 +208,7 @@ public class RequestAttentionObjective : BaseObjective
 			yield return wait;
 			var spentTime = LevelScheduler.levelTime - startTime;
 			// Linear drain: with emptyTime 10000, attention is 0.5 after 5000 ms of level time.
-			Attention = (1 - (spentTime / emptyTime));
+			Attention = (1 - (1f * spentTime / emptyTime));
 		}
 
 		Attention = 0;

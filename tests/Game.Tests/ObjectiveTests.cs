@@ -397,5 +397,70 @@ namespace Game.Tests
             Assert.False(pointer.activeSelf);
             Assert.Empty(Host.Exceptions);
         }
+
+        [Fact]
+        public void TheHeroMovingFillsTheGaugeAStopHoldsItAWhileAndStandingStillEmptiesItToAFailure()
+        {
+            var objective = Play<HeroMovingObjective>(null, o => Levels.Set(o, "objectiveCountdownDuration", 2000));
+            var events = GameEventSystem.Events;
+            Host.RunSeconds(1);
+            events.heroStartsMoving.Invoke(null);
+            Host.RunSeconds(0.5f);
+            // the gauge stands at 0.75; after a stop it holds for the stay time, then drains in 1.5 s
+            events.heroStoppedMoving.Invoke(null);
+            Host.RunSeconds(2 + 1.4f);
+            Assert.Empty(ended);
+            Host.RunSeconds(0.2f);
+            Assert.Equal(new[] { (objective as BaseObjective, false) }, ended);
+        }
+
+        /// <summary>A point of the anchor, offset from its owner on the screen, as the editor's anchor tool adds it.</summary>
+        static void Point(MonoBehaviour owner, AnchorReference reference, string field, Vector2 offset)
+        {
+            var point = new AnchorPoint();
+            point.ScreenOffset = offset;
+            reference.Add(owner, point, field);
+        }
+
+        /// <summary>A level with the hero, whose work gauge is a prefab, and a friend whose attention the objective T asks.</summary>
+        static T WithReceiver<T>(T o) where T : BaseObjective
+        {
+            var friend = new GameObject("Friend");
+            friend.AddComponent<Character>();
+            Levels.Set(o, "receiver", friend.AddComponent<CinematicCharacter>());
+            friend.GetComponent<CinematicCharacter>().materialControlers = new SimpleInstancedMaterialControl[0];
+            return o;
+        }
+
+        [Fact]
+        public void AttentionDrainsOverItsTimeTheHerosWorkRestoresItAndWhatIsLeftAtTheLevelEndSucceeds()
+        {
+            RequestAttentionObjective other = null;
+            var objective = Play<RequestAttentionObjective>(null, o =>
+            {
+                Levels.Hero();
+                new GameObject("BalloonManager").AddComponent<BalloonManager>();
+                GameParameters.Instance.workGauge = Host.CreatePrefab("WorkGauge", typeof(RectTransform), typeof(WorkGauge)).GetComponent<WorkGauge>();
+                Levels.Set(GameParameters.Instance.workGauge, "progressImage", Host.CreateChild(GameParameters.Instance.workGauge.transform, "Fill", typeof(RectTransform), typeof(Image)).GetComponent<Image>());
+                other = WithReceiver(new GameObject("Other").AddComponent<RequestAttentionObjective>());
+                other.progressEvents = new BaseObjective.ProgressEvent[0];
+                foreach (var r in new[] { WithReceiver(o), other })
+                {
+                    Levels.Set(r, "emptyTime", 4000);
+                    r.workAnimation = new TimedAnimation { duration = 500 };
+                    Point(r, r.heroPoints, nameof(r.heroPoints), new Vector2(2, 0));
+                }
+            });
+            Image Fill(RequestAttentionObjective r) => r.GetComponentInChildren<WorkGauge>(true).GetComponentInChildren<Image>(true);
+            Host.RunSeconds(1 + 2);
+            Assert.InRange(Fill(objective).fillAmount, 0.4f, 0.6f);
+            objective.OnClicked();
+            Assert.True(Host.RunUntil(() => Fill(objective).fillAmount == 1, 600));
+            Host.RunSeconds(1 + 2);
+            Assert.Equal(new[] { (other as BaseObjective, false) }, ended);
+            GameEventSystem.Events.levelFinished.Invoke();
+            Assert.Equal(new[] { (other as BaseObjective, false), (objective, true) }, ended);
+            Assert.Empty(Host.Exceptions);
+        }
     }
 }
