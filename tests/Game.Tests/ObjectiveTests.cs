@@ -462,5 +462,59 @@ namespace Game.Tests
             Assert.Equal(new[] { (other as BaseObjective, false), (objective, true) }, ended);
             Assert.Empty(Host.Exceptions);
         }
+
+        /// <summary>The balloon manager, its objective balloon a prefab whose "Close" destroys it with its canvas.</summary>
+        static void Balloons()
+        {
+            var balloon = Host.CreatePrefab("ObjectiveBalloon", typeof(RectTransform), typeof(ObjectiveBallon));
+            var c = new AnimatorController();
+            foreach (var trigger in new[] { "Open", "Close" })
+                c.AddParameter(trigger, AnimatorControllerParameterType.Trigger);
+            var open = c.AddState("Open", 0.3f);
+            open.AddTransition(c.AddState("Close", 0.3f, ScriptableObject.CreateInstance<BalloonDestroyedState>()), "Close").destination.AddExitTransition();
+            balloon.AddComponent<Animator>().runtimeAnimatorController = c;
+            Host.RegisterResource("Parameters/BalloonParameters", Host.CreateAsset<BalloonParameters>(p => p.objectiveBallonPrefab = balloon.GetComponent<ObjectiveBallon>()));
+            new GameObject("BalloonManager").AddComponent<BalloonManager>();
+        }
+
+        [Fact]
+        public void AStoryAskedByItsBalloonIsToldByTheHeroAndTheLastOneCompletes()
+        {
+            var story = Host.CreateAsset<UnityEngine.Timeline.TimelineAsset>();
+            story.CreateTrack<UnityEngine.Timeline.ActivationTrack>(null, "Show").CreateClip<UnityEngine.Timeline.ActivationPlayableAsset>().duration = 1;
+            var objective = Play<TellStoryObjective>(null, o =>
+            {
+                Levels.Location.levels[0].balancing.serviceDuration = 6000;
+                Levels.Hero();
+                Balloons();
+                o.pointable = o.gameObject.AddComponent<Pointable>();
+                o.appearances = new MultipleAppearanceParameters { Count = 2 };
+                Levels.Set(o.appearances, "appearanceRandomTimeShift", 0);
+                var director = o.GetComponent<UnityEngine.Playables.PlayableDirector>();
+                director.extrapolationMode = UnityEngine.Playables.DirectorWrapMode.None;
+                Levels.Set(o, "director", director);
+                Levels.Set(o, "cinematics", new UnityEngine.Playables.PlayableAsset[] { story });
+                Point(o, o.balloonPoint, nameof(o.balloonPoint), new Vector2(0, 2));
+                Point(o, o.heroPoints, nameof(o.heroPoints), new Vector2(2, 0));
+            });
+            int told = 0;
+            using (GameEventSystem.Context(this))
+                GameEventSystem.Events.tellStoryFinished.AddListener(() => told++);
+            // the stories are asked at a third and two thirds of the shift
+            Host.RunSeconds(1.9f);
+            Assert.Null(Object.FindObjectOfType<ObjectiveBallon>());
+            Host.RunSeconds(0.2f);
+            Object.FindObjectOfType<ObjectiveBallon>().OnClic();
+            Assert.True(Host.RunUntil(() => told == 1, 600));
+            Assert.Null(Object.FindObjectOfType<ObjectiveBallon>());
+            Assert.True(Host.RunUntil(() => Object.FindObjectOfType<ObjectiveBallon>(), 600));
+            Assert.Empty(ended);
+            // the second is asked, and a click on the teller tells it too: the last one completes
+            objective.OnClicked();
+            Assert.True(Host.RunUntil(() => ended.Count > 0, 600));
+            Assert.Equal(new[] { (objective as BaseObjective, true) }, ended);
+            Assert.Equal(2, told);
+            Assert.Empty(Host.Exceptions);
+        }
     }
 }
