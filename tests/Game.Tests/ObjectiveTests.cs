@@ -464,9 +464,10 @@ namespace Game.Tests
         }
 
         /// <summary>The balloon manager, its objective balloon a prefab whose "Close" destroys it with its canvas.</summary>
-        static void Balloons()
+        static ObjectiveBallon Balloons()
         {
             var balloon = Host.CreatePrefab("ObjectiveBalloon", typeof(RectTransform), typeof(ObjectiveBallon));
+            Levels.Set(balloon.GetComponent<ObjectiveBallon>(), "fillerImage", Host.CreateChild(balloon.transform, "Fill", typeof(RectTransform), typeof(Image)).GetComponent<Image>());
             var c = new AnimatorController();
             foreach (var trigger in new[] { "Open", "Close" })
                 c.AddParameter(trigger, AnimatorControllerParameterType.Trigger);
@@ -475,6 +476,7 @@ namespace Game.Tests
             balloon.AddComponent<Animator>().runtimeAnimatorController = c;
             Host.RegisterResource("Parameters/BalloonParameters", Host.CreateAsset<BalloonParameters>(p => p.objectiveBallonPrefab = balloon.GetComponent<ObjectiveBallon>()));
             new GameObject("BalloonManager").AddComponent<BalloonManager>();
+            return balloon.GetComponent<ObjectiveBallon>();
         }
 
         [Fact]
@@ -514,6 +516,53 @@ namespace Game.Tests
             Assert.True(Host.RunUntil(() => ended.Count > 0, 600));
             Assert.Equal(new[] { (objective as BaseObjective, true) }, ended);
             Assert.Equal(2, told);
+            Assert.Empty(Host.Exceptions);
+        }
+
+        [Fact]
+        public void ThePetAsksNowAndThenAndEachTimeTheHeroEntertainsItWhileItAsksCountsAStep()
+        {
+            var objective = Play<EntertainPetObjective>(Host.CreateAsset<ServeObjectiveSettings>(s => s.ServesCount = 2), o =>
+            {
+                Levels.Hero();
+                Levels.Set(o, "BalloonPrefab", Balloons());
+                Levels.Set(o, "canvas", new GameObject("Canvas").transform);
+                Levels.Set(o, "petAnimator", new GameObject("Pet").AddComponent<Animator>());
+                Levels.Set(o, "startDelay", 500);
+                Levels.Set(o, "warningBalloonAppearDelay", 1000);
+                Levels.Set(o, "warningBalloonDuration", 2000);
+                o.workAnimation = new TimedAnimation { duration = 500 };
+                Point(o, o.balloonPoint, nameof(o.balloonPoint), new Vector2(0, 2));
+                Point(o, o.heroPoints, nameof(o.heroPoints), new Vector2(2, 0));
+            });
+            int clicks = 0, progress = 0;
+            using (GameEventSystem.Context(this))
+            {
+                GameEventSystem.Events.objectiveClicked.AddListener(o => clicks++);
+                GameEventSystem.Events.objectiveProgress.AddListener(o => progress++);
+            }
+            bool Asks() => Object.FindObjectOfType<ObjectiveBallon>();
+            Host.RunSeconds(1.4f);
+            objective.OnClicked();
+            Assert.False(Asks());
+            Host.RunSeconds(0.2f);
+            Assert.True(Asks());
+            // left alone it stops asking after the balloon's time, and asks again later
+            Host.RunSeconds(2.4f);
+            Assert.False(Asks());
+            Assert.Equal(0, clicks);
+            Host.RunSeconds(0.7f);
+            Assert.True(Asks());
+            // each time the hero entertains it counts a step, the last completes
+            for (int step = 1; step <= 2; step++)
+            {
+                Assert.Empty(ended);
+                Assert.True(Host.RunUntil(Asks, 600));
+                objective.OnClicked();
+                Assert.True(Host.RunUntil(() => progress == step, 600));
+            }
+            Assert.Equal(new[] { (objective as BaseObjective, true) }, ended);
+            Assert.Equal(2, clicks);
             Assert.Empty(Host.Exceptions);
         }
     }
