@@ -422,6 +422,13 @@ namespace Game.Tests
             reference.Add(owner, point, field);
         }
 
+        /// <summary>The work gauge a worked-on objective shows, a prefab of the game's parameters.</summary>
+        static void WorkGauge()
+        {
+            var gauge = GameParameters.Instance.workGauge = Host.CreatePrefab("WorkGauge", typeof(RectTransform), typeof(WorkGauge)).GetComponent<WorkGauge>();
+            Levels.Set(gauge, "progressImage", Host.CreateChild(gauge.transform, "Fill", typeof(RectTransform), typeof(Image)).GetComponent<Image>());
+        }
+
         /// <summary>A level with the hero, whose work gauge is a prefab, and a friend whose attention the objective T asks.</summary>
         static T WithReceiver<T>(T o) where T : BaseObjective
         {
@@ -440,8 +447,7 @@ namespace Game.Tests
             {
                 Levels.Hero();
                 new GameObject("BalloonManager").AddComponent<BalloonManager>();
-                GameParameters.Instance.workGauge = Host.CreatePrefab("WorkGauge", typeof(RectTransform), typeof(WorkGauge)).GetComponent<WorkGauge>();
-                Levels.Set(GameParameters.Instance.workGauge, "progressImage", Host.CreateChild(GameParameters.Instance.workGauge.transform, "Fill", typeof(RectTransform), typeof(Image)).GetComponent<Image>());
+                WorkGauge();
                 other = WithReceiver(new GameObject("Other").AddComponent<RequestAttentionObjective>());
                 other.progressEvents = new BaseObjective.ProgressEvent[0];
                 foreach (var r in new[] { WithReceiver(o), other })
@@ -563,6 +569,42 @@ namespace Game.Tests
             }
             Assert.Equal(new[] { (objective as BaseObjective, true) }, ended);
             Assert.Equal(2, clicks);
+            Assert.Empty(Host.Exceptions);
+        }
+
+        [Fact]
+        public void AFixAskedByItsBalloonIsWorkedThroughItsStatesByTheHeroAndCompletesWhenDone()
+        {
+            var states = new GameObject[3];
+            var objective = Play<FixCreateObjective>(null, o =>
+            {
+                Levels.Hero();
+                Balloons();
+                WorkGauge();
+                for (int i = 0; i < states.Length; i++)
+                    states[i] = new GameObject("State" + i);
+                Levels.Set(o, "states", states);
+                Levels.Set(o, "workDuration", 2000);
+                Point(o, o.balloonPoint, nameof(o.balloonPoint), new Vector2(0, 2));
+                Point(o, o.heroPoints, nameof(o.heroPoints), new Vector2(2, 0));
+            });
+            int clicks = 0;
+            using (GameEventSystem.Context(this))
+                GameEventSystem.Events.objectiveClicked.AddListener(o => clicks++);
+            // asked after its start delay: a click before its balloon does nothing
+            objective.Clicked();
+            Host.RunSeconds(1.5f);
+            Assert.Equal(0, clicks);
+            Assert.NotNull(Object.FindObjectOfType<ObjectiveBallon>());
+            Assert.True(states[0].activeSelf && !states[1].activeSelf);
+            objective.Clicked();
+            Assert.True(Host.RunUntil(() => states[1].activeSelf, 600));
+            Assert.Null(Object.FindObjectOfType<ObjectiveBallon>());
+            Assert.False(states[0].activeSelf);
+            Assert.Empty(ended);
+            Assert.True(Host.RunUntil(() => ended.Count > 0, 600));
+            Assert.Equal(new[] { (objective as BaseObjective, true) }, ended);
+            Assert.Equal(new[] { false, false, true }, System.Array.ConvertAll(states, g => g.activeSelf));
             Assert.Empty(Host.Exceptions);
         }
     }
