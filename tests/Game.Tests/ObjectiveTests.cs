@@ -429,14 +429,14 @@ namespace Game.Tests
             Levels.Set(gauge, "progressImage", Host.CreateChild(gauge.transform, "Fill", typeof(RectTransform), typeof(Image)).GetComponent<Image>());
         }
 
-        /// <summary>A level with the hero, whose work gauge is a prefab, and a friend whose attention the objective T asks.</summary>
-        static T WithReceiver<T>(T o) where T : BaseObjective
+        /// <summary>A friend in the level, a cinematic character whose attention an objective asks.</summary>
+        static CinematicCharacter Friend()
         {
             var friend = new GameObject("Friend");
-            friend.AddComponent<Character>();
-            Levels.Set(o, "receiver", friend.AddComponent<CinematicCharacter>());
-            friend.GetComponent<CinematicCharacter>().materialControlers = new SimpleInstancedMaterialControl[0];
-            return o;
+            Levels.Set(friend.AddComponent<Character>(), "balloonAnchor", new GameObject("BalloonAnchor").transform);
+            var c = friend.AddComponent<CinematicCharacter>();
+            c.materialControlers = new SimpleInstancedMaterialControl[0];
+            return c;
         }
 
         [Fact]
@@ -448,10 +448,11 @@ namespace Game.Tests
                 Levels.Hero();
                 new GameObject("BalloonManager").AddComponent<BalloonManager>();
                 WorkGauge();
-                other = WithReceiver(new GameObject("Other").AddComponent<RequestAttentionObjective>());
+                other = new GameObject("Other").AddComponent<RequestAttentionObjective>();
                 other.progressEvents = new BaseObjective.ProgressEvent[0];
-                foreach (var r in new[] { WithReceiver(o), other })
+                foreach (var r in new[] { o, other })
                 {
+                    Levels.Set(r, "receiver", Friend());
                     Levels.Set(r, "emptyTime", 4000);
                     r.workAnimation = new TimedAnimation { duration = 500 };
                     Point(r, r.heroPoints, nameof(r.heroPoints), new Vector2(2, 0));
@@ -605,6 +606,45 @@ namespace Game.Tests
             Assert.True(Host.RunUntil(() => ended.Count > 0, 600));
             Assert.Equal(new[] { (objective as BaseObjective, true) }, ended);
             Assert.Equal(new[] { false, false, true }, System.Array.ConvertAll(states, g => g.activeSelf));
+            Assert.Empty(Host.Exceptions);
+        }
+
+        [Fact]
+        public void ARunawayCaughtByTheHeroComesBackAndCountsAndOneThatGetsAwayFails()
+        {
+            CinematicCharacter kid = null;
+            var objective = Play<StayAlertObjective>(null, o =>
+            {
+                Levels.Hero();
+                Balloons();
+                Levels.Set(o, "character", kid = Friend());
+                var floor = new GameObject("Floor");
+                floor.transform.position = new Vector3(0, -6, 0);
+                floor.AddComponent<UnityEngine.AI.NavMeshSurface>().BuildNavMesh();
+                new GameObject("Hitbox", typeof(DynamicPointable)).transform.SetParent(kid.transform);
+                Levels.Set(o, "maxCount", 2);
+                Levels.Set(o, "waitingToRunAnimation", new TimedAnimation { duration = 1000 });
+                Levels.Set(o, "talkToHeroAnimation", new TimedAnimation { duration = 500 });
+                o.workAnimation = new TimedAnimation { duration = 500 };
+                var target = new AnchorReference("gotoTarget");
+                Point(o, target, "gotoTarget", new Vector2(6, 0));
+                Levels.Set(o, "gotoTarget", target);
+            });
+            int progress = 0;
+            using (GameEventSystem.Context(this))
+                GameEventSystem.Events.objectiveProgress.AddListener(o => progress++);
+            // it runs off after its wait, its balloon up; a click stops it until the hero has talked to it
+            Host.RunSeconds(1.2f);
+            Assert.NotNull(Object.FindObjectOfType<ObjectiveBallon>());
+            objective.OnClicked();
+            Assert.True(Host.RunUntil(() => progress == 1, 600));
+            Assert.Null(Object.FindObjectOfType<ObjectiveBallon>());
+            Assert.Empty(ended);
+            // back at its place it waits and runs again: left alone it gets away
+            Assert.True(Host.RunUntil(() => ended.Count > 0, 900));
+            Assert.Equal(new[] { (objective as BaseObjective, false) }, ended);
+            Assert.False(kid.gameObject.activeSelf);
+            Assert.Equal(1, progress);
             Assert.Empty(Host.Exceptions);
         }
     }
