@@ -647,5 +647,57 @@ namespace Game.Tests
             Assert.Equal(1, progress);
             Assert.Empty(Host.Exceptions);
         }
+
+        [Fact]
+        public void AFriendLeftAloneLosesHeartAfterTheDelayTheHerosVisitCheersHerAndTheShiftsEndSucceeds()
+        {
+            ConsoleFriendObjective other = null;
+            var objective = Play<ConsoleFriendObjective>(null, o =>
+            {
+                Levels.Hero();
+                var floor = new GameObject("Floor");
+                floor.transform.position = new Vector3(0, -6, 0);
+                floor.AddComponent<UnityEngine.AI.NavMeshSurface>().BuildNavMesh();
+                var friend = Host.CreatePrefab("Friend", typeof(Character), typeof(Customer));
+                var body = friend.GetComponent<Character>();
+                Levels.Set(body, "balloonAnchor", friend.transform);
+                var model = Host.CreateChild(friend.transform, "Model");
+                Levels.Set(body, "characterTransform", model.transform);
+                body.characterAnimator = model.AddComponent<Animator>();
+                other = new GameObject("Other").AddComponent<ConsoleFriendObjective>();
+                Levels.Set(other, "gauge", Gauge());
+                other.progressEvents = new BaseObjective.ProgressEvent[0];
+                foreach (var c in new[] { o, other })
+                {
+                    Levels.Set(c, "friendPrefab", friend.GetComponent<Customer>());
+                    Levels.Set(c, "facialExpressionInfos", System.Activator.CreateInstance(typeof(ConsoleFriendObjective).GetField("facialExpressionInfos", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).FieldType));
+                    Levels.Set(c, "dropTimeDelay", 500);
+                    Levels.Set(c, "dropTimeDuration", 2000);
+                    Point(c, c.SpawnPlace, nameof(c.SpawnPlace), new Vector2(-3, 0));
+                    Point(c, c.FriendPoint, nameof(c.FriendPoint), new Vector2(-1, 0));
+                    Point(c, c.ExitPoint, nameof(c.ExitPoint), new Vector2(-4, 0));
+                    Point(c, c.heroPoints, nameof(c.heroPoints), new Vector2(1, 0));
+                }
+            });
+            int clicks = 0;
+            using (GameEventSystem.Context(this))
+                GameEventSystem.Events.objectiveClicked.AddListener(o => clicks++);
+            // a full heart needs no visit
+            objective.Clicked();
+            Assert.Equal(0, clicks);
+            // each friend walks to her place (about half a second), waits the delay, then empties in two seconds
+            Host.RunSeconds(2);
+            objective.Clicked();
+            Assert.Equal(1, clicks);
+            Host.RunSeconds(0.9f);
+            Assert.Empty(ended);
+            Host.RunSeconds(0.3f);
+            Assert.Equal(new[] { (other as BaseObjective, false) }, ended);
+            // the visited one, refilled by the hero's work, still stands at the end of the shift
+            Host.RunSeconds(1.5f);
+            GameEventSystem.Events.endOfShift.Invoke();
+            Assert.Equal(new[] { (other as BaseObjective, false), (objective, true) }, ended);
+            Assert.Empty(Host.Exceptions);
+        }
     }
 }
