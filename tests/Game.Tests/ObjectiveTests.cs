@@ -433,7 +433,11 @@ namespace Game.Tests
         static CinematicCharacter Friend()
         {
             var friend = new GameObject("Friend");
-            Levels.Set(friend.AddComponent<Character>(), "balloonAnchor", new GameObject("BalloonAnchor").transform);
+            var body = friend.AddComponent<Character>();
+            Levels.Set(body, "balloonAnchor", new GameObject("BalloonAnchor").transform);
+            var model = Host.CreateChild(friend.transform, "Model");
+            Levels.Set(body, "characterTransform", model.transform);
+            body.characterAnimator = model.AddComponent<Animator>();
             var c = friend.AddComponent<CinematicCharacter>();
             c.materialControlers = new SimpleInstancedMaterialControl[0];
             return c;
