@@ -50,8 +50,7 @@ public class Keypad : ELRENORMono
         // Updated even on a wrong press, before the check.
         SelectedFloor = floors[value]; // floor index
 
-        // FloorRequest is compared with the button index, not with floors[value].
-        if (floorRequest != value)
+        if (floorRequest != floors[value])
         {
             ErrorBlink();
             return;
