@@ -15,6 +15,22 @@ namespace Game.Tests
             base.Dispose();
         }
 
+        /// <summary>A customer of the level, its body on a model that has its animator.</summary>
+        internal static Customer Customer()
+        {
+            var go = new GameObject("Customer");
+            var model = new GameObject("Model");
+            model.transform.SetParent(go.transform);
+            var body = go.AddComponent<Character>();
+            body.characterAnimator = model.AddComponent<Animator>();
+            body.voicePack = Host.CreateAsset<CharacterVoicePack>();
+            Levels.Set(body, "characterTransform", model.transform);
+            Levels.Set(body, "balloonAnchor", go.transform);
+            var customer = go.AddComponent<Customer>();
+            customer.materialControlers = new SimpleInstancedMaterialControl[0];
+            return customer;
+        }
+
         [Fact]
         public void TheKeypadTakesTheFloorItsButtonShowsAndBlinksRedAtAnother()
         {
@@ -34,15 +50,7 @@ namespace Game.Tests
                 Levels.Set(keypad, "bg", keypad.gameObject.AddComponent<Image>());
                 Levels.Set(keypad, "blocker", new GameObject("Blocker"));
                 Levels.Set(lift, "keypad", keypad);
-                var go = new GameObject("Customer");
-                var model = new GameObject("Model");
-                model.transform.SetParent(go.transform);
-                var body = go.AddComponent<Character>();
-                body.characterAnimator = model.AddComponent<Animator>();
-                body.voicePack = Host.CreateAsset<CharacterVoicePack>();
-                Levels.Set(body, "characterTransform", model.transform);
-                customer = go.AddComponent<Customer>();
-                customer.materialControlers = new SimpleInstancedMaterialControl[0];
+                customer = Customer();
             });
             // the customer in the lift asks for floor 3; the keypad's button 3 shows floor 0, button 4 floor 3
             Levels.Set(customer, "parameters", new CustomerParameters { FloorRequest = 3 });
