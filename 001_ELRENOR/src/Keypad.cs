@@ -35,6 +35,11 @@ public class Keypad : ELRENORMono
             GameEventSystem.Events.OnAnyGamebuttonClick.AddListener(OnAnyGamebuttonClick);
         }
     }
+
+    void OnDisable()
+    {
+        GameEventSystem.UnregisterFromAllEvents(this);
+    }
     #region Public methods
     public void OnFloorClick(int value)
     {

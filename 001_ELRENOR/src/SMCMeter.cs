@@ -43,6 +43,11 @@ public class SMCMeter : PopupBaseWindow
         }
     }
 
+    private void OnDisable()
+    {
+        GameEventSystem.UnregisterFromAllEvents(this);
+    }
+
     private void Start()
     {
         if (SmcManager.Instance)

@@ -27,6 +27,7 @@ namespace Game.Tests
         static SMCMeter Meter()
         {
             var meter = Ui<SMCMeter>("SmcMeter", null);
+            meter.gameObject.AddComponent<GraphicRaycaster>();
             var t = meter.transform;
             Levels.Set(meter, "fillImage", Ui<Image>("Fill", t).gameObject.AddComponent<FillImage>());
             Levels.Set(meter, "followersRectTransform", Ui<RectTransform>("Followers", t));
@@ -97,6 +98,11 @@ namespace Game.Tests
             Assert.Equal(new[] { "+60", "+40" }, rewards.ToArray());
             Assert.Equal(100, SmcManager.Instance.SmcScore);
             Assert.Empty(Host.Exceptions);
+
+            // the meter goes with its level, and the next level's end no longer reaches it
+            GameEventSystem.Events.onClearLevel.Invoke();
+            Host.Step();
+            GameEventSystem.Events.levelFinished.Invoke();
         }
     }
 }

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Station jobs: the lift and its keypad.</summary>
+    /// <summary>Station jobs: the lift and its keypad, the delivery.</summary>
     public class StationTests : GameTest
     {
         public override void Dispose()
@@ -70,12 +70,92 @@ namespace Game.Tests
             Assert.Equal(3, keypad.SelectedFloor);
             Assert.Empty(Host.Exceptions);
 
-            // a lift gone with its scene is no longer a station customers are sent to
+            // a lift gone with its scene is no longer a station customers are sent to, nor its keypad one that clicks close
             Object.Destroy(lift.gameObject);
+            Object.Destroy(keypad.gameObject);
             Host.Step();
             var left = new System.Collections.Generic.List<Station>();
             Station.GetMatchingStations(lift.parameters, left);
             Assert.Empty(left);
+            // the next level's idle lift, as the lobby's: a click there reaches no keypad of the last one
+            Host.Build(() =>
+            {
+                var next = new GameObject("Lift").AddComponent<LiftStation>();
+                next.customerPoints = new AnchorReference("lift");
+                next.LiftWaitingStation = new GameObject("LiftWait").AddComponent<LiftWaitingStation>();
+            });
+            LiftStation.Instance.LiftWaitingStation.OnClicked();
+        }
+
+        static TimedAnimation Animation(string name)
+        {
+            var a = new TimedAnimation { duration = 500 };
+            a.SetClip(new AnimationClip(name, 0.5f));
+            return a;
+        }
+
+        static void Point(MonoBehaviour owner, string field, Vector2 offset)
+        {
+            var reference = new AnchorReference(field);
+            Levels.Set(owner, field, reference);
+            reference.Add(owner, new AnchorPoint { ScreenOffset = offset }, field);
+        }
+
+        [Fact]
+        public void TheDeliveryManBringsHisParcelTheHeroTakesItAndStocksIt()
+        {
+            DeliveryObjective objective = null;
+            GameObject stock = null;
+            Levels.Start(b => b.serviceDuration = 60000, () =>
+            {
+                Host.RegisterResource("Parameters/BalloonParameters", Host.CreateAsset<BalloonParameters>(p =>
+                    p.objectiveBallonPrefab = Host.CreatePrefab("ObjectiveBalloon", typeof(RectTransform), typeof(Animator), typeof(ObjectiveBallon)).GetComponent<ObjectiveBallon>()));
+                new GameObject("BalloonManager").AddComponent<BalloonManager>();
+                var floor = new GameObject("Floor");
+                floor.transform.position = new Vector3(0, -6, 0);
+                floor.AddComponent<UnityEngine.AI.NavMeshSurface>().BuildNavMesh();
+                Levels.Hero();
+                var man = Host.CreatePrefab("DeliveryMan", typeof(Character), typeof(DeliveryMan));
+                var model = Host.CreateChild(man.transform, "Model", typeof(Animator));
+                Levels.Set(man.GetComponent<Character>(), "characterTransform", model.transform);
+                man.GetComponent<Character>().characterAnimator = model.GetComponent<Animator>();
+                Levels.Set(man.GetComponent<Character>(), "balloonAnchor", man.transform);
+                stock = new GameObject("Stock");
+                objective = new GameObject("Delivery").AddComponent<DeliveryObjective>();
+                objective.progressEvents = new BaseObjective.ProgressEvent[0];
+                objective.pointable = objective.gameObject.AddComponent<Pointable>();
+                objective.workAnimation = Animation("Take");
+                Point(objective, "deliverySpawn", new Vector2(-6, 0));
+                Point(objective, "deliveryPosition", new Vector2(0, 0));
+                Point(objective, "stockPositions", new Vector2(3, 0));
+                Point(objective, "heroPoints", new Vector2(0, 1));
+                Levels.Set(objective, "deliverAmountToComplete", 1);
+                objective.appearances = new MultipleAppearanceParameters { Count = 1 };
+                Levels.Set(objective.appearances, "appearanceRandomTimeShift", 0);
+                Levels.Set(objective, "deliveries", new[]
+                {
+                    new Delivery
+                    {
+                        deliveryManPrefab = man.GetComponent<DeliveryMan>(), carriedObjectPrefab = Host.CreatePrefab("Parcel"), stockObject = stock, cancelDelay = 20000,
+                        deliveryManExchangeAnimation = Animation("Give"), heroExchangeAnimation = Animation("Take"), stockAnimation = Animation("Stock"),
+                    }
+                });
+            });
+            bool? success = null;
+            using (GameEventSystem.Context(this))
+                GameEventSystem.Events.objectiveEnded.AddListener(o => success = o.IsSuccessfull);
+
+            Assert.True(Host.RunUntil(() => objective.pointable.enabled, 1200));
+            var parcel = GameObject.Find("Parcel 0");
+            Assert.True(parcel.activeSelf);
+            Assert.False(stock.activeSelf);
+            objective.OnClicked();
+            Assert.True(Host.RunUntil(() => success != null, 1200));
+            Assert.True(success);
+            Assert.True(stock.activeSelf);
+            Assert.False(parcel.activeSelf);
+            Assert.True(Host.RunUntil(() => !Object.FindObjectOfType<DeliveryMan>(), 600));
+            Assert.Empty(Host.Exceptions);
         }
     }
 }
