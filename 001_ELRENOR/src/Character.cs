@@ -513,7 +513,7 @@ public class Character : ELRENORMono
 
     /// <summary>
     /// A null option loops the clip for as long as CineDirectorController.CinePlaying is true; a
-    /// non-null option plays it loopCount times, pausing ForceClipLength seconds after each loop.
+    /// non-null option plays it loopCount times, pausing ForceClipLength milliseconds after each loop.
     /// </summary>
     IEnumerator LoopOnClipCoroutine(AnimationClip aClip, bool crossfade = false, CineAnimClipInfo option = null)
     {
@@ -543,9 +543,7 @@ public class Character : ELRENORMono
                 {
                     loopCounter--;
                     TryToCrossfadeTo(aClip.name, crossFadeDuration);
-                    // waitTime is added here as seconds, while the sequence coroutine treats the
-                    // same field as milliseconds.
-                    yield return new WaitForSeconds(aClip.length + waitTime);
+                    yield return new WaitForSeconds(aClip.length + waitTime / 1000f);
                 }
             }
             else
@@ -561,7 +559,7 @@ public class Character : ELRENORMono
             {
                 loopCounter--;
                 cineSimpleAnimation.Play(aClip.name);
-                yield return new WaitForSeconds(aClip.length + waitTime);
+                yield return new WaitForSeconds(aClip.length + waitTime / 1000f);
             }
         }
         else

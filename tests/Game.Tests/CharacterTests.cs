@@ -1,0 +1,42 @@
+using System.Collections.Generic;
+using ELRENOR;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>The rules the hero's and the customers' bodies and queues rest on.</summary>
+    public class CharacterTests : GameTest
+    {
+        public override void Dispose()
+        {
+            LevelScheduler.StopCurrentLevel();
+            base.Dispose();
+        }
+
+        [Fact]
+        public void ACinematicClipForcedToALengthPlaysThatLongThenLoopsWithItsPause()
+        {
+            Levels.Start(null, Levels.Hero);
+            var body = Hero.Instance.Character;
+            AnimationClip wave = new AnimationClip("wave", 1f), bow = new AnimationClip("bow", 1f);
+            // ForceClipLength is in milliseconds: wave is cut to 0.5 s, bow plays twice with 0.5 s between
+            body.ChangeCinematicAnimation(new List<AnimationClip> { wave, bow }, new List<CineAnimClipInfo>
+            {
+                new CineAnimClipInfo { ForceClipLength = 500, BlendLength = 0 },
+                new CineAnimClipInfo { ForceClipLength = 500, loopCount = 2, BlendLength = 0 },
+            });
+            Host.RunSeconds(0.3f);
+            var anim = body.characterAnimator.GetComponent<SimpleAnimation>();
+            Assert.True(anim.GetState("wave").weight > 0);
+            Host.RunSeconds(0.4f);
+            Assert.Equal(0f, anim.GetState("wave").weight);
+            Assert.Equal(1f, anim.GetState("bow").weight);
+            Host.RunSeconds(1.2f);
+            Assert.Equal(0f, anim.GetState("bow").weight);
+            Host.RunSeconds(0.4f);
+            Assert.Equal(1f, anim.GetState("bow").weight);
+            Assert.Empty(Host.Exceptions);
+        }
+    }
+}
