@@ -128,8 +128,7 @@ public class Customer : CharacterBehaviour
         for (int i = 0; i < parameters.MCount; i++)
         {
             Customer dummy = dummieList[UnityEngine.Random.Range(0, dummieList.Count)];
-            // Redraws while the pick equals prevDumm. After the first pass prevDumm is an instance
-            // rather than a prefab, so from then on this compares against that instance.
+            // Redraws while the pick equals prevDumm, the previous companion's prefab.
             if (dummy == prevDumm)
             {
                 while (dummy == prevDumm)
@@ -137,7 +136,7 @@ public class Customer : CharacterBehaviour
             }
             Customer _dummie = Instantiate(dummy);
             _dummie.IsDummy = true;
-            prevDumm = _dummie;
+            prevDumm = dummy;
             _dummie.transform.position = transform.position;
             _dummie.ToIdle();
             Character.fakeCustomersList.Add(_dummie);

@@ -38,5 +38,36 @@ namespace Game.Tests
             Assert.Equal(1f, anim.GetState("bow").weight);
             Assert.Empty(Host.Exceptions);
         }
+
+        /// <summary>A customer's body (its model, whose first child renders, with the animator) as a prefab.</summary>
+        static GameObject Body(string name)
+        {
+            var go = Host.CreatePrefab(name, typeof(CustomerMood));
+            var model = Host.CreateChild(go.transform, "Model");
+            Host.CreateChild(model.transform, "Mesh");
+            var body = go.AddComponent<Character>();
+            body.characterAnimator = model.AddComponent<Animator>();
+            Levels.Set(body, "characterTransform", model.transform);
+            return go;
+        }
+
+        [Fact]
+        public void ACustomerComingWithCompanionsNeverBringsTwoOfAKindInARow()
+        {
+            Levels.Start();
+            var kinds = new List<Customer> { Body("Tall").AddComponent<Customer>(), Body("Short").AddComponent<Customer>() };
+            Random.InitState(3);
+            var customer = Object.Instantiate(Body("Guest")).AddComponent<Customer>();
+            customer.Character.fakeCustomerPrefab = kinds;
+            customer.LinkParameters();
+            customer.SetParameters(new CustomerParameters { MC = true, MCount = 6, initialMood = 2, maxMood = 3, orderList = new List<CustomerParameters.Order>() });
+
+            var companions = customer.Character.fakeCustomersList;
+            Assert.Equal(6, companions.Count);
+            Assert.All(companions, c => Assert.True(c.IsDummy));
+            for (int i = 1; i < companions.Count; i++)
+                Assert.NotEqual(companions[i - 1].name, companions[i].name);
+            Assert.Empty(Host.Exceptions);
+        }
     }
 }
