@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using ELRENOR;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace Game.Tests
@@ -10,6 +11,7 @@ namespace Game.Tests
     {
         public override void Dispose()
         {
+            GameEventSystem.UnregisterFromAllEvents(this);
             LevelScheduler.StopCurrentLevel();
             base.Dispose();
         }
@@ -68,6 +70,29 @@ namespace Game.Tests
             for (int i = 1; i < companions.Count; i++)
                 Assert.NotEqual(companions[i - 1].name, companions[i].name);
             Assert.Empty(Host.Exceptions);
+        }
+
+        [Fact]
+        public void ADoubleClickOnAStationQueuesTheHerosWorkThereOnce()
+        {
+            int works = 0;
+            using (GameEventSystem.Context(this))
+                GameEventSystem.Events.workStarting.AddListener(b => works++);
+            Example.GameScenes.Register();
+            SceneManager.LoadScene(0);
+            Station desk = null;
+            Assert.True(Host.RunUntil(() => (desk = Object.FindObjectOfType<Station>()) && desk.IsOccupied() && desk.GetOccupant().RequiresHero(), 3000));
+            var click = PlaneProj.GetMainCamera().WorldToScreenPoint(desk.transform.position);
+            Host.ClickAt(click);
+            Host.Step();
+            Host.ClickAt(click);
+            Host.Step();
+            // the second click queues the walk there again, but not the work behind the first walk
+            Assert.Equal(3, Hero.Instance.StateQueueCount());
+            Assert.True(Host.RunUntil(() => Hero.Instance.StateQueueCount() == 0, 600));
+            Host.RunSeconds(1);
+            Assert.Equal(1, works);
+            AssertNoExceptionButTheAdEngines();
         }
     }
 }
