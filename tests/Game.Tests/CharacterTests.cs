@@ -94,5 +94,42 @@ namespace Game.Tests
             Assert.Equal(1, works);
             AssertNoExceptionButTheAdEngines();
         }
+
+        [Fact]
+        public void AnItemOnTheHerosTrayIsDeletedByADoubleTapOrInABarByAHeldPress()
+        {
+            Levels.Start(null, () => new GameObject("Bar").AddComponent<CoctailController>());
+            var item = new GameObject("Item").AddComponent<TrayItem>();
+            int deletes = 0;
+            using (GameEventSystem.Context(this))
+                GameEventSystem.Events.removeTrayItemClick.AddListener(i => deletes++);
+            Host.RunSeconds(1);
+            item.OnClick();
+            Host.RunSeconds(0.3f);
+            item.OnClick();
+            Host.Step();
+            // a third quick tap starts a new pair; taps 0.5 s apart are no pair; a blocked item takes none
+            item.OnClick();
+            Host.RunSeconds(0.5f);
+            item.OnClick();
+            item.Block = true;
+            Host.Step();
+            item.OnClick();
+            Assert.Equal(1, deletes);
+            item.Block = false;
+
+            item.OnPointerDown(null);
+            Host.RunSeconds(3);
+            Assert.Equal(1, deletes);
+            LevelScheduler.Instance.IsBar = true;
+            Host.RunSeconds(2.5f);
+            item.OnPointerUp(null);
+            Host.Step();
+            int held = deletes;
+            Assert.True(held > 1);
+            Host.RunSeconds(3);
+            Assert.Equal(held, deletes);
+            Assert.Empty(Host.Exceptions);
+        }
     }
 }
