@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using ELRENOR;
 using UnityEngine;
 using UnityEngine.UI;
@@ -5,7 +6,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Station jobs: the lift and its keypad, the delivery.</summary>
+    /// <summary>Station jobs: the lift and its keypad, the delivery, the luggage deposit.</summary>
     public class StationTests : GameTest
     {
         public override void Dispose()
@@ -155,6 +156,63 @@ namespace Game.Tests
             Assert.True(stock.activeSelf);
             Assert.False(parcel.activeSelf);
             Assert.True(Host.RunUntil(() => !Object.FindObjectOfType<DeliveryMan>(), 600));
+            Assert.Empty(Host.Exceptions);
+        }
+
+        [Fact]
+        public void ACustomersLuggageWaitsInTheDepositFromItsWorkToItsPickupStation()
+        {
+            Customer customer = null;
+            Station desk = null, pickup = null;
+            var serve = Host.CreateAsset<HeroService>();
+            Levels.Start(scene: () =>
+            {
+                customer = Customer();
+                customer.GetComponent<Character>().rightHand = new GameObject("Hand").transform;
+                foreach (var name in new[] { "Desk", "Pickup" })
+                {
+                    var s = new GameObject(name).AddComponent<Station>();
+                    s.parameters = Host.CreateAsset<StationParameters>(p => p.services = new Service[0]);
+                    if (desk) pickup = s; else desk = s;
+                }
+                var deposit = Host.CreatePrefab("Basket", typeof(Deposit)).GetComponent<Deposit>();
+                var list = Host.CreateAsset<ServiceDepositList>(l => Levels.Set(l, "serviceAndPrefabs", new[] { new ServiceDepositList.ServiceAndDespositPrefab { service = serve, prefab = deposit } }));
+                var station = new GameObject("Deposit").AddComponent<DepositStation>();
+                foreach (var (field, x) in new[] { ("depositPosition", 0), ("unspawnPosition", 1), ("respawnPosition", 2), ("pickupPosition", 3) })
+                    Point(station, field, new Vector2(x, 0));
+                Levels.Set(station, "gotoUnspawnTime", 0);
+                Levels.Set(station, "pickupAtStartOfWork", true);
+                Levels.Set(station, "dropSettings", new[] { new DepositStation.StationSettings { station = desk, depositSettings = Host.CreateAsset<DespositSettings>(d => d.deposits = list) } });
+                Levels.Set(station, "pickupSettings", new[] { Host.CreateAsset<PickupSettings>(p => { p.station = pickup.parameters; p.moveDuration = 500; }) });
+            });
+            var bag = new GameObject("Bag").transform;
+            Levels.Set(customer, "luggageTransform", bag);
+            Levels.Set(customer, "parameters", new CustomerParameters { orderList = new List<CustomerParameters.Order>
+            {
+                new CustomerParameters.Order { station = desk.parameters, service = serve },
+                new CustomerParameters.Order { station = pickup.parameters, service = serve },
+            } });
+            var events = GameEventSystem.Events;
+
+            customer.currentStation = desk;
+            events.customerStartedWork.Invoke(new CustomerAndAnimation { customer = customer });
+            var basket = Object.FindObjectOfType<Deposit>();
+            Assert.Equal(basket.transform, bag.parent);
+            var dropped = basket.transform.position;
+            events.customerFinishedWork.Invoke(customer);
+            Assert.False(basket.gameObject.activeSelf);
+
+            // on the way to its next station the basket comes back to the pickup point, where its work hands the bag back
+            Levels.Set(customer, "currentOrderIndex", 1);
+            events.customerStartedMoving.Invoke(customer);
+            Host.RunSeconds(1);
+            Assert.True(basket.gameObject.activeSelf);
+            Assert.NotEqual(dropped, basket.transform.position);
+            customer.currentStation = pickup;
+            events.customerStartedWork.Invoke(new CustomerAndAnimation { customer = customer });
+            Host.Step();
+            Assert.Equal(customer.Character.rightHand, bag.parent);
+            Assert.False(basket);
             Assert.Empty(Host.Exceptions);
         }
     }
