@@ -33,7 +33,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TheKeypadTakesTheFloorItsButtonShowsAndBlinksRedAtAnother()
+        public void TheKeypadTakesTheFloorItsButtonShowsBlinksRedAtAnotherAndGoesWithItsLiftAndLevel()
         {
             LiftStation lift = null;
             Keypad keypad = null;
@@ -75,7 +75,7 @@ namespace Game.Tests
             Object.Destroy(lift.gameObject);
             Object.Destroy(keypad.gameObject);
             Host.Step();
-            var left = new System.Collections.Generic.List<Station>();
+            var left = new List<Station>();
             Station.GetMatchingStations(lift.parameters, left);
             Assert.Empty(left);
             // the next level's idle lift, as the lobby's: a click there reaches no keypad of the last one
