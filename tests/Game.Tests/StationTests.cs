@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using ELRENOR;
 using UnityEngine;
 using UnityEngine.UI;
@@ -11,6 +12,7 @@ namespace Game.Tests
     {
         public override void Dispose()
         {
+            LiftStation.TravelDelayModifier = 0;
             GameEventSystem.UnregisterFromAllEvents(this);
             LevelScheduler.StopCurrentLevel();
             base.Dispose();
@@ -32,30 +34,40 @@ namespace Game.Tests
             return customer;
         }
 
-        [Fact]
-        public void TheKeypadTakesTheFloorItsButtonShowsBlinksRedAtAnotherAndGoesWithItsLiftAndLevel()
+        /// <summary>A level with the hero and a lift, its keypad and the customer waiting in it.</summary>
+        static LiftStation Lift(out Keypad keypad, out Customer customer)
         {
             LiftStation lift = null;
-            Keypad keypad = null;
-            Customer customer = null;
+            Keypad pad = null;
+            Customer c = null;
             Levels.Start(scene: () =>
             {
                 Levels.Hero();
                 lift = new GameObject("Lift").AddComponent<LiftStation>();
                 lift.parameters = Host.CreateAsset<StationParameters>(p => p.services = new Service[0]);
                 lift.customerPoints = new AnchorReference("lift");
-                lift.Settings = Host.CreateAsset<LiftSettings>(s => { s.KeypadErrorBlinkCount = 1; s.KeypadErrorBlinkDuration = 0.4f; s.KeypadAutoCloseDelay = 10; });
+                lift.Settings = Host.CreateAsset<LiftSettings>(s => { s.KeypadErrorBlinkCount = 1; s.KeypadErrorBlinkDuration = 0.4f; s.KeypadAutoCloseDelay = 10; s.DelayAtDoorClosing = 0.5f; });
                 lift.LiftWaitingStation = new GameObject("LiftWait").AddComponent<LiftWaitingStation>();
-                keypad = new GameObject("Keypad").AddComponent<Keypad>();
-                Levels.Set(keypad, "keypadAnimator", keypad.gameObject.AddComponent<Animator>());
-                Levels.Set(keypad, "bg", keypad.gameObject.AddComponent<Image>());
-                Levels.Set(keypad, "blocker", new GameObject("Blocker"));
-                Levels.Set(lift, "keypad", keypad);
-                customer = Customer();
+                pad = new GameObject("Keypad").AddComponent<Keypad>();
+                Levels.Set(pad, "keypadAnimator", pad.gameObject.AddComponent<Animator>());
+                Levels.Set(pad, "bg", pad.gameObject.AddComponent<Image>());
+                Levels.Set(pad, "blocker", new GameObject("Blocker"));
+                Levels.Set(lift, "keypad", pad);
+                c = Customer();
             });
+            Levels.Set(c, "parameters", new CustomerParameters { FloorRequest = 3 });
+            Levels.Set(lift.LiftWaitingStation, "occupant", c);
+            keypad = pad;
+            customer = c;
+            return lift;
+        }
+
+        [Fact]
+        public void TheKeypadTakesTheFloorItsButtonShowsBlinksRedAtAnotherAndGoesWithItsLiftAndLevel()
+        {
+            Keypad keypad;
+            var lift = Lift(out keypad, out var customer);
             // the customer in the lift asks for floor 3; the keypad's button 3 shows floor 0, button 4 floor 3
-            Levels.Set(customer, "parameters", new CustomerParameters { FloorRequest = 3 });
-            Levels.Set(lift.LiftWaitingStation, "occupant", customer);
             int clicks = 0;
             using (GameEventSystem.Context(this))
                 GameEventSystem.Events.stationClicked.AddListener(s => clicks += s == lift ? 1 : 0);
@@ -86,6 +98,38 @@ namespace Game.Tests
                 next.LiftWaitingStation = new GameObject("LiftWait").AddComponent<LiftWaitingStation>();
             });
             LiftStation.Instance.LiftWaitingStation.OnClicked();
+        }
+
+        [Fact]
+        public void TheLiftRidesToTheChosenFloorForItsTravelDelayLessTheUpgradesShareBlockedMeanwhile()
+        {
+            var lift = Lift(out var keypad, out var customer);
+            lift.lift = lift.gameObject.AddComponent<Lift>();
+            Levels.Set(lift.lift, "liftAnimator", lift.gameObject.AddComponent<Animator>());
+            Levels.Set(lift, "LiftFloorsDataValues", new[] { 9f, 9f, 9f, 2f }.Select(d => new LiftStation.LiftFloorsData { TravelDelay = d, FloorsTravelAmount = 2, MaxFloor = 3 }).ToArray());
+            Levels.Set(lift, "liftWorkClockIndicator", lift.gameObject.AddComponent<Image>());
+            Levels.Set(lift, "liftWorkClockPointer", new GameObject("Pointer"));
+            Levels.Set(lift, "timerCanvas", new GameObject("Timers", typeof(RectTransform)).GetComponent<RectTransform>());
+            var clock = Host.CreatePrefab("Clock", typeof(Image), typeof(WorkClock_Gameplay)).GetComponent<WorkClock_Gameplay>();
+            Levels.Set(clock, "filledImage", clock.GetComponent<Image>());
+            Levels.Set(clock, "clockPointer", Host.CreateChild(clock.transform, "Pointer"));
+            Levels.Set(lift, "workClockPrefab", clock);
+            var model = customer.transform.Find("Model").gameObject;
+            Levels.Set(customer.Character, "characterRenderer", model);
+            lift.OnClicked();
+            keypad.OnFloorClick(4);
+            LiftStation.TravelDelayModifier = 0.5f;
+
+            lift.ReserveStation(customer);
+            lift.CustomerHasArrived(customer);
+            Host.RunSeconds(0.6f);
+            Assert.True(lift.isBlocked);
+            Assert.False(model.activeSelf);
+            Host.RunSeconds(0.8f);
+            Assert.True(lift.isBlocked);
+            Host.RunSeconds(0.3f);
+            Assert.False(lift.isBlocked);
+            Assert.Empty(Host.Exceptions);
         }
 
         static TimedAnimation Animation(string name)
