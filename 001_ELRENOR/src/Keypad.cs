@@ -55,7 +55,8 @@ public class Keypad : ELRENORMono
         // Updated even on a wrong press, before the check.
         SelectedFloor = floors[value]; // floor index
 
-        if (floorRequest != floors[value])
+        // FloorRequest is compared with the button index, not with floors[value].
+        if (floorRequest != value)
         {
             ErrorBlink();
             return;

@@ -63,24 +63,24 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TheKeypadTakesTheFloorItsButtonShowsBlinksRedAtAnotherAndGoesWithItsLiftAndLevel()
+        public void TheKeypadTakesTheButtonAskedForBlinksRedAtAnotherAndGoesWithItsLiftAndLevel()
         {
             Keypad keypad;
             var lift = Lift(out keypad, out var customer);
-            // the customer in the lift asks for floor 3; the keypad's button 3 shows floor 0, button 4 floor 3
+            // the customer in the lift asks for button 3, which shows floor 0
             int clicks = 0;
             using (GameEventSystem.Context(this))
                 GameEventSystem.Events.stationClicked.AddListener(s => clicks += s == lift ? 1 : 0);
 
             lift.OnClicked();
-            keypad.OnFloorClick(3);
+            keypad.OnFloorClick(4);
             Host.Run(5);
             Assert.Equal(0, clicks);
             Assert.NotEqual(Color.white, keypad.GetComponent<Image>().color);
 
-            keypad.OnFloorClick(4);
+            keypad.OnFloorClick(3);
             Assert.Equal(1, clicks);
-            Assert.Equal(3, keypad.SelectedFloor);
+            Assert.Equal(0, keypad.SelectedFloor);
             Assert.Empty(Host.Exceptions);
 
             // a lift gone with its scene is no longer a station customers are sent to, nor its keypad one that clicks close
@@ -106,7 +106,7 @@ namespace Game.Tests
             var lift = Lift(out var keypad, out var customer);
             lift.lift = lift.gameObject.AddComponent<Lift>();
             Levels.Set(lift.lift, "liftAnimator", lift.gameObject.AddComponent<Animator>());
-            Levels.Set(lift, "LiftFloorsDataValues", new[] { 9f, 9f, 9f, 2f }.Select(d => new LiftStation.LiftFloorsData { TravelDelay = d, FloorsTravelAmount = 2, MaxFloor = 3 }).ToArray());
+            Levels.Set(lift, "LiftFloorsDataValues", new[] { 2f, 9f, 9f, 9f }.Select(d => new LiftStation.LiftFloorsData { TravelDelay = d, FloorsTravelAmount = 2, MaxFloor = 3 }).ToArray());
             Levels.Set(lift, "liftWorkClockIndicator", lift.gameObject.AddComponent<Image>());
             Levels.Set(lift, "liftWorkClockPointer", new GameObject("Pointer"));
             Levels.Set(lift, "timerCanvas", new GameObject("Timers", typeof(RectTransform)).GetComponent<RectTransform>());
@@ -117,7 +117,7 @@ namespace Game.Tests
             var model = customer.transform.Find("Model").gameObject;
             Levels.Set(customer.Character, "characterRenderer", model);
             lift.OnClicked();
-            keypad.OnFloorClick(4);
+            keypad.OnFloorClick(3);
             LiftStation.TravelDelayModifier = 0.5f;
 
             lift.ReserveStation(customer);
