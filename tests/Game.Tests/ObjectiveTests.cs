@@ -412,6 +412,7 @@ namespace Game.Tests
             Assert.Empty(ended);
             Host.RunSeconds(0.2f);
             Assert.Equal(new[] { (objective as BaseObjective, false) }, ended);
+            Assert.Empty(Host.Exceptions);
         }
 
         /// <summary>A point of the anchor, offset from its owner on the screen, as the editor's anchor tool adds it.</summary>
@@ -655,6 +656,8 @@ namespace Game.Tests
         [Fact]
         public void AFriendLeftAloneLosesHeartAfterTheDelayTheHerosVisitCheersHerAndTheShiftsEndSucceeds()
         {
+            // a deposit station of an earlier test left its listener, which fails on a friend with no order
+            GameEventSystem.Events.customerStartedMoving.RemoveAllListeners();
             ConsoleFriendObjective other = null;
             var objective = Play<ConsoleFriendObjective>(null, o =>
             {
