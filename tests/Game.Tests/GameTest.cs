@@ -1,4 +1,6 @@
 using System;
+using System.Collections;
+using System.Reflection;
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -29,6 +31,11 @@ namespace Game.Tests
         public virtual void Dispose()
         {
             Host.Reset();
+            // The game's events are static: listeners left by objects of this test (some never unregister) go with it.
+            var listeners = typeof(UnityEngine.Events.UnityEventBase).GetField("m_Listeners", BindingFlags.Instance | BindingFlags.NonPublic);
+            foreach (var field in typeof(ELRENOR.EventHolder).GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+                if (field.GetValue(ELRENOR.GameEventSystem.Events) is UnityEngine.Events.UnityEventBase e)
+                    ((IList)listeners.GetValue(e)).Clear();
             try { Directory.Delete(Host.PersistentDataPath, true); } catch (IOException) { }
         }
     }
