@@ -4,21 +4,14 @@ using UnityEngine;
 namespace ELRENOR
 {
     /// <summary>
-    /// Yield instruction that waits until gameEvent is raised. It listens from construction until
+    /// Yield instruction that waits until its event is raised. It listens from construction until
     /// Dispose, under context, so a raise that happens before the yield also ends the wait unless
     /// ResetEvent is called first. CancelWait ends the wait without the event.
     /// </summary>
-    public class WaitForEvent<TEvent> : CustomYieldInstruction, IDisposable where TEvent : GameEvent
+    public abstract class WaitForEventBase : CustomYieldInstruction
     {
-        readonly TEvent gameEvent;
-        bool raised;
+        protected bool raised;
         bool cancelled;
-
-        public WaitForEvent(TEvent gameEvent, object context)
-        {
-            this.gameEvent = gameEvent;
-            gameEvent.AddListener(OnEvent, context);
-        }
 
         public override bool keepWaiting
         {
@@ -37,6 +30,20 @@ namespace ELRENOR
         public void CancelWait()
         {
             cancelled = true;
+        }
+    }
+
+    /// <summary>
+    /// Waits until gameEvent, an event without a payload, is raised.
+    /// </summary>
+    public class WaitForEvent<TEvent> : WaitForEventBase, IDisposable where TEvent : GameEvent
+    {
+        readonly TEvent gameEvent;
+
+        public WaitForEvent(TEvent gameEvent, object context)
+        {
+            this.gameEvent = gameEvent;
+            gameEvent.AddListener(OnEvent, context);
         }
 
         public void Dispose()
@@ -51,38 +58,16 @@ namespace ELRENOR
     }
 
     /// <summary>
-    /// Yield instruction that waits until gameEvent, an event with a payload, is raised. Same
-    /// rules as WaitForEvent&lt;TEvent&gt;.
+    /// Waits until gameEvent, an event with a payload, is raised.
     /// </summary>
-    public class WaitForEvent<TEvent, TPayload> : CustomYieldInstruction, IDisposable where TEvent : GameEvent<TPayload>
+    public class WaitForEvent<TEvent, TPayload> : WaitForEventBase, IDisposable where TEvent : GameEvent<TPayload>
     {
         readonly TEvent gameEvent;
-        bool raised;
-        bool cancelled;
 
         public WaitForEvent(TEvent gameEvent, object context)
         {
             this.gameEvent = gameEvent;
             gameEvent.AddListener(OnEvent, context);
-        }
-
-        public override bool keepWaiting
-        {
-            get { return !raised && !cancelled; }
-        }
-
-        /// <summary>
-        /// Forgets any earlier raise or cancel, so the next yield waits for a new raise.
-        /// </summary>
-        public void ResetEvent()
-        {
-            raised = false;
-            cancelled = false;
-        }
-
-        public void CancelWait()
-        {
-            cancelled = true;
         }
 
         public void Dispose()
