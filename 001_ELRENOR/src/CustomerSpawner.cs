@@ -181,6 +181,9 @@ public class CustomerSpawner : Singleton<CustomerSpawner>
         int index = LevelScheduler.Instance.IsOffice ? customerParameters.MCount : Random.Range(0, customersPool.Count);
         
         T customer = customersPool[index].SpawnCustomer<T>(customerParameters, spawnPoint);
+        // A customer whose character carries luggage gets one of the game's luggages in hand.
+        if (customer.Character.hasLuggage)
+            customer.Luggage = GameParameters.Instance.luggages.GetElementAtRandomIndex();
         lastSpawnedCustomer = customersPool[index];
         
         if (!LevelScheduler.Instance.IsOffice)

@@ -203,16 +203,35 @@ namespace Game.Tests
             Assert.Empty(Host.Exceptions);
         }
 
+        /// <summary>The level's customer spawner, its customers' bodies carrying luggage: the game's one luggage, a bag in
+        /// the level and miniGameBag in the luggage mini-games.</summary>
+        internal static CustomerSpawner Spawner(GameObject miniGameBag = null)
+        {
+            GameParameters.Instance.luggages = new[] { Host.CreateAsset<Luggage>(l => { Levels.Set(l, "prefabIn3D", Host.CreatePrefab("Bag")); Levels.Set(l, "miniGamePrefab", miniGameBag); }) };
+            var go = Host.CreatePrefab("Traveller", typeof(CustomerMood));
+            var model = Host.CreateChild(go.transform, "Model");
+            Host.CreateChild(model.transform, "Mesh");
+            var body = go.AddComponent<Character>();
+            body.characterAnimator = model.AddComponent<Animator>();
+            body.voicePack = Host.CreateAsset<CharacterVoicePack>();
+            body.rightHand = Host.CreateChild(model.transform, "Hand").transform;
+            body.hasLuggage = true;
+            Levels.Set(body, "characterTransform", model.transform);
+            Levels.Set(body, "balloonAnchor", go.transform);
+            var spawner = new GameObject("Spawner").AddComponent<CustomerSpawner>();
+            Levels.Set(spawner, "customers", new[] { new CustomerData { prefab = go, outfits = new CustomerOutfit[0] } });
+            return spawner;
+        }
+
         [Fact]
         public void ACustomersLuggageWaitsInTheDepositFromItsWorkToItsPickupStation()
         {
-            Customer customer = null;
+            CustomerSpawner spawner = null;
             Station desk = null, pickup = null;
             var serve = Host.CreateAsset<HeroService>();
             Levels.Start(scene: () =>
             {
-                customer = Customer();
-                customer.GetComponent<Character>().rightHand = new GameObject("Hand").transform;
+                spawner = Spawner();
                 foreach (var name in new[] { "Desk", "Pickup" })
                 {
                     var s = new GameObject(name).AddComponent<Station>();
@@ -229,13 +248,13 @@ namespace Game.Tests
                 Levels.Set(station, "dropSettings", new[] { new DepositStation.StationSettings { station = desk, depositSettings = Host.CreateAsset<DespositSettings>(d => d.deposits = list) } });
                 Levels.Set(station, "pickupSettings", new[] { Host.CreateAsset<PickupSettings>(p => { p.station = pickup.parameters; p.moveDuration = 500; }) });
             });
-            var bag = new GameObject("Bag").transform;
-            Levels.Set(customer, "luggageTransform", bag);
-            Levels.Set(customer, "parameters", new CustomerParameters { orderList = new List<CustomerParameters.Order>
+            var customer = spawner.InstantiateCustomer<Customer>(null, new CustomerParameters { orderList = new List<CustomerParameters.Order>
             {
                 new CustomerParameters.Order { station = desk.parameters, service = serve },
                 new CustomerParameters.Order { station = pickup.parameters, service = serve },
             } });
+            // the spawner gives the traveller its bag, in hand
+            var bag = customer.Character.rightHand.GetChild(0);
             var events = GameEventSystem.Events;
 
             customer.currentStation = desk;
