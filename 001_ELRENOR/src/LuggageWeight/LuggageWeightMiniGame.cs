@@ -40,6 +40,7 @@ namespace LuggageWeight
                 ticket.SetDragable(false);
             }
             luggage.DisplayStamp(true);
+            GameEventSystem.Events.customerLuggageWeighted.Invoke(_customer);
             GameEventSystem.Events.miniGameProgress.Invoke(owner);
             OnGameCompleted();
             StartCoroutine(WinTheGame());
