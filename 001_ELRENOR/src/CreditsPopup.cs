@@ -16,6 +16,13 @@ public class CreditsPopup : PopupBaseWindow
         DrawCredits();
     }
 
+    public override void OnClosed()
+    {
+        base.OnClosed();
+        // Nothing follows the credits, so nothing waits for the promotion to close.
+        PellaNoPromotionWrapper.OnGameEndPostCredits(() => { });
+    }
+
     /// <summary>
     /// Builds one block per entry: the localized heading, one line per name, then a blank line.
     /// </summary>

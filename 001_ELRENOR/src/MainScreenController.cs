@@ -157,6 +157,9 @@ public class MainScreenController : ELRENORMono
         UpdatePhoneApps ();
 
         PlayMusic ();
+
+        // The map goes on without waiting for the main menu's promotion to close.
+        PellaNoPromotionWrapper.OnMainMenu (() => { });
     }
 
     private void PlayMusic () {
@@ -417,7 +420,7 @@ public class MainScreenController : ELRENORMono
             // The credits popup shows once per save after the last level has a result. Later calls
             // return false so focusing works as usual.
             if (PlayerData.LoadInt("map_gameend_popup_showed", 0) == 0) {
-	            PopupManager.PopWindow<CreditsPopup> (PopupManager.popupList.CreditsPopup);
+	            PellaNoPromotionWrapper.OnGameEndPreCredits (() => PopupManager.PopWindow<CreditsPopup> (PopupManager.popupList.CreditsPopup));
                 PlayerData.SaveInt("map_gameend_popup_showed", 1);
                 return true;
             } else {

@@ -1,4 +1,5 @@
 using System.Collections;
+using ELRENOR;
 using obrario;
 
 /// <summary>
@@ -7,9 +8,10 @@ using obrario;
 public static class PellaNoPromotionWrapper
 {
     /// <summary>
-    /// The debug handler is the only one assigned here, so every hook continues immediately.
+    /// The SDK's handler, or the debug one that continues at once while the config disables the
+    /// SDKs, as IAPManager picks its purchase SDK; chosen at the first hook.
     /// </summary>
-    private static IPellaNoEventHandler handler = new PellaNoEventsDebug();
+    private static IPellaNoEventHandler handler = PersistentSingleton<Config>.Instance.isDisableSDKs ? (IPellaNoEventHandler) new PellaNoEventsDebug() : new PellaNoEventsMobile();
 
     public static IEnumerator OnGameEndPostCredits()
     {

@@ -89,7 +89,7 @@ public class ResultScreenPopup : ELRENOR.PopupBaseWindow
 
 	public virtual void OnTryAgainButtonClicked()
 	{
-		Close(LevelScheduler.RestartLevel);
+		PellaNoPromotionWrapper.OnLevelFinished(LevelFinished(), () => Close(LevelScheduler.RestartLevel));
 	}
 
 	protected virtual IEnumerator FillScore()
@@ -112,6 +112,24 @@ public class ResultScreenPopup : ELRENOR.PopupBaseWindow
 		Close();
 	}
 
+	/// <summary>
+	/// This play's result for the promotion and the native tracker: won with a star, the level
+	/// numbered in its chapter, ten levels or five challenges to a chapter.
+	/// </summary>
+	private LevelFinishedEventData LevelFinished()
+	{
+		int perChapter = currentBalancing.isChallenge ? 5 : 10;
+		int stars = LevelScheduler.GetStarsObtained(currentBalancing, playerScore);
+		obrario.LevelType type = currentBalancing.isChallenge ? obrario.LevelType.kLevelChallenge : obrario.LevelType.kLevelNormal;
+		return new LevelFinishedEventData
+		{
+			won = stars > 0,
+			stars = stars,
+			isMouseCollected = ELRENOR.AutoSingleton<ScoreSystem>.Instance.HasFoundMouse,
+			level = new obrario.Level((currentBalancing.levelNumber - 1) / perChapter + 1, (currentBalancing.levelNumber - 1) % perChapter + 1, type)
+		};
+	}
+
 	protected virtual void OnFailed()
 	{
 	}
@@ -122,6 +140,8 @@ public class ResultScreenPopup : ELRENOR.PopupBaseWindow
 
 	private IEnumerator ClickFade()
 	{
+		// The game goes on once the level end's promotion has closed.
+		yield return PellaNoPromotionWrapper.OnLevelFinished(LevelFinished());
 		// Waits for the camera fade before closing, so the level is never visible unfaded after
 		// the popup goes.
 		ELRENOR.Singleton<CameraGroup>.Instance.FadeCamera(true, 0.5f);
