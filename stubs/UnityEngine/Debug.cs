@@ -78,7 +78,7 @@ namespace UnityEngine
         static readonly Logger s_Logger = new Logger(new ConsoleLogHandler());
 
         public static ILogger unityLogger => s_Logger;
-        public static bool isDebugBuild => true;
+        public static bool isDebugBuild => Host.DebugBuild;
         public static bool developerConsoleVisible { get; set; }
 
         public static void Log(object message) => s_Logger.Log(LogType.Log, message);
@@ -110,5 +110,11 @@ namespace UnityEngine
         public static void Break() { }
         public static void DebugBreak() { }
         public static void ClearDeveloperConsole() { }
+    }
+
+    public static partial class Host
+    {
+        /// <summary>Debug.isDebugBuild: false, as in a player build, unless the host runs a development build.</summary>
+        public static bool DebugBuild;
     }
 }

@@ -1,5 +1,6 @@
-// Stand-in for Unity's immediate-mode GUI (GUI, GUILayout, GUIStyle, GUIContent, GUISkin): nothing is drawn and no one
-// clicks it, so buttons answer false and text fields keep their text; styles and contents hold their values.
+// Stand-in for Unity's immediate-mode GUI (GUI, GUILayout, GUIStyle, GUIContent, GUISkin): nothing is drawn; the engine
+// sends OnGUI once a frame, and a button answers true in the frame the host clicks its label (Host.ClickGUI), else false;
+// text fields keep their text; styles and contents hold their values.
 using System;
 
 namespace UnityEngine
@@ -67,17 +68,37 @@ namespace UnityEngine
 
     public static class GUILayout
     {
+        internal static string s_Click;
+        internal static int s_ClickFrame = -1;
+
+        static GUILayout() { Host.ResetParts += () => s_Click = null; }
+
         public static GUILayoutOption Width(float width) { return new GUILayoutOption("width", width); }
         public static GUILayoutOption Height(float height) { return new GUILayoutOption("height", height); }
 
         public static void Label(string text, params GUILayoutOption[] options) { }
         public static void Label(string text, GUIStyle style, params GUILayoutOption[] options) { }
-        public static bool Button(GUIContent content, params GUILayoutOption[] options) { return false; }
+        public static bool Button(GUIContent content, params GUILayoutOption[] options)
+        {
+            if (s_Click == null || s_ClickFrame != Time.frameCount || content.text != s_Click) return false;
+            s_Click = null; // the one button drawn under the click takes it
+            return true;
+        }
         public static string TextField(string text, params GUILayoutOption[] options) { return text; }
         public static void BeginHorizontal(params GUILayoutOption[] options) { }
         public static void EndHorizontal() { }
         public static void BeginVertical(params GUILayoutOption[] options) { }
         public static void EndVertical() { }
         public static void FlexibleSpace() { }
+    }
+
+    public static partial class Host
+    {
+        /// <summary>Clicks the GUI button of that label: GUILayout.Button answers true for it in the next frame's OnGUI.</summary>
+        public static void ClickGUI(string label)
+        {
+            GUILayout.s_Click = label;
+            GUILayout.s_ClickFrame = Input.NextFrame;
+        }
     }
 }

@@ -68,6 +68,7 @@ namespace UnityEngine
                     try { tick.FrameTick(); } catch (Exception e) { Debug.LogException(e, c); }
             try { Ticked?.Invoke(); } catch (Exception e) { Debug.LogException(e); }
             SendToLive("LateUpdate");
+            SendToLive("OnGUI");
             Coroutines.RunPhase(Coroutine.Wait.EndOfFrame);
             ProcessDestroys();
         }

@@ -1,70 +1,108 @@
 using System.Reflection;
 using ELRENOR;
+using Example;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests
 {
+    /// <summary>The cheat menu of a development build; a player build has none.</summary>
     public class CheatTests : GameTest
     {
+        public CheatTests()
+        {
+            Host.DebugBuild = true;
+        }
+
         public override void Dispose()
         {
+            Host.DebugBuild = false;
             BaseCheatManager.keysActive = true;
+            LevelScheduler.StopCurrentLevel();
             base.Dispose();
         }
 
         [Fact]
-        public void TheChosenCheatRuns()
+        public void F1OpensTheMenuAndItsButtonsRunTheCheats()
         {
             Button button = null;
-            GameObject lockObj = null;
-            Host.Build(() =>
+            Levels.Start(scene: () =>
             {
+                new GameObject("Score").AddComponent<ScoreSystem>();
+                new GameObject("Shop").AddComponent<Shop>();
                 var disabler = new GameObject("ShopButton").AddComponent<ShopButtonTutorialDisabler>();
                 button = disabler.gameObject.AddComponent<Button>();
-                lockObj = new GameObject("Lock");
                 typeof(ShopButtonTutorialDisabler).GetField("Button", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(disabler, button);
-                typeof(ShopButtonTutorialDisabler).GetField("lockObj", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(disabler, lockObj);
             });
             Assert.False(button.interactable);
-            Assert.True(lockObj.activeSelf);
-
             var menu = CheatManager.Instance;
-            menu.Show = true;
-            menu.StartCheat("CompleteObjective");
-            Assert.True(ScoreSystem.Instance.HasCompletedObjective);
+            Host.Key(KeyCode.F1);
+            Host.Step();
             Assert.True(menu.Show);
 
-            menu.StartCheat("UnlockShop");
+            // money, score (a level is being played) and time; the menu stays open for more
+            foreach (var cheat in new[] { "GiveMoney", "IncreaseScoreBy100", "SpeedUpTime" })
+            {
+                Host.ClickGUI(cheat);
+                Host.Step();
+            }
+            Assert.Equal(1000, Shop.Instance.currentPlayerMoney);
+            Assert.Equal(100, ScoreSystem.Instance.GetScore());
+            Assert.Equal(2f, Time.timeScale);
+            Assert.True(menu.Show);
+
+            // the shop's unlock closes the menu
+            Host.ClickGUI("UnlockShop");
+            Host.Step();
             Assert.True(button.interactable);
-            Assert.False(lockObj.activeSelf);
             Assert.False(menu.Show);
+            Assert.Empty(Host.Exceptions);
         }
 
         [Fact]
-        public void ACheatWithArgumentsWaitsInTheMenuForThem()
+        public void AnUnknownCheatIsAnErrorAndF1DoesNothingWhileThePlayerTypes()
         {
-            int opened = 0, errors = 0;
-            GameEventSystem.Events.aboutToOpenMinigame.AddListener(g => opened++);
+            int errors = 0;
             Application.logMessageReceived += (c, s, t) => { if (t == LogType.Error) errors++; };
-            Host.Build(() => new GameObject("Launcher").AddComponent<MiniGameCheatLauncher>());
             var menu = CheatManager.Instance;
-            Assert.True(menu.Show);
-            Assert.Equal(0, opened);
-
-            menu.Show = false;
             menu.StartCheat("NoSuchCheat");
             Assert.False(menu.Show);
             Assert.Equal(1, errors);
 
-            Host.Key(KeyCode.F1);
-            Host.Step();
-            Assert.True(menu.Show);
             BaseCheatManager.keysActive = false;
             Host.Key(KeyCode.F1);
             Host.Step();
-            Assert.True(menu.Show);
+            Assert.False(menu.Show);
+        }
+
+        [Fact]
+        public void APlayerBuildHasNoCheatsAndThePaywallHolds()
+        {
+            Host.DebugBuild = false;
+            PlayerData.SaveInt(GameStart.PLAYED_INTRO_KEY, 1);
+            GameScenes.Register();
+            LevelsManifest.Instance.GetLocations()[1].levels[1].balancing.levelNumber = obrario.Vending.getNumberOfFreeLevels() + 1;
+            SceneManager.LoadScene(0);
+            Assert.True(Host.RunUntil(() => MainScreenController.Instance, 600));
+            Host.RunSeconds(4);
+            var day = Object.FindObjectsOfType<WorldMapDayButton_UI>()[0];
+            Assert.EndsWith("behind the paywall, 0 star(s)", Program.Describe(day));
+
+            // F1, the cheat itself, and the menu shown as the pause menu's cheat button shows it
+            var menu = CheatManager.Instance;
+            Host.Key(KeyCode.F1);
+            Host.Step();
+            Assert.False(menu.Show);
+            menu.StartCheat("RemovePaywall");
+            menu.Show = true;
+            Host.ClickGUI("RemovePaywall");
+            Host.Step();
+            Host.RunSeconds(4);
+            Assert.False(WorldMapDayButton_UI.cheatPaywall);
+            Assert.True(day);
+            Assert.EndsWith("behind the paywall, 0 star(s)", Program.Describe(day));
         }
     }
 }

@@ -9,7 +9,8 @@ namespace ELRENOR
     /// <summary>
     /// The cheat menu: every static method marked with CheatFunction, by category, as buttons drawn
     /// while Show is set. A cheat with parameters first has its arguments picked through the
-    /// CallBuilder that GetBuilder gives. F1 shows or hides the menu while keysActive is set.
+    /// CallBuilder that GetBuilder gives. F1 shows or hides the menu while keysActive is set. Only a
+    /// development build (Debug.isDebugBuild) has the menu and runs cheats.
     /// </summary>
     public class BaseCheatManager : MonoBehaviour
     {
@@ -71,6 +72,10 @@ namespace ELRENOR
         /// </summary>
         public void StartCheat(string methodName)
         {
+            if (!Debug.isDebugBuild)
+            {
+                return;
+            }
             CheatInfo cheat = Cheats.FirstOrDefault(c => c.Name == methodName);
             if (cheat == null)
             {
@@ -108,7 +113,7 @@ namespace ELRENOR
 
         void Update()
         {
-            if (keysActive && Input.GetKeyDown(KeyCode.F1))
+            if (Debug.isDebugBuild && keysActive && Input.GetKeyDown(KeyCode.F1))
             {
                 Show = !Show;
             }
@@ -118,7 +123,7 @@ namespace ELRENOR
         {
             GUILayout.BeginVertical();
             CheatMessages.Draw();
-            if (Show)
+            if (Show && Debug.isDebugBuild)
             {
                 if (builder != null)
                 {
