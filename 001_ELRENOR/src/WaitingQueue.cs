@@ -176,10 +176,11 @@ public class WaitingQueue: ELRENORMono
     {
         if (station.QueueNodeType == QueueNodeType.WorkStation)
         {
-            // The leave event reaches every queue, so it is matched by station parameters.
-            if (QueueStationParametes != station.parameters)
-                return;
+            // The leave event reaches every queue, so only the queue holding the station's node frees
+            // it; a node's station may have parameters of its own, as the lift's waiting spot has.
             var node = FindNode(station);
+            if (node == null)
+                return;
             node.Taken = false;
             node.Customer = null;
             ShiftQueue();	

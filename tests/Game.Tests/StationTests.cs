@@ -132,6 +132,92 @@ namespace Game.Tests
             Assert.Empty(Host.Exceptions);
         }
 
+        [Fact]
+        public void TwoRidersInARowEachReachTheWaitingSpotChooseTheirFloorOnTheKeypadAndRide()
+        {
+            // the example's first level, its customers asking for a lift of the test's making: its waiting spot, its
+            // second line and the queue that hands riders on from one to the other
+            var ride = Host.CreateAsset<LiftTreatment>(t => t.customerWorkAnimation = Animation("Ride"));
+            var liftParameters = Host.CreateAsset<StationParameters>(p => { p.name = "Lift"; p.services = new Service[] { ride }; p.textRequest = true; });
+            var waitParameters = Host.CreateAsset<StationParameters>(p => { p.name = "LiftWaiting"; p.beforeCustomerMoodDroppingDuration = 60000; });
+            LiftStation lift = null;
+            Keypad keypad = null;
+            using (GameEventSystem.Context(this))
+                GameEventSystem.Events.levelLoaded.AddListener(l =>
+                {
+                    var list = Object.FindObjectOfType<LevelCustomerList>();
+                    if (!list) return;
+                    list.customerList = new[] { 1000, 2000 }.Select(t => new CustomerParameters { time = t, orderList = new List<CustomerParameters.Order> { new CustomerParameters.Order(liftParameters, ride) } }).ToList();
+                    // the second keypad in a row is a service chain, with its score and text
+                    Levels.Set(GameParameters.Instance, "serviceChainComboScore", new[] { 0, 10 });
+                    Levels.Set(GameParameters.Instance, "serviceChainComboText", new[] { "", "chain" });
+                    var chain = Host.CreatePrefab("Chain", typeof(Animator), typeof(TextWithScoreFeedbackUI)).GetComponent<TextWithScoreFeedbackUI>();
+                    chain.feedbackText = Host.CreateChild(chain.transform, "Text", typeof(TMPro.TextMeshProUGUI)).GetComponent<TMPro.TextMeshProUGUI>();
+                    chain.scoreText = Host.CreateChild(chain.transform, "Score", typeof(TMPro.TextMeshProUGUI)).GetComponent<TMPro.TextMeshProUGUI>();
+                    Levels.Set(Object.FindObjectOfType<VFXManager>(), "serviceChainComboVFXPrefab", chain);
+                    Host.Build(() =>
+                    {
+                        lift = new GameObject("Lift").AddComponent<LiftStation>();
+                        lift.transform.position = new Vector3(-7, 8, 0);
+                        lift.parameters = liftParameters;
+                        Point(lift, "customerPoints", new Vector2(-0.5f, 0));
+                        lift.customerPoints.Add(lift, new AnchorPoint { ScreenOffset = new Vector2(0.5f, 0) }, "customerPoints");
+                        lift.Settings = Host.CreateAsset<LiftSettings>(s => s.DelayAtDoorClosing = 0.5f);
+                        lift.lift = lift.gameObject.AddComponent<Lift>();
+                        Levels.Set(lift.lift, "liftAnimator", lift.gameObject.AddComponent<Animator>());
+                        Levels.Set(lift, "LiftFloorsDataValues", Enumerable.Repeat(new LiftStation.LiftFloorsData { TravelDelay = 1, FloorsTravelAmount = 2, MaxFloor = 3 }, 4).ToArray());
+                        Levels.Set(lift, "liftWorkClockIndicator", lift.gameObject.AddComponent<Image>());
+                        Levels.Set(lift, "liftWorkClockPointer", new GameObject("Pointer"));
+                        Levels.Set(lift, "timerCanvas", new GameObject("Timers", typeof(RectTransform)).GetComponent<RectTransform>());
+                        var clock = Host.CreatePrefab("Clock", typeof(Image), typeof(WorkClock_Gameplay)).GetComponent<WorkClock_Gameplay>();
+                        Levels.Set(clock, "filledImage", clock.GetComponent<Image>());
+                        Levels.Set(clock, "clockPointer", Host.CreateChild(clock.transform, "Pointer"));
+                        Levels.Set(lift, "workClockPrefab", clock);
+                        keypad = new GameObject("Keypad").AddComponent<Keypad>();
+                        Levels.Set(keypad, "keypadAnimator", keypad.gameObject.AddComponent<Animator>());
+                        Levels.Set(keypad, "bg", keypad.gameObject.AddComponent<Image>());
+                        Levels.Set(keypad, "blocker", new GameObject("Blocker"));
+                        Levels.Set(lift, "keypad", keypad);
+                        lift.LiftWaitingStation = new GameObject("LiftWaiting").AddComponent<LiftWaitingStation>();
+                        lift.LiftWaitingStation.QueueNodeType = QueueNodeType.WorkStation;
+                        lift.SecondLineQueueStation = new GameObject("LiftQueue").AddComponent<QueueStation>();
+                        lift.SecondLineQueueStation.QueueNodeType = QueueNodeType.QueueStation;
+                        foreach (var s in new Station[] { lift.LiftWaitingStation, lift.SecondLineQueueStation })
+                        {
+                            s.transform.position = new Vector3(s is QueueStation ? -5 : -6, 7, 0);
+                            s.parameters = waitParameters;
+                            Point(s, "customerPoints", Vector2.zero);
+                        }
+                        var queue = new GameObject("LiftLine").AddComponent<WaitingQueue>();
+                        queue.QueueStationParametes = liftParameters;
+                        queue.WorkNodes = new List<WaitingQueue.QueueNode> { new WaitingQueue.QueueNode { Station = lift.LiftWaitingStation } };
+                        queue.QueueNodes = new List<WaitingQueue.QueueNode> { new WaitingQueue.QueueNode { Station = lift.SecondLineQueueStation } };
+                    });
+                });
+            var rode = new List<Customer>();
+            using (GameEventSystem.Context(this))
+                GameEventSystem.Events.customerFinishedWork.AddListener(rode.Add);
+            Example.GameScenes.Register();
+            UnityEngine.SceneManagement.SceneManager.LoadScene(0);
+
+            // the player clicks the lift and the floor on the waiting rider's balloon once the next one waits behind
+            var served = new List<Customer>();
+            Assert.True(Host.RunUntil(() =>
+            {
+                var rider = lift ? lift.LiftWaitingStation.GetOccupant() : null;
+                var text = rider && rider.Character.HasBalloon() ? rider.Character.GetBalloon().GetComponentInChildren<TMPro.TextMeshProUGUI>() : null;
+                if (text && text.gameObject.activeSelf && !served.Contains(rider) && !lift.isBlocked && (served.Count > 0 || lift.SecondLineQueueStation.IsOccupied()))
+                {
+                    served.Add(rider);
+                    lift.OnClicked();
+                    keypad.OnFloorClick(int.Parse(text.text));
+                }
+                return rode.Count == 2;
+            }, 3000));
+            Assert.Equal(served, rode);
+            AssertNoExceptionButTheAdEngines();
+        }
+
         static TimedAnimation Animation(string name)
         {
             var a = new TimedAnimation { duration = 500 };
