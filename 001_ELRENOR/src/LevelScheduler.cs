@@ -170,7 +170,7 @@ public class LevelScheduler : Singleton<LevelScheduler>
 
     /// <summary>
     /// Asks CineDirectorController for the intro and waits for introFinished. When no intro plays,
-    /// the intro counts as finished at once.
+    /// the level gets what an intro applies as it starts, and the intro counts as finished at once.
     /// </summary>
     private IEnumerator PlayIntro()
     {
@@ -194,14 +194,29 @@ public class LevelScheduler : Singleton<LevelScheduler>
                 }
                 else
                 {
+                    ApplyPurchasesAndVisibilities();
                     GameEventSystem.Events.introFinished.Invoke();
                 }
                 yield break;
             }
         }
 
+        ApplyPurchasesAndVisibilities();
         GameEventSystem.Events.requestCloseLoadingScreen.Invoke();
         GameEventSystem.Events.introFinished.Invoke();
+    }
+
+    /// <summary>
+    /// The bought upgrades and the level's visibilities, as CineDirectorController applies them when
+    /// an intro timeline starts.
+    /// </summary>
+    private void ApplyPurchasesAndVisibilities()
+    {
+        if (Shop.Instance)
+        {
+            Shop.LoadAndApplyAllLocationPurchases();
+        }
+        LevelVisibility.ApplyAllVisibilitiesFor(CurrentLevel);
     }
 
     private void Update()

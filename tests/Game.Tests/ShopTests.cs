@@ -30,7 +30,7 @@ namespace Game.Tests
         }
 
         // The oven of the location "Bar", sold in the shop in two levels.
-        void Play()
+        void Play(System.Action scene = null)
         {
             var oven = Host.CreateAsset<UpgradeInfo>(u => { u.name = u.Id = "Oven"; u.LocationUpgradeId = "Bar"; u.ShopUpgrades = ovenLevels; });
             var all = Host.CreateAsset<AllShopUpgrades>(a => a.Upgrades.Add(oven));
@@ -43,6 +43,7 @@ namespace Game.Tests
                 Levels.Set(shop, "AllShopUpgrades", all);
                 Levels.Set(shop, "applyLocationUpgrades", new List<Location> { Levels.Location });
                 NewOven();
+                scene?.Invoke();
             });
         }
 
@@ -112,6 +113,25 @@ namespace Game.Tests
             Assert.Equal(2, Oven.CurrentUpgradeLevel);
             Assert.Same(ovenLevels[1].inGameSprite, Oven.GetComponent<SpriteRenderer>().sprite);
             Assert.True(Oven.GetComponent<SpriteRenderer>().enabled);
+            Assert.Empty(Host.Exceptions);
+        }
+
+        [Fact]
+        public void ALevelWithoutAnIntroTimelineGetsItsBoughtLevelsAndVisibilitiesThenStartsItsShift()
+        {
+            PlayerData.SaveString("Bar_Purchases", "Oven;2");
+            bool shift = false;
+            using (GameEventSystem.Context(this))
+                GameEventSystem.Events.startOfShift.AddListener(l => shift = true);
+            GameObject sign = null;
+            Play(() => Levels.Set((sign = new GameObject("Sign")).AddComponent<LevelVisibility>(), "visibleFromLevel", 1));
+
+            Assert.Equal(2, Oven.CurrentUpgradeLevel);
+            Assert.Same(ovenLevels[1].inGameSprite, Oven.GetComponent<SpriteRenderer>().sprite);
+            Assert.False(sign.activeSelf);
+            // all is bought: the shop has nothing to show and the shift starts
+            Assert.Equal(0, shopsOpened);
+            Assert.True(shift);
             Assert.Empty(Host.Exceptions);
         }
     }
