@@ -94,6 +94,8 @@ public class ResultScreenPopup : ELRENOR.PopupBaseWindow
 
 	protected virtual IEnumerator FillScore()
 	{
+		// A popup that opens at once gets here before Initialize has set the score: one frame lets it.
+		yield return null;
 		yield return scoreBar.FillWithAnimation(playerScore);
 	}
 

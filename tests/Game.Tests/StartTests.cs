@@ -64,6 +64,10 @@ namespace Game.Tests
             Assert.Equal(GameParameters.Instance.scoreForFindingMouse + hearts * GameParameters.Instance.heartPoints, score);
             Assert.Equal(LevelScheduler.GetStarsObtained(level, score), ScoreSystem.GetLevelResult(level).starsReached);
             Assert.Equal(3, ScoreSystem.GetLevelResult(level).starsReached);
+            // the popup, which opens at once, fills its bar up to the score and lights the stars
+            var bar = LevelScheduler.Instance.GetResultPopup().transform.Find("ScoreBar");
+            Assert.True(Host.RunUntil(() => bar.Find("Score").GetComponent<TMPro.TextMeshProUGUI>().text == score.ToString(), 600));
+            Assert.All(new[] { 1, 2, 3 }, i => Assert.True(bar.Find("Star" + i + "/Filled").gameObject.activeSelf));
         }
 
         static string State(Animator animator)
