@@ -122,14 +122,12 @@ public class ScoreSystem : AutoSingleton<ScoreSystem>
 
 #endregion
 
-    /// <summary>
-    /// hasCompletedObjective is not reset here, so it stays true across levels once it is set.
-    /// </summary>
     public void Reinitialize()
     {
         quickAssignPoints = ScriptableObjectSingleton<GameParameters>.Instance.quickAssignPoints;
         heartPoints = ScriptableObjectSingleton<GameParameters>.Instance.heartPoints;
         hasFoundMouse = false;
+        hasCompletedObjective = false;
         currentScore = 0;
     }
 

@@ -354,6 +354,33 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ALevelCountsOnlyItsOwnObjectiveThoughTheScoreIsKeptFromTheLevelBefore()
+        {
+            // the score kept from level to level, as the managers of the game's scene are: a level whose objective
+            // succeeds at its end, then the next one, whose objective fails
+            Host.RegisterScene(0, "Next", () => { });
+            ScoreSystem score = null;
+            foreach (var atLevelEnd in new[] { BaseObjective.AtLevelEnd.Succeed, BaseObjective.AtLevelEnd.Fail })
+            {
+                Levels.Start(null, () =>
+                {
+                    if (!score)
+                        Object.DontDestroyOnLoad(score = new GameObject("ScoreSystem").AddComponent<ScoreSystem>());
+                    var o = new GameObject("Objective").AddComponent<KeepInStockObjective>();
+                    Levels.Set(o, "productButtonNamesToKeepInStock", new List<string>());
+                    Levels.Set(o, "atLevelEnd", atLevelEnd);
+                    o.progressEvents = new BaseObjective.ProgressEvent[0];
+                });
+                GameEventSystem.Events.levelFinished.Invoke();
+                Assert.Equal(atLevelEnd == BaseObjective.AtLevelEnd.Succeed, score.HasCompletedObjective);
+                LevelScheduler.StopCurrentLevel();
+                UnityEngine.SceneManagement.SceneManager.LoadScene(0);
+                Host.Step();
+            }
+            Assert.Empty(Host.Exceptions);
+        }
+
+        [Fact]
         public void AnEmptiedItemsRestockIsHintedOnceDueUntilRestockedAndATutorialHintAtOnce()
         {
             GameObject pointer = null;
