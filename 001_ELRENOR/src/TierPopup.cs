@@ -67,6 +67,12 @@ public class TierPopup : PopupBaseWindow
     private void OnDisable()
     {
         GameEventSystem.UnregisterFromAllEvents(this);
+        // With a reward the shop it opens gives the level its clock back as it closes; without one
+        // the popup gives it back as it goes.
+        if (!DisplayReward)
+        {
+            PauseGame(false);
+        }
     }
 
     public void Init()

@@ -104,5 +104,49 @@ namespace Game.Tests
             Host.Step();
             GameEventSystem.Events.levelFinished.Invoke();
         }
+
+        /// <summary>The tier popup, its texts and icon, with no opening animation.</summary>
+        static TierPopup TierPopupPrefab()
+        {
+            using (Host.PrefabScope())
+            {
+                var popup = new GameObject("TierPopup", typeof(RectTransform), typeof(Canvas), typeof(GraphicRaycaster), typeof(Animator)).AddComponent<TierPopup>();
+                foreach (var name in new[] { "tierTitleText", "rewardDescriptionText" })
+                    Levels.Set(popup, name, Ui<TextMeshProUGUI>(name, popup.transform));
+                Levels.Set(popup, "tierRewardImage", Ui<Image>("Reward", popup.transform));
+                var icon = Ui<TierIcon>("TierIcon", popup.transform);
+                Levels.Set(icon, "iconAnimator", icon.gameObject.AddComponent<Animator>());
+                Levels.Set(icon, "tierImage", icon.gameObject.AddComponent<Image>());
+                Levels.Set(popup, "tierIcon", icon);
+                return popup;
+            }
+        }
+
+        [Fact]
+        public void ATierWithoutARewardHoldsTheLevelClockUntilItsPopupIsTapped()
+        {
+            PlayerData.SaveInt(TierPopup.SmcTutorialPrefsKey, 1);
+            Host.RegisterResource("Parameters/PopupList", Host.CreateAsset<PopupList>(l => l.TierPopup = TierPopupPrefab()));
+            Levels.Start(scene: () =>
+            {
+                Levels.Set(new GameObject("Smc").AddComponent<SmcManager>(), "smcSettings", Host.CreateAsset<SmcSettings>(s =>
+                    s.SmcTiers = new List<SmcTier> { new SmcTier { Name = "T1", MaxScore = 100 }, new SmcTier { Name = "T2", MaxScore = 200 } }));
+                Meter();
+                new GameObject("Shop").AddComponent<Shop>();
+            });
+            SmcManager.Instance.AnySMCScore(Vector3.zero, 100);
+            Host.RunSeconds(3);
+            var popup = Object.FindObjectOfType<TierPopup>();
+            Assert.False(popup.DisplayReward);
+            int t = LevelScheduler.levelTime;
+            Host.RunSeconds(1);
+            Assert.Equal(t, LevelScheduler.levelTime);
+
+            popup.OnScreenClicked();
+            Host.RunSeconds(1);
+            Assert.False(popup);
+            Assert.InRange(LevelScheduler.levelTime, t + 900, t + 1100);
+            Assert.Empty(Host.Exceptions);
+        }
     }
 }
