@@ -207,6 +207,7 @@ public class PhotoMinigamePetsWindow : MiniGameWindow
                 else
                 {
                         OnGameFailed(owner.FinalScore);
+                        owner.SucceedEventScore = 0;
                 }
 
                 owner.FinalScore = score;

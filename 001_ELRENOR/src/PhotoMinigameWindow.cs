@@ -211,6 +211,7 @@ public class PhotoMinigameWindow : MiniGameWindow
         {
             // Passes the previous FinalScore, which is reset to 0 just below.
             OnGameFailed(owner.FinalScore);
+            owner.SucceedEventScore = 0;
             if (cachedCustomer != null)
                 cachedCustomer.MoveToExit(false);
         }

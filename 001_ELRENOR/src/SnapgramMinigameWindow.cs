@@ -146,6 +146,7 @@ public class SnapgramMinigameWindow : MiniGameWindow
         else
         {
             OnGameFailed(owner.FinalScore);
+            owner.SucceedEventScore = 0;
         }
 
         owner.FinalScore = finalScore;
