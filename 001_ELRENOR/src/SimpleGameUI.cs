@@ -373,7 +373,9 @@ public abstract class BaseGesture : PopupBaseWindow {
 		Close();
 		// Close runs first so the runner can open the next gesture after this one is already
 		// closing.
-		onGestureComplete();
+		if( onGestureComplete != null ) {
+			onGestureComplete();
+		}
 	}
 	void OnDisable() {
 		// Releases the pointer block even if the gesture closes mid-drag, guarding against the
