@@ -36,7 +36,8 @@ public class HoldButton : MonoBehaviour
 
     void Update()
     {
-        if (finished)
+        // A button waits for its Init, its turn, before it fills.
+        if (finished || finishAction == null)
         {
             return;
         }
