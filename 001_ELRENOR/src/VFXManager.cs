@@ -149,6 +149,7 @@ public class VFXManager : Singleton<VFXManager> {
             events.phoneMiniGameSuccess.AddListener(OnPhoneMinigameSuccess);
             events.vfx.AddListener(CreateParticlesOnTransform);
             events.OnTierLevelReached.AddListener(OnTierLevelReached);
+            events.OnQualitySet.AddListener(OnQualitySet);
         }
 
         // Every enable builds new pools. Sizes are starting counts per effect, such as 10 click

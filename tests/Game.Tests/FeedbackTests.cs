@@ -31,7 +31,7 @@ namespace Game.Tests
         }
 
         /// <summary>The first level of the example's scenes, its shift started.</summary>
-        static VFXManager Level()
+        internal static VFXManager Level()
         {
             GameScenes.Register();
             SceneManager.LoadScene(0);

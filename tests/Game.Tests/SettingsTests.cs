@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Reflection;
 using ELRENOR;
 using TMPro;
@@ -8,10 +9,16 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>The volume settings: the pause menu's sliders, the audio manager and its mixer.</summary>
+    /// <summary>The settings: the pause menu's volume sliders, the audio manager and its mixer; the quality.</summary>
     public class SettingsTests : GameTest
     {
         const string Master = "GlobalMasterVolume", Music = "GlobalMusicVolume", Sfx = "GlobalSFXVolume";
+
+        public override void Dispose()
+        {
+            LevelScheduler.StopCurrentLevel();
+            base.Dispose();
+        }
 
         static void Set(object target, string field, object value)
         {
@@ -84,6 +91,20 @@ namespace Game.Tests
             Assert.Equal(-80f, Volume(mixer, Sfx));
             sliders = Menu();
             Assert.Equal(new[] { 0.1f, 0f }, new[] { sliders[0].value, sliders[1].value });
+        }
+
+        [Fact]
+        public void LowQualityChosenInTheSettingsTakesTheTrailsOffTheLevelsHearts()
+        {
+            var vfx = FeedbackTests.Level();
+            Host.Build(() => new GameObject("Performance").AddComponent<PerformanceManager>());
+            foreach (var (hd, trails) in new[] { (false, 0), (true, 1) })
+            {
+                PerformanceManager.UserSetQuality(hd);
+                vfx.PopHeart(false, Vector2.zero, Vector2.one, showTrail: true);
+                Assert.Equal(trails, Object.FindObjectsOfType<SpinningHeart_UI>().Count(h => h.Image.enabled && h.Particles.isPlaying));
+            }
+            AssertNoExceptionButTheAdEngines();
         }
     }
 }
