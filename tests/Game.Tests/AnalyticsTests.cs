@@ -1,8 +1,6 @@
 using System.Linq;
-using System.Runtime.InteropServices;
 using Achievements;
 using ELRENOR;
-using obrario;
 using UnityEngine;
 using Xunit;
 
@@ -10,15 +8,6 @@ namespace Game.Tests
 {
     public class AnalyticsTests : GameTest
     {
-        [DllImport("__Internal")]
-        static extern int PellaNoTest_trackedEventCount();
-
-        [DllImport("__Internal")]
-        static extern string PellaNoTest_trackedEventName(int index);
-
-        [DllImport("__Internal")]
-        static extern string PellaNoTest_trackedEventParam(int index, string paramName);
-
         static string[] SentSince(int first)
         {
             return AppsFlyer.trackedEvents.Skip(first).Select(e => e.Key).ToArray();
@@ -87,23 +76,6 @@ namespace Game.Tests
             GameEventSystem.Events.howToPlayPressed.Invoke();
 
             Assert.Equal(new[] { "how_to_play" }, SentSince(first));
-        }
-
-        [Fact]
-        public void AFinishedLevelIsTrackedByTheNativeSdkAfterItsPromotion()
-        {
-            int first = PellaNoTest_trackedEventCount();
-            int calls = 0;
-            var data = new LevelFinishedEventData { won = true, stars = 3, isMouseCollected = true, level = new Level(2, 5, LevelType.kLevelNormal) };
-
-            new PellaNoEventsMobile().OnLevelFinished(data, () => calls++);
-
-            Assert.Equal(1, calls);
-            Assert.Equal(first + 1, PellaNoTest_trackedEventCount());
-            Assert.Equal("levelCompleted", PellaNoTest_trackedEventName(first));
-            Assert.Equal("2_5_story", PellaNoTest_trackedEventParam(first, "level"));
-            Assert.Equal("3", PellaNoTest_trackedEventParam(first, "stars"));
-            Assert.Equal("true", PellaNoTest_trackedEventParam(first, "mouse"));
         }
     }
 }

@@ -100,13 +100,12 @@ namespace Game.Tests
             LiftStation.Instance.LiftWaitingStation.OnClicked();
         }
 
-        [Fact]
-        public void TheLiftRidesToTheChosenFloorForItsTravelDelayLessTheUpgradesShareBlockedMeanwhile()
+        /// <summary>The lift's cabin, its travel delays per floor, and its work clock.</summary>
+        static void Cabin(LiftStation lift, params float[] travelDelays)
         {
-            var lift = Lift(out var keypad, out var customer);
             lift.lift = lift.gameObject.AddComponent<Lift>();
             Levels.Set(lift.lift, "liftAnimator", lift.gameObject.AddComponent<Animator>());
-            Levels.Set(lift, "LiftFloorsDataValues", new[] { 2f, 9f, 9f, 9f }.Select(d => new LiftStation.LiftFloorsData { TravelDelay = d, FloorsTravelAmount = 2, MaxFloor = 3 }).ToArray());
+            Levels.Set(lift, "LiftFloorsDataValues", travelDelays.Select(d => new LiftStation.LiftFloorsData { TravelDelay = d, FloorsTravelAmount = 2, MaxFloor = 3 }).ToArray());
             Levels.Set(lift, "liftWorkClockIndicator", lift.gameObject.AddComponent<Image>());
             Levels.Set(lift, "liftWorkClockPointer", new GameObject("Pointer"));
             Levels.Set(lift, "timerCanvas", new GameObject("Timers", typeof(RectTransform)).GetComponent<RectTransform>());
@@ -114,6 +113,13 @@ namespace Game.Tests
             Levels.Set(clock, "filledImage", clock.GetComponent<Image>());
             Levels.Set(clock, "clockPointer", Host.CreateChild(clock.transform, "Pointer"));
             Levels.Set(lift, "workClockPrefab", clock);
+        }
+
+        [Fact]
+        public void TheLiftRidesToTheChosenFloorForItsTravelDelayLessTheUpgradesShareBlockedMeanwhile()
+        {
+            var lift = Lift(out var keypad, out var customer);
+            Cabin(lift, 2f, 9f, 9f, 9f);
             var model = customer.transform.Find("Model").gameObject;
             Levels.Set(customer.Character, "characterRenderer", model);
             lift.OnClicked();
@@ -163,16 +169,7 @@ namespace Game.Tests
                         Point(lift, "customerPoints", new Vector2(-0.5f, 0));
                         lift.customerPoints.Add(lift, new AnchorPoint { ScreenOffset = new Vector2(0.5f, 0) }, "customerPoints");
                         lift.Settings = Host.CreateAsset<LiftSettings>(s => s.DelayAtDoorClosing = 0.5f);
-                        lift.lift = lift.gameObject.AddComponent<Lift>();
-                        Levels.Set(lift.lift, "liftAnimator", lift.gameObject.AddComponent<Animator>());
-                        Levels.Set(lift, "LiftFloorsDataValues", Enumerable.Repeat(new LiftStation.LiftFloorsData { TravelDelay = 1, FloorsTravelAmount = 2, MaxFloor = 3 }, 4).ToArray());
-                        Levels.Set(lift, "liftWorkClockIndicator", lift.gameObject.AddComponent<Image>());
-                        Levels.Set(lift, "liftWorkClockPointer", new GameObject("Pointer"));
-                        Levels.Set(lift, "timerCanvas", new GameObject("Timers", typeof(RectTransform)).GetComponent<RectTransform>());
-                        var clock = Host.CreatePrefab("Clock", typeof(Image), typeof(WorkClock_Gameplay)).GetComponent<WorkClock_Gameplay>();
-                        Levels.Set(clock, "filledImage", clock.GetComponent<Image>());
-                        Levels.Set(clock, "clockPointer", Host.CreateChild(clock.transform, "Pointer"));
-                        Levels.Set(lift, "workClockPrefab", clock);
+                        Cabin(lift, 1f, 1f, 1f, 1f);
                         keypad = new GameObject("Keypad").AddComponent<Keypad>();
                         Levels.Set(keypad, "keypadAnimator", keypad.gameObject.AddComponent<Animator>());
                         Levels.Set(keypad, "bg", keypad.gameObject.AddComponent<Image>());
