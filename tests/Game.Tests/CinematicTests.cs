@@ -84,13 +84,7 @@ namespace Game.Tests
             {
                 Set(new GameObject("Shop").AddComponent<Shop>(), "AllShopUpgrades", Host.CreateAsset<AllShopUpgrades>());
                 new GameObject("BalloonManager").AddComponent<BalloonManager>();
-                var audio = new GameObject("Audio");
-                audio.AddComponent<AudioManager>().masterMixer = new UnityEngine.Audio.AudioMixer();
-                audio.AddComponent<MusicManager>();
-                audio.AddComponent<SFXSingletonPlayer>();
-                var canvas = new GameObject("MainCanvas", typeof(RectTransform));
-                canvas.tag = "MainCanvas";
-                canvas.AddComponent<Canvas>();
+                var canvas = Levels.AudioAndCanvas();
                 var cameras = new GameObject("Main Camera").AddComponent<CameraGroup>();
                 cameras.gameObject.AddComponent<PlaneProj>();
                 Set(cameras, "cameras", new[] { cameras.gameObject.AddComponent<Camera>() });

@@ -34,13 +34,7 @@ namespace Game.Tests
             Host.Build(() =>
             {
                 new GameObject("Config").AddComponent<Config>();
-                var audio = new GameObject("Audio");
-                audio.AddComponent<AudioManager>().masterMixer = new UnityEngine.Audio.AudioMixer();
-                audio.AddComponent<MusicManager>();
-                audio.AddComponent<SFXSingletonPlayer>();
-                var canvas = new GameObject("MainCanvas", typeof(RectTransform));
-                canvas.tag = "MainCanvas";
-                canvas.AddComponent<Canvas>();
+                Levels.AudioAndCanvas();
             });
         }
 
