@@ -28,15 +28,12 @@ namespace Example
             foreach (var node in UnityEngine.Object.FindObjectsOfType<WorldMapDayButton_UI>())
                 Print(Describe(node));
 
-            // A returning player plays the next open level from the world map, to its result and back to the map.
-            if (laterRun)
-            {
-                if (!PlayFromMap())
-                    return Fail("no level played from the world map");
-                Host.RunSeconds(4);
-                foreach (var node in UnityEngine.Object.FindObjectsOfType<WorldMapDayButton_UI>())
-                    Print(Describe(node));
-            }
+            // Then the player plays the next open level from the world map, to its result and back to the map.
+            if (!PlayFromMap())
+                return Fail("no level played from the world map");
+            Host.RunSeconds(4);
+            foreach (var node in UnityEngine.Object.FindObjectsOfType<WorldMapDayButton_UI>())
+                Print(Describe(node));
             Application.Quit();
             // The ad engine cannot be made without ad ids (AdMobData holds none): the ads manager's Awake throws once.
             int unexpected = 0;
@@ -125,8 +122,7 @@ namespace Example
             int stars = 0;
             while (node.transform.Find("Star" + (stars + 1)) is Transform star && star.gameObject.activeSelf)
                 stars++;
-            // a node being unlocked plays its unlock animation
-            bool unlocked = !node.transform.Find("lockedButton").gameObject.activeSelf || node.GetComponent<Animator>().enabled;
+            bool unlocked = node.transform.Find("unlockedButton").gameObject.activeSelf;
             string state = node.transform.Find("paywallButton").gameObject.activeSelf ? "behind the paywall" : unlocked ? "open" : "locked";
             return string.Format("world map: day {0} {1}, {2} star(s)", node.GetBalancing().levelNumber, state, stars);
         }

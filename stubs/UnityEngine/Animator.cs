@@ -1,7 +1,7 @@
-// Stand-in for UnityEngine's Animator and its state machine. Nothing is animated: the host describes a controller in
-// code (AnimatorController: parameters, states with their StateMachineBehaviours and length, transitions on a trigger
-// or bool or at the end of a state), and the Animator runs it each frame, calling the behaviours as states are
-// entered, stayed in and left.
+// Stand-in for UnityEngine's Animator and its state machine. Nothing is animated but the objects a clip shows or hides:
+// the host describes a controller in code (AnimatorController: parameters, states with their StateMachineBehaviours,
+// length and clip, transitions on a trigger or bool or at the end of a state), and the Animator runs it each frame,
+// calling the behaviours as states are entered, stayed in and left.
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -36,7 +36,24 @@ namespace UnityEngine
         public AnimationClip() { }
         public AnimationClip(string name, float length) { this.name = name; this.length = length; }
 
-        public void SampleAnimation(GameObject go, float time) { }
+        readonly List<(string path, string property, AnimationCurve curve)> curves = new List<(string, string, AnimationCurve)>();
+
+        /// <summary>Keys a property of the object at <paramref name="relativePath"/>; only a GameObject's
+        /// "m_IsActive" is played (shown while the curve is above 0.5).</summary>
+        public void SetCurve(string relativePath, Type type, string propertyName, AnimationCurve curve)
+        {
+            curves.Add((relativePath, propertyName, curve));
+        }
+
+        public void SampleAnimation(GameObject go, float time)
+        {
+            foreach (var c in curves)
+            {
+                var target = string.IsNullOrEmpty(c.path) ? go.transform : go.transform.Find(c.path);
+                if (target != null && c.property == "m_IsActive")
+                    target.gameObject.SetActive(c.curve.Evaluate(time) > 0.5f);
+            }
+        }
     }
 
     public struct AnimatorClipInfo
@@ -453,6 +470,8 @@ namespace UnityEngine
                 Switch(r, t.destination ?? r.ctrl.defaultState, t.destination == null);
                 return;
             }
+            if (r.current.motion != null)
+                r.current.motion.SampleAnimation(gameObject, r.stateTime);
             var info = Info(r, r.current);
             foreach (var b in r.instances[r.current])
             {

@@ -70,6 +70,20 @@ namespace Game.Tests
             Assert.All(new[] { 1, 2, 3 }, i => Assert.True(bar.Find("Star" + i + "/Filled").gameObject.activeSelf));
         }
 
+        [Fact]
+        public void CarlLeftUnclickedStaysShownForHisAppearanceTimeThenHides()
+        {
+            GameScenes.Register();
+            SceneManager.LoadScene(0);
+            FindTheMouseGame carl = null;
+            System.Func<bool> shown = () => carl.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("Shown");
+
+            Assert.True(Host.RunUntil(() => (carl = Object.FindObjectOfType<FindTheMouseGame>()) && shown(), 3000));
+            float from = Time.time;
+            Assert.True(Host.RunUntil(() => !shown(), 600));
+            Assert.InRange(Time.time - from, carl.appearances.Duration / 1000f - 0.1f, carl.appearances.Duration / 1000f + 0.1f);
+        }
+
         static string State(Animator animator)
         {
             foreach (var name in new[] { "Closed", "Open", "Opened", "Close" })

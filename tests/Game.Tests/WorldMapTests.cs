@@ -33,7 +33,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AReturningPlayerPlaysTheNextOpenDayFromTheMapToItsResultAndComesBackToTheMap()
+        public void AReturningPlayerPlaysTheNextOpenDayFromTheMapToItsResultThenTheDayItsWinOpened()
         {
             PlayerData.SaveInt(GameStart.PLAYED_INTRO_KEY, 1);
             GameScenes.Register();
@@ -46,6 +46,9 @@ namespace Game.Tests
             Assert.Same(LevelsManifest.Instance.GetLocations()[0], Location.GetCurrentLocation());
             Host.RunSeconds(4);
             Assert.Equal(new[] { "world map: day 1 open, 3 star(s)", "world map: day 2 open, 0 star(s)" }, Map());
+            // day 2, unlocked on the map as day 1 was won, is clicked and played in the same run
+            Assert.True(Program.PlayFromMap());
+            Assert.Equal(3, ScoreSystem.GetLevelResult(Day(2)).starsReached);
             // the ads manager's Awake threw, for AdMobData holds no ad ids; the level was started all the same
             Assert.Equal(new[] { "Unexpected platform!" }, Host.Exceptions.Select(e => e.Message));
         }
