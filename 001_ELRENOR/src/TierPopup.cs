@@ -67,11 +67,12 @@ public class TierPopup : PopupBaseWindow
     private void OnDisable()
     {
         GameEventSystem.UnregisterFromAllEvents(this);
-        // With a reward the shop it opens gives the level its clock back as it closes; without one
-        // the popup gives it back as it goes.
+        // With a reward the shop it opens gives the level its clock and the scene its animation
+        // back as it closes; without one the popup gives them back as it goes.
         if (!DisplayReward)
         {
             PauseGame(false);
+            GameEventSystem.Events.freezeSceneOnOverlayDialog.Invoke(false);
         }
     }
 

@@ -133,7 +133,9 @@ namespace Game.Tests
                     s.SmcTiers = new List<SmcTier> { new SmcTier { Name = "T1", MaxScore = 100 }, new SmcTier { Name = "T2", MaxScore = 200 } }));
                 Meter();
                 new GameObject("Shop").AddComponent<Shop>();
+                Levels.Hero();
             });
+            var hero = Object.FindObjectOfType<Hero>().GetComponent<Character>().characterAnimator;
             SmcManager.Instance.AnySMCScore(Vector3.zero, 100);
             Host.RunSeconds(3);
             var popup = Object.FindObjectOfType<TierPopup>();
@@ -141,11 +143,13 @@ namespace Game.Tests
             int t = LevelScheduler.levelTime;
             Host.RunSeconds(1);
             Assert.Equal(t, LevelScheduler.levelTime);
+            Assert.Equal(0f, hero.speed);
 
             popup.OnScreenClicked();
             Host.RunSeconds(1);
             Assert.False(popup);
             Assert.InRange(LevelScheduler.levelTime, t + 900, t + 1100);
+            Assert.Equal(1f, hero.speed);
             Assert.Empty(Host.Exceptions);
         }
     }
