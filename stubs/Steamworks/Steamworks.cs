@@ -28,6 +28,7 @@ namespace Steamworks
     public struct UserStatsReceived_t
     {
         public ulong m_nGameID;
+        public EResult m_eResult;
     }
 
     public struct UserStatsStored_t

@@ -147,8 +147,8 @@ namespace Achievements
         }
 
         /// <summary>
-        /// Rebuilds every stat from Steam and then answers any pending LoadAchievementDescriptions
-        /// request.
+        /// Rebuilds every stat from Steam when the request succeeded and then answers any pending
+        /// LoadAchievementDescriptions request.
         /// </summary>
         private void OnUserStatsReceived(UserStatsReceived_t param)
         {
@@ -164,21 +164,28 @@ namespace Achievements
 
             // Stats are rebuilt in definition order, which LoadAchievements relies on for its
             // output order.
-            stats.Clear();
-            foreach (var achievementDefinition in achievementsDirectory.achievementsDefinitions)
+            if (param.m_eResult == EResult.k_EResultOK)
             {
-                var stat = new AchievementStat(achievementDefinition);
-                stats.Add(stat);
-
-                if (!SteamUserStats.GetStat(stat.statId, out stat.currentStatValue))
+                stats.Clear();
+                foreach (var achievementDefinition in achievementsDirectory.achievementsDefinitions)
                 {
-                    Debug.LogWarning($"{stat.statId}: could not get value.");
-                }
+                    var stat = new AchievementStat(achievementDefinition);
+                    stats.Add(stat);
 
-                if (!SteamUserStats.GetAchievement(achievementDefinition.name, out stat.unlocked))
-                {
-                    Debug.LogWarning($"{achievementDefinition.name}: could not get value");
+                    if (!SteamUserStats.GetStat(stat.statId, out stat.currentStatValue))
+                    {
+                        Debug.LogWarning($"{stat.statId}: could not get value.");
+                    }
+
+                    if (!SteamUserStats.GetAchievement(achievementDefinition.name, out stat.unlocked))
+                    {
+                        Debug.LogWarning($"{achievementDefinition.name}: could not get value");
+                    }
                 }
+            }
+            else
+            {
+                Debug.LogWarning($"RequestCurrentStats - failed, {param.m_eResult}");
             }
 
             IAchievementDescription[] achievementDescriptions =
