@@ -116,6 +116,12 @@ public class AdMobEngine : IAdEngine
 
     private void DisposeInterstitial()
     {
+        if (interstitialAd != null)
+        {
+            interstitialAd.OnAdClosed -= OnInterstitialSkipped;
+            interstitialAd.OnAdFailedToLoad -= OnInterstitialFailed;
+            interstitialAd.OnAdLeavingApplication -= OnInterstitialWatched;
+        }
         interstitialAd = null;
     }
 
