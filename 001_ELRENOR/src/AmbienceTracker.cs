@@ -73,16 +73,22 @@ public class AmbienceTracker : AutoSingleton<AmbienceTracker>
 		{
 			// Clearing this makes the first point registered afterwards start its sound
 			// immediately.
+			if (currentPlayingSFX != null)
+			{
+				SFXSingletonPlayer.StaticStop(currentPlayingSFX);
+				currentPlayingSFX = null;
+			}
 			previousSFXPoint = null;
 		}
 	}
 
 	void AnimaticStarted()
 	{
-		// previousSFXPoint is kept. After the animatic, the sound resumes only when the nearest
-		// point changes.
+		// previousSFXPoint is cleared, so the sound of the nearest point resumes once the
+		// animatic ends.
 		stopAmbience = true;
 		SFXSingletonPlayer.StaticStop(currentPlayingSFX);
+		previousSFXPoint = null;
 	}
 
 
@@ -94,9 +100,9 @@ public class AmbienceTracker : AutoSingleton<AmbienceTracker>
 	void StartNewAmbienceSFX(SFX sfx)
 	{
 		currentPlayingSFX = sfx;
-		SFXSingletonPlayer.StaticPlay(sfx, ScriptableObjectSingleton<GameParameters>.Instance.worldMapAmbienceAMG);
 		if (previousSFXPoint != null)
 			SFXSingletonPlayer.StaticStop(previousSFXPoint.AmbienceSFX);
+		SFXSingletonPlayer.StaticPlay(sfx, ScriptableObjectSingleton<GameParameters>.Instance.worldMapAmbienceAMG);
 		previousSFXPoint = currentClosestSFXPoint;
 
 	}
