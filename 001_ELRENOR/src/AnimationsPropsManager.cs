@@ -72,9 +72,8 @@ public static class AnimationsPropsManager
             int foundIndex = propsInstances.Count;
             while ((--foundIndex) >= 0)
             {
-                // Matches by id, so the removed entry may be a different object than the prop
-                // passed in.
-                if (propsInstances[foundIndex].id == prop.id)
+                // Matches by reference, so only the entry of the prop passed in is removed.
+                if (propsInstances[foundIndex] == prop)
                 {
                     prop.locked = false;
                     propsInstances.RemoveAt(foundIndex);
