@@ -79,7 +79,7 @@ public class AntAnimatedHint : MonoBehaviour
             var childCount = container.childCount;
             
             var i = 0;
-            for (; i < childCount; i++)
+            for (; i < childCount && i < antCount; i++)
             {
                 ants[i] = container.GetChild(i).gameObject;
             }
