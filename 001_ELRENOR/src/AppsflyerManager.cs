@@ -548,13 +548,12 @@ public class AppsflyerManager : MonoBehaviour
     }
 
     /// <summary>
-    /// A watched ad is reported under the same event name as a finished level, so both reach the
-    /// service as "level_played".
+    /// A watched ad is reported under its own event name, "video_ad_watched".
     /// </summary>
     void OnAdWatched()
     {
         var dic = BaseAdEventDictionary();
-        AppsFlyer.trackRichEvent(LEVEL_PLAYED_KEY, dic);
+        AppsFlyer.trackRichEvent("video_ad_watched", dic);
 
         lastLevelForAd = null;
     }

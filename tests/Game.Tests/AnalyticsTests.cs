@@ -43,8 +43,8 @@ namespace Game.Tests
             events.OnAdUnavailable.Invoke(challenge);
             events.OnAdWatched.Invoke();
 
-            Assert.Equal(new[] { "shop_item_bought", "achievement_unlocked", "video_ad_started", "level_played",
-                "video_ad_closed", "video_ad_unavailable", "level_played" }, SentSince(first));
+            Assert.Equal(new[] { "shop_item_bought", "achievement_unlocked", "video_ad_started", "video_ad_watched",
+                "video_ad_closed", "video_ad_unavailable", "video_ad_watched" }, SentSince(first));
             Assert.Equal("juicer_2", AppsFlyer.trackedEvents[first].Value["item_id"]);
             Assert.Equal("first_steps", AppsFlyer.trackedEvents[first + 1].Value["achievement_name"]);
             Assert.Equal("3/21/regular/intro", AdLevel(first + 2));
