@@ -137,9 +137,11 @@ public class AskForServiceState : CharacterState
         }
         serviceAsked.customerReceiveAnimation.StartPlayOn( _context.Character );
 
-        // heroService is null when the service is not a HeroService, so this line assumes every
-        // service reaching here is one.
-        _customer.Character.PlaySFX( heroService.onDeliveredSFX );
+        // heroService is null when the service is not a HeroService, so the delivered sound is
+        // played only for one.
+        if ( heroService ) {
+            _customer.Character.PlaySFX( heroService.onDeliveredSFX );
+        }
 
         if ( heroService && heroService.HasGame() ) {
             aGame = new StartGameWithClient() { customer = _customer, gameToStart = heroService.resultGame };
