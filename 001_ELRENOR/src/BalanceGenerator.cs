@@ -130,6 +130,10 @@ public class BalanceGenerator : MonoBehaviour
                 continue;
 
             customer.Orders.Add(asd);
+            if (asd == luggageServiceExceptionString)
+            {
+                customer.Luggage = 1;
+            }
         }
 
         UpdateCustomerContainer();
