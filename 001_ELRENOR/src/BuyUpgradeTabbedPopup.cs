@@ -425,6 +425,8 @@ public class BuyUpgradeTabbedPopup : PhonePopup
 
         if (shopStatsParent.childCount > 0)
             shopStatsParent.DestroyAllChildren();
+
+        upgradeItems.Clear();
             
         // Pads the grid to at least itemsMaxAmount cells, rounding extra items up to whole rows of
         // 3: with 9 slots and 11 items, 9 + ((2/3)+1)*3 = 12.
@@ -491,6 +493,8 @@ public class BuyUpgradeTabbedPopup : PhonePopup
 
         // Set even when freeUpgradeItemInfo is null.
         Shop.JustUnlockedUpgradeForBuyable = freeUpgradeItemInfo;
+
+        closing = false;
 
         if (freeUpgradeItemInfo != null)
         {
