@@ -92,6 +92,8 @@ public class BuyableObject : ELRENORMono, IUpgradable
     {
         // Removes every listener registered under this context in OnEnable.
         GameEventSystem.UnregisterFromAllEvents(this);
+        // The start-of-shift listener from Awake shares this context, so it is registered again.
+        GameEventSystem.Events.startOfShift.AddListener(OnStartOfShift, this);
     }
 
     protected void OnDestroy()
