@@ -220,20 +220,25 @@ public class CharacterGenerator : MonoBehaviour
         }
 
 
-        // The clamp keeps the array read valid when the index is -1. An empty array still fails,
-        // even though GetOutfit would hide the slot.
-        GetOutfit(hatIndex, outfitHat, archetypes[archetypeIndex].hats[Mathf.Clamp(hatIndex, 0, 100)]);
-        GetOutfit(hairIndex, outfitHair, archetypes[archetypeIndex].hair[Mathf.Clamp(hairIndex, 0, 100)]);
-        GetOutfit(propIndex, outfitProp, archetypes[archetypeIndex].props[Mathf.Clamp(propIndex, 0, 100)]);
+        // The clamp keeps the array read valid when the index is -1. An empty array gives no
+        // outfit, and GetOutfit then hides the slot.
+        GetOutfit(hatIndex, outfitHat, OutfitAt(archetypes[archetypeIndex].hats, hatIndex));
+        GetOutfit(hairIndex, outfitHair, OutfitAt(archetypes[archetypeIndex].hair, hairIndex));
+        GetOutfit(propIndex, outfitProp, OutfitAt(archetypes[archetypeIndex].props, propIndex));
 
-        GetOutfit(upIndex, outfitUp, archetypes[archetypeIndex].ups[Mathf.Clamp(upIndex, 0, 100)]);
-        GetOutfit(downIndex, outfitDown, archetypes[archetypeIndex].downs[Mathf.Clamp(downIndex, 0, 100)]);
-        GetOutfit(shoesIndex, outfitShoes, archetypes[archetypeIndex].shoes[Mathf.Clamp(shoesIndex, 0, 100)]);
+        GetOutfit(upIndex, outfitUp, OutfitAt(archetypes[archetypeIndex].ups, upIndex));
+        GetOutfit(downIndex, outfitDown, OutfitAt(archetypes[archetypeIndex].downs, downIndex));
+        GetOutfit(shoesIndex, outfitShoes, OutfitAt(archetypes[archetypeIndex].shoes, shoesIndex));
+    }
+
+    private static Outfit OutfitAt(Outfit[] outfits, int index)
+    {
+        return outfits.Length > 0 ? outfits[Mathf.Clamp(index, 0, 100)] : null;
     }
 
     void GetOutfit(int index, SkinnedMeshRenderer outfitSMR, Outfit outfit)
     {
-        if (index != -1)
+        if (index != -1 && outfit)
         {
             // The slot is shown before the assets are checked, so an outfit missing its mesh or
             // material keeps whatever mesh was there before.
