@@ -30,7 +30,7 @@ public class CineCameraShakerMixerBehaviour : PlayableBehaviour
             if (Vector2Extensions.IsAlmost(totalWeight, 1f))
             {
                 // At most one shaker exists; it is added once and kept until the weight falls.
-                if (cineShaker == null && activeInput != null)
+                if (object.ReferenceEquals(cineShaker, null) && activeInput != null)
                 {
                     if (!cameraCpt)
                     {
@@ -55,9 +55,9 @@ public class CineCameraShakerMixerBehaviour : PlayableBehaviour
                 {
                     cineShaker.Stop();
                     Object.Destroy(cineShaker);
-                    // Cleared so that a later clip can add a fresh shaker.
-                    cineShaker = null;
                 }
+                // Cleared so that a later clip can add a fresh shaker.
+                cineShaker = null;
             }
         }
     }
