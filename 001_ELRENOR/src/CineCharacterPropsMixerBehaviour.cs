@@ -7,6 +7,8 @@ public class CineCharacterPropsMixerBehaviour : PlayableBehaviour
 {
     GameObject _currentLeftHandProp;
     GameObject _currentRightHandProp;
+    GameObject _currentLeftHandPrefab;
+    GameObject _currentRightHandPrefab;
     bool destroyed;
     
     public override void OnPlayableCreate(Playable playable)
@@ -66,14 +68,22 @@ public class CineCharacterPropsMixerBehaviour : PlayableBehaviour
                 return;
             }
             
-            // A hand's prop is spawned once and kept while clips still request one.
-            if (currentInput.leftHandProp && !_currentLeftHandProp)
+            // A hand's prop is spawned once and kept while clips still request the same one.
+            if (currentInput.leftHandProp != _currentLeftHandPrefab || !_currentLeftHandProp)
             {
-                _currentLeftHandProp = Object.Instantiate(currentInput.leftHandProp, characterBehaviour.Character.leftHand);
+                if (_currentLeftHandProp)
+                    Object.DestroyImmediate(_currentLeftHandProp);
+                _currentLeftHandPrefab = currentInput.leftHandProp;
+                if (currentInput.leftHandProp)
+                    _currentLeftHandProp = Object.Instantiate(currentInput.leftHandProp, characterBehaviour.Character.leftHand);
             }
-            if (currentInput.rightHandProp && !_currentRightHandProp)
+            if (currentInput.rightHandProp != _currentRightHandPrefab || !_currentRightHandProp)
             {
-                _currentRightHandProp = Object.Instantiate(currentInput.rightHandProp, characterBehaviour.Character.rightHand);
+                if (_currentRightHandProp)
+                    Object.DestroyImmediate(_currentRightHandProp);
+                _currentRightHandPrefab = currentInput.rightHandProp;
+                if (currentInput.rightHandProp)
+                    _currentRightHandProp = Object.Instantiate(currentInput.rightHandProp, characterBehaviour.Character.rightHand);
             }
             return;
         }
