@@ -149,10 +149,13 @@ public class ConsoleFriendObjective : BaseObjective
 		{
 			// The first entry whose threshold lies below the progress wins, so the list should run
 			// from highest threshold to lowest.
-			if( progress > facialExpressionInfos[i].progressValue && currentFacialExpression != facialExpressionInfos[i].facialExpression )
+			if( progress > facialExpressionInfos[i].progressValue )
 			{
-				currentFacialExpression = facialExpressionInfos [i].facialExpression;
-				friendCharacter.Character.BlendInFacialExpression( currentFacialExpression );
+				if( currentFacialExpression != facialExpressionInfos[i].facialExpression )
+				{
+					currentFacialExpression = facialExpressionInfos [i].facialExpression;
+					friendCharacter.Character.BlendInFacialExpression( currentFacialExpression );
+				}
 				return;
 			}
 		}
