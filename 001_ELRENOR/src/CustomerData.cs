@@ -33,11 +33,12 @@ public class CustomerData
             outfitsPool.AddRange(outfits);
         }
 
+        var spawnPrefab = prefab;
         if (customerParameters != null && customerParameters.MC)
-            prefab = ELRENOR.Singleton<CustomerSpawner>.Instance.MultipleCustomerPrefab;
+            spawnPrefab = ELRENOR.Singleton<CustomerSpawner>.Instance.MultipleCustomerPrefab;
         
         // With no spawn point the customer is placed at the world origin.
-        var go       = Object.Instantiate(prefab, spawnPoint != null ? spawnPoint.WorldPosition : Vector3.zero, Quaternion.identity);
+        var go       = Object.Instantiate(spawnPrefab, spawnPoint != null ? spawnPoint.WorldPosition : Vector3.zero, Quaternion.identity);
 
         var          customer = go.AddComponent<T>();
         // Parameters are linked before SetParameters, so values from customerParameters are
