@@ -89,8 +89,8 @@ public class CustomerMood : ELRENORMono
         customer = null;
         fullHearts = 0;
         currentHeart = 0;
-        // Reset is a no-op for state once Dead or Golden, because SetState refuses to leave those
-        // states.
+        // The state is cleared directly first, because SetState refuses to leave Dead or Golden.
+        currentState = State.None;
         SetState(State.None);
     }
 
