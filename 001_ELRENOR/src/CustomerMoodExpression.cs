@@ -86,10 +86,11 @@ public class CustomerMoodExpression : ELRENORMono
             ApplyFacialExpressionToCustomer(angryFace);
             customer.Character.AnimatorSetInt(angrinessParamHash, 1);
 
-            // isAngryTweetDone is only set once the coroutine finishes, so further decreases
-            // before then can start another one.
+            // isAngryTweetDone is set as soon as the coroutine starts, so further decreases
+            // cannot start another one.
             if (customer.Parameters.SmcType == CustomerParameters.CharacterSmcType.A && isAngryTweetDone == false)
             {
+                isAngryTweetDone = true;
                 StartCoroutine(TweetProcess());
             }
         }
