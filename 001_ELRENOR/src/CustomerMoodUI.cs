@@ -27,6 +27,7 @@ public class CustomerMoodUI : ELRENORMono
     public Vector3 AnchorOffset;
 
     GameObject glowObject;
+    Coroutine glowCoroutine;
 
     private int checkedoutHearts = 0;
     private int currentNbFullHearts = 0;
@@ -204,10 +205,12 @@ public class CustomerMoodUI : ELRENORMono
         {
             glowObject.GetComponent<UnityEngine.UI.Image>().sprite = glowSprite;
         }
-        // Stops every coroutine on this component, including a pending SetAlpha fade or canvas
-        // enable, so a glow restarts cleanly.
-        StopAllCoroutines();
-        StartCoroutine(ShowAndHideGlowOnNextHeart());
+        // Stops only a running glow coroutine, so a glow restarts cleanly.
+        if (glowCoroutine != null)
+        {
+            StopCoroutine(glowCoroutine);
+        }
+        glowCoroutine = StartCoroutine(ShowAndHideGlowOnNextHeart());
     }
 
     IEnumerator ShowAndHideGlowOnNextHeart()
