@@ -165,12 +165,13 @@ public class CustomerSpawner : Singleton<CustomerSpawner>
     {
         
         // Customer types are drawn without repeats; when the pool is refilled, the type spawned
-        // last is left out so the same type is never picked twice in a row across the refill.
+        // last is left out (unless it is the only type) so the same type is not picked twice in a
+        // row across the refill.
         if (customersPool.Count < 1)
         {
             customersPool.AddRange(customers);
 
-            if (lastSpawnedCustomer != null)
+            if (lastSpawnedCustomer != null && customersPool.Count > 1)
             {
                 customersPool.Remove(lastSpawnedCustomer);
             }

@@ -73,6 +73,17 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ASpawnerWithOneKindOfCustomerSpawnsItAgainAndAgain()
+        {
+            CustomerSpawner spawner = null;
+            Levels.Start(scene: () => spawner = StationTests.Spawner());
+            var first = spawner.InstantiateCustomer<Customer>(null, new CustomerParameters { orderList = new List<CustomerParameters.Order>() });
+            var second = spawner.InstantiateCustomer<Customer>(null, new CustomerParameters { orderList = new List<CustomerParameters.Order>() });
+            Assert.NotEqual(first, second);
+            Assert.Empty(Host.Exceptions);
+        }
+
+        [Fact]
         public void ADoubleClickOnAStationQueuesTheHerosWorkThereOnce()
         {
             int works = 0;
