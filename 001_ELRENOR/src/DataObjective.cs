@@ -29,7 +29,7 @@ public class DataObjective : BaseObjective
 	}
 	protected override void OnDisable()
 	{
-		base.OnEnable();
+		base.OnDisable();
 		if (this.tracker != null)
 		{
 			this.tracker.ShutDown();
