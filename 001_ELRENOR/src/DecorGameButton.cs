@@ -35,6 +35,7 @@ public class DecorGameButton : ProductButton
 
         // Decorating needs a deco product that the current order asks for, and a matching
         // undecorated product in the hero's inventory.
+        lookingForTheseProducts.Clear();
         if (!ContainsProduct(resultProductsList))
         {
             MistakeCall();
