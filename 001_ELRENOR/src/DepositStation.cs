@@ -246,6 +246,11 @@ public class DepositStation : ELRENORMono
             yield return WaitForBasket;
         }
 
+        if (droppedObjects.ContainsKey(customer))
+        {
+            yield break;
+        }
+
         Vector3 position = depositPosition[index % depositPosition.Count].WorldPosition;
         Deposit deposit = settings.depositSettings.SpawnContainer(customer, position);
         // The index is stored so that OnCustomerFinishedWorking can choose the matching unspawn

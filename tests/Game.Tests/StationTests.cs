@@ -359,6 +359,17 @@ namespace Game.Tests
             Host.Step();
             Assert.Equal(customer.Character.rightHand, bag.parent);
             Assert.False(basket);
+
+            // the hero serves the next traveller, whose work starts before the hero's drop is due: one basket, not two
+            var next = spawner.InstantiateCustomer<Customer>(null, new CustomerParameters { orderList = new List<CustomerParameters.Order>
+            {
+                new CustomerParameters.Order { station = desk.parameters, service = serve },
+            } });
+            next.currentStation = desk;
+            events.heroStartedCustomerInteraction.Invoke(next);
+            events.customerStartedWork.Invoke(new CustomerAndAnimation { customer = next });
+            Host.RunSeconds(1.5f);
+            Assert.Single(Object.FindObjectsOfType<Deposit>());
             Assert.Empty(Host.Exceptions);
         }
     }
