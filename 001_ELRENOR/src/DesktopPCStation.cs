@@ -68,9 +68,11 @@ public class DesktopPCStation : Station {
         indicator.fillAmount = 0;
         progressText.text = "0%";
 
-        // Assumes currentCustomer is set; after a rage quit it has already been cleared to null.
-        currentCustomer.Parameters.SmcType = CustomerParameters.CharacterSmcType.B ;
-        GameEventSystem.Events.OnCustomerSmcScore.Invoke(currentCustomer);
+        // After a rage quit currentCustomer has already been cleared to null, so there is no score to report.
+        if (currentCustomer != null) {
+            currentCustomer.Parameters.SmcType = CustomerParameters.CharacterSmcType.B ;
+            GameEventSystem.Events.OnCustomerSmcScore.Invoke(currentCustomer);
+        }
 
         currentCustomer = null;
     }
