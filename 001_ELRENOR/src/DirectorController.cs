@@ -43,6 +43,8 @@ public abstract class DirectorController : ELRENORMono
 					Hero hero = heroes[i];
 					if (!hero)
 						continue;
+					_hero = hero;
+					break;
 				}
 			}
 			return _hero;
