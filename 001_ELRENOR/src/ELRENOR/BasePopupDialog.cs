@@ -44,6 +44,10 @@ namespace ELRENOR
         {
             // One slot per choice. The button already under buttonsParent fills slot 0 and clones
             // fill the rest.
+            if (buttons != null)
+            {
+                for (var i = 1; i < buttons.Length; i++) Destroy(buttons[i].gameObject);
+            }
             buttons = new Button[choices.Length];
 
             var titleTranslation = Localization.Localize(titleLocalKey);
