@@ -53,7 +53,7 @@ namespace ELRENOR
         }
 
         /// <summary>
-        /// When false, OnClosed destroys the GameObject.
+        /// When false, OnClosed destroys the GameObject unless the close was cancelled.
         /// </summary>
         public bool IsReusable()
         {
@@ -278,7 +278,7 @@ namespace ELRENOR
         }
 
         /// <summary>
-        /// Order: deactivate unless cancelled, then the callback, then destroy unless reusable; the
+        /// Order: deactivate unless cancelled, then the callback, then destroy unless reusable or cancelled; the
         /// flags reset last.
         /// </summary>
         public virtual void OnClosed()
@@ -289,7 +289,7 @@ namespace ELRENOR
             }
             if (onClosed != null)
                 onClosed();
-            if (!reuseWindow)
+            if (!reuseWindow && !cancelClose)
             {
                 Destroy(gameObject);
             }
