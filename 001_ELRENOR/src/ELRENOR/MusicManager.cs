@@ -159,7 +159,12 @@ public class MusicManager : Singleton<MusicManager>
             {
                 // Relies on the source finishing the intro after its length in seconds; the main
                 // clip then starts from the beginning.
-                yield return new WaitForSeconds(music.intro.length);
+                float introLeft = music.intro.length - sourcePlaying.time;
+                while (introLeft > 0f)
+                {
+                    if (!musicPaused) introLeft -= Time.deltaTime;
+                    yield return null;
+                }
                 sourcePlaying.clip  = music.main;
                 sourcePlaying.loop  = music.loop;
                 sourcePlaying.Play();
@@ -172,8 +177,8 @@ public class MusicManager : Singleton<MusicManager>
             // A non-looping track stops everything after one play of the main clip.
             yield return new WaitForSeconds(music.main.length);
 
-            // Don't loop, so we destroy this manually
-            Stop();
+            // Don't loop, so we destroy this manually (a running cross-fade stops this source itself)
+            if (!sourceNext) Stop();
         }
     }
 
@@ -225,7 +230,7 @@ public class MusicManager : Singleton<MusicManager>
             }
 
             // Wait a bit to play main part
-            if (music.intro && !shouldSkipIntro && !sourceNext.isPlaying)
+            if (music.intro && !shouldSkipIntro && !musicPaused && !sourceNext.isPlaying)
             {
                 sourceNext.clip = music.main;
                 sourceNext.loop = music.loop;
