@@ -48,7 +48,7 @@ namespace ELRENOR
         {
             // A second instance logs an error and skips base.Awake, so its tracking list stays
             // null.
-            if (HasInstance)
+            if (HasInstance && _Instance != this)
             {
                 Debug.LogError("Multiple instances of SFXSingletonPlayer!", this);
                 return;
