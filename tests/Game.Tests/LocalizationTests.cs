@@ -126,5 +126,29 @@ namespace Game.Tests
             Assert.Equal(new[] { SystemLanguage.English }, Localization.Instance.supportedLanguages);
             Assert.Equal("OK", Localization.Localize("game_ok"));
         }
+
+        [Fact]
+        public void AMissingBuildConfigStillEndsTheLoadingWithAllLanguages()
+        {
+            Texts();
+            var configs = Host.CreateAsset<ConfigManager>(c =>
+            {
+                typeof(ConfigManager).GetField("path", Private).SetValue(c, "Configs");
+                typeof(ConfigManager).GetField("config", Private).SetValue(c, "missing");
+            });
+            bool loaded = false;
+            Host.Build(() =>
+            {
+                var go = new GameObject("Boot");
+                var config = go.AddComponent<Config>();
+                config.OnLoaded = new UnityEngine.Events.UnityEvent();
+                config.OnLoaded.AddListener(() => loaded = true);
+                go.AddComponent<LoadJsonConfigData>().ConfigManager = configs;
+            });
+            Assert.True(Host.RunUntil(() => loaded, 100));
+
+            Assert.Equal(new[] { SystemLanguage.English, SystemLanguage.French }, Localization.Instance.supportedLanguages);
+            Assert.Empty(Host.Exceptions);
+        }
     }
 }

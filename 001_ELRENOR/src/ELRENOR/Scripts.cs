@@ -802,8 +802,9 @@ public class LoadJsonConfigData : ELRENORMono
         Debug.Log("background sprite "+ _configBuildObject.backgroundSprite);
         Debug.Log("background color "+ _configBuildObject.backgroundColor);
         Debug.Log("can tap to skip "+ _configBuildObject.isTapToSkip);
-        Debug.Log("container count "+ _configBuildObject.splashContainer.Count);
-        Debug.Log(_configBuildObject.splashContainer[0]);
+        Debug.Log("container count "+ (_configBuildObject.splashContainer != null ? _configBuildObject.splashContainer.Count : 0));
+        if (_configBuildObject.splashContainer != null && _configBuildObject.splashContainer.Count > 0)
+            Debug.Log(_configBuildObject.splashContainer[0]);
         if (_configBuildObject.backgroundType.Equals("color"))
         {
             ScriptableObjectSingleton<SplashScreenParameters>.Instance.backgroundType = SplashScreenParameters.eSplashScreenBackgroundType.color;
@@ -903,7 +904,15 @@ public class LoadJsonConfigData : ELRENORMono
         }
         else
         {
-            _textData = File.ReadAllText(path);
+            try
+            {
+                _textData = File.ReadAllText(path);
+            }
+            catch (Exception e)
+            {
+                Debug.Log("Could not read text file " + path + " : " + e.Message);
+                _textData = null;
+            }
         }        
     }
 
