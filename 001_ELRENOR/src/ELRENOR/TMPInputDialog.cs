@@ -20,6 +20,8 @@ namespace ELRENOR
         /// </summary>
         public int submitIndex;
 
+        private UnityAction<string> endEditListener;
+
         /// <summary>
         /// Passes text through Localization before setting it on the first TextMeshProUGUI under o,
         /// inactive ones included.
@@ -43,6 +45,9 @@ namespace ELRENOR
                     onClick.Invoke(string.IsNullOrEmpty(s) ? -1 : submitIndex);
             });
 
+            if (endEditListener != null)
+                field.onEndEdit.RemoveListener(endEditListener);
+            endEditListener = onFieldClicked;
             field.onEndEdit.AddListener(onFieldClicked);
         }
 
