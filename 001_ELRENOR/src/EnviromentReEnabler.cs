@@ -15,6 +15,14 @@ public class EnviromentReEnabler : MonoBehaviour {
         }
     }
 
+    private void OnDisable()
+    {
+        using (GameEventSystem.Context(this)) {
+            var events = GameEventSystem.Events;
+            events.startOfShift.RemoveListener(OnStart);
+        }
+    }
+
     void OnStart(LevelComposition composition) {
         gameObject.SetActive(false);
         Invoke("Reenable", 0.1f);
