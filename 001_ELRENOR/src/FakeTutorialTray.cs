@@ -25,10 +25,11 @@ public class FakeTutorialTray : Singleton<FakeTutorialTray>
             Scale = item.ScaleTo;
         }
 
-        // Only the last item is kept, so if two flights overlap, Arrived updates only the newest
-        // one.
+        // Each flight keeps its own item and scale, so if two flights overlap, Arrived updates
+        // each item when it lands.
         fakeItem = item;
-        AutoSingleton<MoveTransformWithCMR>.Instance.MoveTransform(item.Rect, item.Rect.position, Slots[item.IndexFlyTo].position, ScriptableObjectSingleton<GameParameters>.Instance.lootToTrayTravelDuration, 2, Arrived);
+        float scale = Scale;
+        AutoSingleton<MoveTransformWithCMR>.Instance.MoveTransform(item.Rect, item.Rect.position, Slots[item.IndexFlyTo].position, ScriptableObjectSingleton<GameParameters>.Instance.lootToTrayTravelDuration, 2, () => { fakeItem = item; Scale = scale; Arrived(); });
         
     }
 
