@@ -81,14 +81,14 @@ public class FillImage : MonoBehaviour
         }
         else
         {
-            FillRectTransform.sizeDelta = IsHorizontal()
+            FillRectTransform.sizeDelta = initialSize.x > initialSize.y
                 ? new Vector2(initialSize.x * fillAmount, initialSize.y)
                 : new Vector2(initialSize.x, initialSize.y * fillAmount);
         }
 
         if (fillTip != null)
         {
-            float size = IsHorizontal() ? initialSize.x : initialSize.y;
+            float size = initialSize.x > initialSize.y ? initialSize.x : initialSize.y;
             float sizeDelta = size * fillAmount;
             // With size 200 and margin 10, the tip shows only while the filled length is between
             // 10 and 190.
@@ -96,7 +96,7 @@ public class FillImage : MonoBehaviour
 
             fillTip.gameObject.SetActive(!hideFillTip);
 
-            fillTip.anchoredPosition = IsHorizontal() ? new Vector2(size * fillAmount, 0f) : new Vector2(0, size * fillAmount);
+            fillTip.anchoredPosition = initialSize.x > initialSize.y ? new Vector2(size * fillAmount, 0f) : new Vector2(0, size * fillAmount);
         }
     }
 
@@ -105,11 +105,11 @@ public class FillImage : MonoBehaviour
     /// </summary>
     public void SetAndStretchToParentSize(RectTransform _mRect, RectTransform _parent)
     {
-        _mRect.anchoredPosition = _parent.position;
-        _mRect.anchorMin = new Vector2(1, 0);
-        _mRect.anchorMax = new Vector2(0, 1);
+        _mRect.anchoredPosition = Vector2.zero;
+        _mRect.anchorMin = new Vector2(0, 0);
+        _mRect.anchorMax = new Vector2(1, 1);
         _mRect.pivot = new Vector2(0.5f, 0.5f);
-        _mRect.sizeDelta = _parent.rect.size;
-        _mRect.transform.SetParent(_parent);
+        _mRect.sizeDelta = Vector2.zero;
+        _mRect.transform.SetParent(_parent, false);
     }
 }
