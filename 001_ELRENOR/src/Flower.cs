@@ -94,6 +94,7 @@ public class Flower : ProductButton
             closeRoutine = CustomInvoke.Invoke(this, () =>
             {
                 balloon.Close(false);
+                blocked = true;
                 StartCoroutine(PopupEnabliing());
             }, fillTime);
         }
