@@ -216,8 +216,14 @@ public class GameBarUI : BaseWindow
 
             mouse.SetActive(false);
         }
-        // Backgrounds and the mouse icon are only turned off here, so a later level reuses
-        // whatever state this one left.
+        else
+        {
+            storyLevelBackground.SetActive(true);
+            challengeLevelBackground.SetActive(false);
+
+            mouse.SetActive(true);
+        }
+        // Backgrounds and the mouse icon are set for each level, so no state carries over.
         if (!levelCompo.balancing.hasMouse)
         {
             mouse.SetActive(false);
@@ -232,7 +238,11 @@ public class GameBarUI : BaseWindow
 
         if (levelCompo.balancing.uiVisibility.smcMeter)
         {
-            // A new meter is added each level and the previous one is not destroyed.
+            // A new meter is added each level and the previous one is destroyed.
+            if (smcMeter)
+            {
+                Destroy(smcMeter);
+            }
             smcMeter = Instantiate(smcMeterPrefab, smcMeterHolder);
             smcMeter.transform.localPosition = Vector3.zero;
         }
