@@ -261,6 +261,7 @@ public class Hero : CharacterBehaviour
 		// Green check marks are on only for this one location; on other levels every mark create
 		// and remove call returns early, apart from the public CreateGreenMark overloads, which
 		// always create.
+		greenMarkEnabled = false;
 		if (composition.balancing.location.displayName == "EAA_MVP_Bar")
 		{
 			greenMarkEnabled = true;
