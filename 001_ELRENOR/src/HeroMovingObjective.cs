@@ -100,6 +100,7 @@ public class HeroMovingObjective : BaseObjective
             // Also stops any other coroutine running on this component.
             StopAllCoroutines();
             heroStopCoroutine = null;
+            blocked = false;
         }
 
         isHeroMoving = true;
@@ -113,7 +114,7 @@ public class HeroMovingObjective : BaseObjective
             heroStopCoroutine = null;
         }
 
-        StartCoroutine(HeroStopCoroutine());
+        heroStopCoroutine = StartCoroutine(HeroStopCoroutine());
 
         // After a stop, the drain pauses for stayTime seconds.
         blocked = true;

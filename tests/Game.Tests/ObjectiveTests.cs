@@ -442,6 +442,26 @@ namespace Game.Tests
             Assert.Empty(Host.Exceptions);
         }
 
+        [Fact]
+        public void MovingOnDuringAStopEndsItsHoldAndTheNextStopHoldsTheFullStayTime()
+        {
+            var objective = Play<HeroMovingObjective>(null, o => Levels.Set(o, "objectiveCountdownDuration", 2000));
+            var events = GameEventSystem.Events;
+            Host.RunSeconds(1);
+            // stopped with the gauge at 0.5; moving on 1 s later fills it for 0.5 s to 0.75
+            events.heroStoppedMoving.Invoke(null);
+            Host.RunSeconds(1);
+            events.heroStartsMoving.Invoke(null);
+            Host.RunSeconds(0.5f);
+            // the second stop holds for the whole stay time, then drains in 1.5 s
+            events.heroStoppedMoving.Invoke(null);
+            Host.RunSeconds(2 + 1.4f);
+            Assert.Empty(ended);
+            Host.RunSeconds(0.2f);
+            Assert.Equal(new[] { (objective as BaseObjective, false) }, ended);
+            Assert.Empty(Host.Exceptions);
+        }
+
         /// <summary>A point of the anchor, offset from its owner on the screen, as the editor's anchor tool adds it.</summary>
         static void Point(MonoBehaviour owner, AnchorReference reference, string field, Vector2 offset)
         {
