@@ -126,13 +126,16 @@ public class HorizontalScroll : ScrollBase
 
         ResetItems();
 
-        if (ScrollObjects.Count == 1)
+        if (ScrollObjects.Count == 0)
+            CenterObject = null;
+        else if (ScrollObjects.Count == 1)
 
             CenterObject = ScrollObjects[0];
         else
             CenterObject = ScrollObjects[Math.Min(ScrollObjects.Count, 1)];
 
-        CheckCloser();
+        if (ScrollObjects.Count > 0)
+            CheckCloser();
         ScrollRect.horizontalNormalizedPosition = 0;
     }
 
