@@ -22,6 +22,7 @@ public class HotelExterior : MonoBehaviour
     {
         // Must be active before starting the coroutine, since an inactive object cannot start one.
         gameObject.SetActive(true);
+        StopAllCoroutines();
 
         if(insta)
         {
