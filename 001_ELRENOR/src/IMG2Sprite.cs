@@ -6,8 +6,8 @@ public static class IMG2Sprite {
     public static Sprite LoadNewSprite(string file, float pixelsPerUnit = 100.0f) {
         Texture2D spriteTexture = LoadTexture(file);
 
-        // Falls back to an empty Sprite instead of returning null when the file cannot be loaded.
-        if (spriteTexture == null) return new Sprite();
+        // Returns null when the file cannot be loaded.
+        if (spriteTexture == null) return null;
 
         // Pivot (0,0) is the bottom-left corner of the full texture.
         return Sprite.Create(spriteTexture, new Rect(0, 0, spriteTexture.width, spriteTexture.height),
