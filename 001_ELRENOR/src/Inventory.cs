@@ -428,8 +428,9 @@ public class Inventory
         for ( int i = firstPreparationInSlots; i < inventorySlots.Count; i++ ) {
             if ( inventorySlots[i].IsReserved() && inventorySlots[i].product == product ) {
                 // Empty fires productRemovedFromInventory, which moves this slot to the end of the
-                // list. The next slot then shifts down to index i, and the loop skips it.
+                // list. The next slot then shifts down to index i, so index i is checked again.
                 inventorySlots[i].Empty();
+                i--;
             } else {
                 break;
             }
