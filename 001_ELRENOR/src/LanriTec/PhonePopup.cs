@@ -193,14 +193,18 @@ namespace LanriTec
 
         /// <summary>
         /// Raises both minigame events before closing; the OnEnable listener on
-        /// phoneAppMinigameFinished also calls Close, so Close can run twice.
+        /// phoneAppMinigameFinished calls Close while enabled, so Close is called here only otherwise.
         /// </summary>
         protected void OnPhoneMinigameFinished()
         {
+            bool closedByEvent = isActiveAndEnabled;
             GameEventSystem.Events.phoneAppMinigameFinished.Invoke();
             GameEventSystem.Events.phoneMiniGameSuccess.Invoke();
             SFXSingletonPlayer.StaticPlay(ScriptableObjectSingleton<GameParameters>.Instance.miniGameCompletedSFX, ScriptableObjectSingleton<GameParameters>.Instance.miniGameAMG);
-            Close();
+            if (!closedByEvent)
+            {
+                Close();
+            }
         }
 
         protected virtual void FadeTransition()
