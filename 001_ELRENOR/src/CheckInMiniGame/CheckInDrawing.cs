@@ -95,14 +95,16 @@ namespace CheckInMiniGame {
         }
 
         /// <summary>
-        /// Reorders positions, drawings and erasing parts by the same indexes so they stay paired;
-        /// seals and hints keep their order. Each index must be valid in all three arrays.
+        /// Reorders positions, drawings, seals, hints and erasing parts by the same indexes so they
+        /// stay paired. Each index must be valid in every array that has entries.
         /// </summary>
         public void Randomize(List<int> indexes)
         {
             List<Transform> newGesturePosition = new List<Transform>();
             List<Image> newDrawingPart = new List<Image>();
             List<Image> newErasingPart = new List<Image>();
+            List<Image> newSealPart = new List<Image>();
+            List<Image> newHintPart = new List<Image>();
 
             for (int i = 0; i < indexes.Count; i++)
             {
@@ -110,11 +112,27 @@ namespace CheckInMiniGame {
                 newGesturePosition.Add(gesturePositions[index]);
                 newDrawingPart.Add(drawingPart[index]);
                 newErasingPart.Add(erasingPart[index]);
+                if (sealPart != null && sealPart.Length > 0)
+                {
+                    newSealPart.Add(sealPart[index]);
+                }
+                if (hintPart != null && hintPart.Length > 0)
+                {
+                    newHintPart.Add(hintPart[index]);
+                }
             }
 
             gesturePositions = newGesturePosition.ToArray();
             drawingPart = newDrawingPart.ToArray();
             erasingPart = newErasingPart.ToArray();
+            if (sealPart != null && sealPart.Length > 0)
+            {
+                sealPart = newSealPart.ToArray();
+            }
+            if (hintPart != null && hintPart.Length > 0)
+            {
+                hintPart = newHintPart.ToArray();
+            }
         }
 
         protected virtual void ShowHint()

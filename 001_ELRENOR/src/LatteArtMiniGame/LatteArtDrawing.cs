@@ -65,26 +65,34 @@ namespace LatteArtMiniGame
         }
 
         /// <summary>
-        /// Reorders positions, drawings and erase images by the same index list so they stay
-        /// paired. Seal parts are not reordered, so they keep their original order. Each index must
-        /// be valid for all three arrays.
+        /// Reorders positions, drawings, seal and erase images by the same index list so they stay
+        /// paired. Each index must be valid for every array that has entries.
         /// </summary>
         public void Randomize(List<int> indexes)
         {
             var newGesturePositions = new List<Transform>();
             var newDrawingParts= new List<Image>();
             var newErasingParts= new List<Image>();
+            var newSealParts = new List<Image>();
             for (var i = 0; i < indexes.Count; i++)
             {
                 var index = indexes[i];
                 newGesturePositions.Add(gesturePositions[index]);
                 newDrawingParts.Add(drawingPart[index]);
                 newErasingParts.Add(erasingPart[index]);
+                if (sealPart != null && sealPart.Length > 0)
+                {
+                    newSealParts.Add(sealPart[index]);
+                }
             }
 
             gesturePositions = newGesturePositions.ToArray();
             drawingPart = newDrawingParts.ToArray();
             erasingPart = newErasingParts.ToArray();
+            if (sealPart != null && sealPart.Length > 0)
+            {
+                sealPart = newSealParts.ToArray();
+            }
         }
 
         protected virtual void ShowHint()
