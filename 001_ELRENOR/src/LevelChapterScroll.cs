@@ -140,6 +140,10 @@ public class LevelChapterScroll : ELRENORMono, IBeginDragHandler, IEndDragHandle
                 PrevPosition();
             }
         }
+        else
+        {
+            LerpToNearestPosition();
+        }
         
         _dragging = false;
     }
