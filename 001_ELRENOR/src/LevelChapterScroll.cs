@@ -200,7 +200,17 @@ public class LevelChapterScroll : ELRENORMono, IBeginDragHandler, IEndDragHandle
 
     private void LerpToNearestPosition()
     {
-        _lerpTo = contentPositions[_currentPositionIndex].position;
-        _lerp = true;
+        int nearestIndex = _currentPositionIndex;
+        float minDistance = float.MaxValue;
+        for (int i = 0; i < contentPositions.Count; i++)
+        {
+            float distance = Vector2.SqrMagnitude(contentTransform.anchoredPosition - contentPositions[i].position);
+            if (distance < minDistance)
+            {
+                minDistance = distance;
+                nearestIndex = i;
+            }
+        }
+        LerpToPosition(nearestIndex);
     }
 }

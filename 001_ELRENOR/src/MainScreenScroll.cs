@@ -178,8 +178,18 @@ public class MainScreenScroll : ELRENORMono, IBeginDragHandler, IEndDragHandler,
 
     private void LerpToNearestPosition()
     {
-        _lerpTo = contentPositions[_currentPositionIndex].position;
-        _lerp = true;
+        int nearestIndex = _currentPositionIndex;
+        float minDistance = float.MaxValue;
+        for (int i = 0; i < contentPositions.Count; i++)
+        {
+            float distance = Vector2.SqrMagnitude(contentTransform.anchoredPosition - contentPositions[i].position);
+            if (distance < minDistance)
+            {
+                minDistance = distance;
+                nearestIndex = i;
+            }
+        }
+        LerpToPosition(nearestIndex);
     }
 
     [System.Serializable]
