@@ -166,6 +166,7 @@ public abstract class MiniGameWindow : PopupBaseWindow
 	protected PresetType BaseInit<PresetType>(MiniGame owner, Customer customer) where PresetType : MiniGamePreset
 	{
 		PresetType preset = SelectPreset<PresetType>();
+		currentMinigamePreset = preset;
 		heartsTimes = preset.heartsTimes;
 		gameDuration = preset.gameDuration;
 
