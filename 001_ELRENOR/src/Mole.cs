@@ -38,6 +38,10 @@ public class Mole : ELRENORMono
 	{
 		clicked = true;
 		hidden = true;
+		if (selfHideCoroutine != null)
+		{
+			StopCoroutine(selfHideCoroutine);
+		}
 		myAnimator.SetTrigger(fastHideTriggerHash);
 	}
 
