@@ -69,13 +69,15 @@ public class MoveToState : CharacterState
         
         if (startPosition == endPosition)
         {
-            if (ArrivedEvent != null) ArrivedEvent(_context);
-
             Finished();
             return;
         }
 
         agentPath = new NavMeshPath();
+        // Until a valid first segment is set, the character holds its current position.
+        start = destination = startPosition;
+        worldToSegment = 0f;
+        currentSegmentProgress = 0f;
         // A partial path is retried to the nearest NavMesh edge from the target; still partial is
         // a mistake.
         NavMesh.CalculatePath(startPosition, endPosition, NavMesh.AllAreas, agentPath);
@@ -274,6 +276,7 @@ public class MoveToState : CharacterState
     {
         _context.Character.run = false;
         _context.SetLookAt(endPosition + lookAtDirectionAtEnd);
+        if (ArrivedEvent != null) ArrivedEvent(_context);
     }
 
     protected virtual void OnMistake()
