@@ -138,7 +138,17 @@ public class MoveTransformWithCMR : AutoSingleton<MoveTransformWithCMR>
         {
             // An arrival callback may start a new move. It is appended past index i, so this loop
             // does not reach it this frame and the stored indices stay valid.
-            movingObjects[i].MoveObject(currentTime);
+            try
+            {
+                movingObjects[i].MoveObject(currentTime);
+            }
+            catch (Exception e)
+            {
+                // A move whose object, target or end-point delegate can no longer be used is dropped.
+                Debug.LogException(e);
+                objectsToRemove.Add(i);
+                continue;
+            }
 
             if (movingObjects[i].ObjectHasArrived())
             {
