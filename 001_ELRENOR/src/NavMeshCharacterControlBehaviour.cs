@@ -109,6 +109,7 @@ public class NavMeshCharacterControlBehaviour : CharacterPlayableBehaviour
 		if (ignorePause && Application.isPlaying) {
 			if (!sentGoToMessage) {
 				sentGoToMessage = true;
+				GetPath ();
 				characterBehaviour.CinematicMoveTo (TargetPoint.transform.position, pathLength / (float)playable.GetDuration ());
 			}
 		}
