@@ -56,7 +56,9 @@ public class OrdersGenerator : MonoBehaviour
         var anotherRandom = 1f;
         foreach (var item in orderScrollItems)
         {
-            anotherRandom -= int.Parse(item.Percent.text) / 100f;
+            int percent;
+            int.TryParse(item.Percent.text, out percent);
+            anotherRandom -= percent / 100f;
             if (random > anotherRandom)
                 return item.Order.text;
         }

@@ -15,7 +15,9 @@ public class SmcGeneratorPanel : MonoBehaviour
         var anotherRandom = 1f;
         foreach (var input in smcInputs)
         {
-            anotherRandom -= int.Parse(input.Input.text)/100f;
+            int percent;
+            int.TryParse(input.Input.text, out percent);
+            anotherRandom -= percent/100f;
             if(random > anotherRandom)
                 return input.Value;
         }
