@@ -44,7 +44,7 @@ public class PauseAnimationSetterMixerBehaviour : CharacterPlayableBehaviour
 			if (inputToPlay != lastInputPlayed)
 			{
 				lastInputPlayed = inputToPlay;
-				if (characterBehaviour != null)
+				if (characterBehaviour != null && characterBehaviour.Character)
 				{
 					characterBehaviour.Character.ChangeCinematicAnimation (inputToPlay.clips, inputToPlay.options);
 				}
