@@ -75,7 +75,8 @@ namespace PellaNo {
 		/// <param name="callback">Callback.</param>
 		public static void ForceAd(AdCallback callback) {
 			// The force wrapper carries no level, so its error event is sent with a null level.
-			Instance._ForceAd(CallbackWrapper.ForceAdWrapper(callback).Callback);
+			Instance.callbackWrapper = CallbackWrapper.ForceAdWrapper(callback);
+			Instance._ForceAd(Instance.callbackWrapper.Callback);
 		}
 
 		/// <summary>
@@ -165,8 +166,9 @@ namespace PellaNo {
 		/// </summary>
 		private void TryCallback() {
 			if(callbackWrapper != null && callbackWrapper.callFromMainThread) {
-				callbackWrapper.Callback();
+				CallbackWrapper wrapper = callbackWrapper;
 				callbackWrapper = null;
+				wrapper.Callback();
 			}
 		}
 
@@ -235,11 +237,15 @@ namespace PellaNo {
 			}
 
 			/// <summary>
-			/// Records the result and updates status, but leaves the caller's callback to
+			/// Records the result, leaving status updates, events and the caller's callback to
 			/// TryCallback on the main thread.
 			/// </summary>
 			public void Callback(AdStatus status) {
 				this.status = status;
+				callFromMainThread = true;
+			}
+
+			public void Callback() {
 				switch (status) {
 				case AdStatus.ERROR:
 					Events.OnAdUnavailable.Invoke(level);
@@ -254,14 +260,10 @@ namespace PellaNo {
 					Instance.Status = AdsStatus.AdPlayed;
 					break;
 				default:
-					// Any status other than the three handled ones throws before
-					// callFromMainThread is set, so that result is never delivered.
+					// Any status other than the three handled ones throws here, so that
+					// result is never delivered.
 					throw new System.Exception("Unexpected AdStatis " + status);
 				}
-				callFromMainThread = true;
-			}
-
-			public void Callback() {
 				originalCallback.Invoke(status);
 			}
 		}
