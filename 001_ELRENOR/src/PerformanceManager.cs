@@ -193,6 +193,10 @@ public class PerformanceManager : PersistentSingleton<PerformanceManager>
         CurrentQuality = Quality.High;
         while (true)
         {
+            if (!IsProbing)
+            {
+                yield break;
+            }
             if (pauseQualityProbing)
             {
                 // Paused probes poll each frame rather than stopping, so a later customer spawn
@@ -207,6 +211,10 @@ public class PerformanceManager : PersistentSingleton<PerformanceManager>
             int startTfps = Time.frameCount;
             float startTime = Time.realtimeSinceStartup;
             yield return new WaitForSecondsRealtime(probeDuration);
+            if (!IsProbing)
+            {
+                yield break;
+            }
             // A level cleared during the wait invalidates the sample, so it is discarded and
             // measured again.
             if (pauseQualityProbing)

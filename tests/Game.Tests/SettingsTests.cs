@@ -106,5 +106,29 @@ namespace Game.Tests
             }
             AssertNoExceptionButTheAdEngines();
         }
+
+        [Fact]
+        public void AQualityChosenWhileTheFirstRunMeasuresTheDeviceStaysChosen()
+        {
+            // a first run on a device drawing 60 frames a second: the quality is measured from the first customer on
+            Host.FrameStep = 1f / 60f;
+            try
+            {
+                Host.Build(() => Set(new GameObject("Performance").AddComponent<PerformanceManager>(), "minimumCustomerToStartProbing", 0));
+                Example.GameScenes.Register();
+                UnityEngine.SceneManagement.SceneManager.LoadScene(0);
+                Assert.True(Host.RunUntil(() => Object.FindObjectOfType<Customer>(), 6000));
+                Host.RunSeconds(5);
+                PerformanceManager.UserSetQuality(false);
+                Host.RunSeconds(20);
+                Assert.Equal((false, PerformanceManager.Quality.Low), (PerformanceManager.IsProbing, PerformanceManager.CurrentQuality));
+                Assert.Equal(60, Application.targetFrameRate);
+                AssertNoExceptionButTheAdEngines();
+            }
+            finally
+            {
+                Host.FrameStep = 1f / 30f;
+            }
+        }
     }
 }
