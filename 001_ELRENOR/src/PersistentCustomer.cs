@@ -120,6 +120,19 @@ public class PersistentCustomer : Customer
     {
 
         Character.CloseBalloon();
+
+        // At another station the customer frees it, is linked back to its home station and walks
+        // there; the empty queue on arrival resets the hearts and makes it available.
+        if (currentStation != null && currentStation != SpawnStation)
+        {
+            currentStation.FreeStation();
+            SpawnStation.LinkPersistentCustomer(this);
+
+            var moveToParam = new MoveToParam(SpawnStation.customerPoints[0]);
+            _machine.changeState(moveToParam);
+            return;
+        }
+
         ResetHeartsAndMakeAvailable();
 
 
