@@ -187,6 +187,7 @@ public class PlaneProj : Singleton<PlaneProj>
 
         for(int i = 0; i < behaviourActions.Length; i++)
         {
+            behaviourActions[i].Clear();
             behaviourActions[i].Execute(this);
         }
     }
@@ -195,8 +196,8 @@ public class PlaneProj : Singleton<PlaneProj>
     public delegate Vector3 ProjectDelegate (Vector3 v);
 
     /// <summary>
-    /// Static, so each action's object cache outlives a single call and is shared by every
-    /// PlaneProj.
+    /// Static, so each action is shared by every PlaneProj; its object cache is searched afresh
+    /// on each SetAllPositions call.
     /// </summary>
     static readonly BaseAction[] behaviourActions = new BaseAction[]
     {
