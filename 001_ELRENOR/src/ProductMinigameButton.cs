@@ -30,7 +30,7 @@ public class ProductMinigameButton : ProductButton
 
     private void CustomerArrive(Customer customer)
     {
-        if (customer.CurrentAskingProducts == null)
+        if (customer != providedStation.occupant || customer.CurrentAskingProducts == null)
         {
             return;
         }
