@@ -305,13 +305,14 @@ public abstract class ItemButton : ServiceButton
         ghostSpriteRenderer.sprite = GetSprite();
         // A high sorting order keeps the flying sprite above the station art.
         ghostSpriteRenderer.sortingOrder = 600;
+        int quantity = restock.quantity;
         AutoSingleton<MoveTransformWithCMR>.Instance.MoveTransform(
             ghost.transform,
             restock.parentButton.transform.position,
             transform.position,
             movingSpriteTransitionDuration,
             1f,
-            OnObjectArrived: () => { OnRestockGhostArrivedOnButton(ghost, restock.quantity); }
+            OnObjectArrived: () => { OnRestockGhostArrivedOnButton(ghost, quantity); }
         );
     }
 

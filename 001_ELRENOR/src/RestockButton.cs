@@ -68,8 +68,10 @@ public class RestockButton : ItemButtonWithResult
 
     public void DeliveryRestock(int value)
     {
-        // Overrides the configured quantity for every later restock as well.
+        // Overrides the configured quantity for this restock only.
+        var configuredQuantity = restock.quantity;
         restock.quantity = value;
         restock.Execute();
+        restock.quantity = configuredQuantity;
     }
 }
