@@ -60,7 +60,7 @@ public class ScalePulse : MonoBehaviour
 
 	public void StopPulse()
 	{
-		tr.localScale = pulseFrom;
+		tr.localScale = new Vector3(pulseFrom.x, pulseFrom.y, tr.localScale.z);
 		StopAllCoroutines();
 	}
 
@@ -80,10 +80,11 @@ public class ScalePulse : MonoBehaviour
         while (t < pulseCount * 2)
         {
             t += Time.deltaTime * speed;
-            tr.localScale = Vector2.Lerp(pulseFrom, pulseTo, scaleCurve.Evaluate(Mathf.PingPong(t, 1f)));
+            Vector2 s = Vector2.Lerp(pulseFrom, pulseTo, scaleCurve.Evaluate(Mathf.PingPong(t, 1f)));
+            tr.localScale = new Vector3(s.x, s.y, tr.localScale.z);
             yield return null;
         }
 
-        tr.localScale = pulseFrom;
+        tr.localScale = new Vector3(pulseFrom.x, pulseFrom.y, tr.localScale.z);
 	}
 }
