@@ -58,7 +58,7 @@ public class ScrollObject : MonoBehaviour, IPointerClickHandler
 
         // Example: with zoom 1 to 1.5 and ZoomDistance 50, a distance of 25 gives 1.25. Past
         // ZoomDistance the scale drops below the small value.
-        newScale = (1f - Distance / ZoomDistance) * (scrollZoomBig - scrollZoomLitle) + scrollZoomLitle;
+        newScale = Mathf.Max(0f, (1f - Distance / ZoomDistance) * (scrollZoomBig - scrollZoomLitle) + scrollZoomLitle);
         RectTransform.localScale = new Vector2(newScale,newScale);
     }
 
