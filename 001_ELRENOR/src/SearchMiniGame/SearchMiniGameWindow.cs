@@ -73,7 +73,8 @@ namespace SearchMiniGame
             // Called after the clone is placed.
             selectedGame = this.BaseInit<SearchMiniGamePreset, SearchMiniGameState, SearchMiniGameWindow>(owner, customerFromGame);
 
-            searchPositions = GetComponentsInChildren<SearchPositions>();
+            searchPositions = GetComponentsInChildren<SearchPositions>(true);
+            selectedPositions = null;
             for (int i = 0; i < searchPositions.Length; i++)
             {
                 var active = searchPositions[i].BodyType == searchedCustomer.Character.BodyType;
