@@ -283,6 +283,7 @@ public class SelfCookingItemButton : ItemButtonWithResult
 		SFXSingletonPlayer.StaticPlay(CookingSFX, ScriptableObjectSingleton<GameParameters>.Instance.stationAMG);
 
 		currentCookingProcess = cookingProcess;
+		isCooking = true;
 
 		// The hitbox stays hidden during the flight so the station cannot be clicked before
 		// cooking starts.
