@@ -26,6 +26,7 @@ public class ServeInARowObjective : BaseObjective
 		objectiveSettings = Singleton<LevelScheduler>.Instance.CurrentLevel.ObjectiveSettings == null ? null : Singleton<LevelScheduler>.Instance.CurrentLevel.ObjectiveSettings as ServeInARowObjectiveSettings;
 		servesMaxCount = objectiveSettings == null ? servesDefaultCount : objectiveSettings.ServesCount;
         serviceChainLength = objectiveSettings == null ? serviceChainLength : objectiveSettings.ServiceChainLength;
+        servesCount = 0;
 
         base.Initialize();
     }
