@@ -24,6 +24,7 @@ public class ServeProductsObjective : BaseObjective
 	{
 		objectiveSettings = Singleton<LevelScheduler>.Instance.CurrentLevel.ObjectiveSettings == null ? null : Singleton<LevelScheduler>.Instance.CurrentLevel.ObjectiveSettings as ServeObjectiveSettings;
 		servesMaxCount = objectiveSettings ? objectiveSettings.ServesCount : defaultServesCount;
+		servesCount = 0;
 		// A settings object without a product keeps the serialized product.
 		desiredProduct = objectiveSettings && objectiveSettings.product ? objectiveSettings.product : desiredProduct;
 		base.Initialize();
