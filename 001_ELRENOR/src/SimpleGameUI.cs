@@ -246,13 +246,13 @@ public abstract class BaseGesture : PopupBaseWindow {
 			// Existing children of the ant parent are reused first, and only the shortfall is
 			// instantiated up to antCount.
 			ants = new GameObject[antCount];
-			int len = nAnts.childCount;
+			int len = Mathf.Min( nAnts.childCount, antCount );
 			int i = 0;
 			for (; i < len; i++) {
 				ants[i] = nAnts.GetChild( i ).gameObject;
 			}
-			// If the parent already holds more children than antCount, the first loop writes past
-			// the array end.
+			// If the parent already holds more children than antCount, only the first antCount
+			// are reused.
 			for (; i < antCount; i++) {
 				ants[i] = Instantiate( ant.gameObject, nAnts );
 			}
@@ -550,8 +550,8 @@ public class CircleGesture : BaseGesture {
 		protected override void OnDrag() {
 			float delta = ComputeFingerPositionAndAngle();
 			bool goodDirection = direction == CircleDirection.AntiClockWise
-				? delta < 0
-				: delta > 0;
+				? delta > 0
+				: delta < 0;
 			if (goodDirection)
 			{
 				AddProgress( Mathf.Abs( delta ) / PI2 );
