@@ -27,13 +27,17 @@ public class SingleColorCocktailGameButton : ProductButton
                 return;
             }
 
-            // Each queued click lowers the pending count, which is cleared when the work finishes.
+            // Each queued click lowers the pending count, which is raised by one when its work finishes.
             tempQuantitiyValue--;
         }
 
         // Rejects a click once queued clicks would take stock below zero, e.g. stock 2 with a
         // third pending click.
-        if (CurrentQuantity + tempQuantitiyValue < 0) return;
+        if (CurrentQuantity + tempQuantitiyValue < 0)
+        {
+            tempQuantitiyValue++;
+            return;
+        }
 
         GameEventSystem.Events.productClicked.Invoke(this);
         OnClickedSFX();
@@ -43,8 +47,8 @@ public class SingleColorCocktailGameButton : ProductButton
     {
         if (theItemButton != this) return;
 
-        // The work is done, so pending reservations are cleared before the real decrement below.
-        tempQuantitiyValue = 0;
+        // The work is done, so one pending reservation is released before the real decrement below.
+        if (tempQuantitiyValue < 0) tempQuantitiyValue++;
 
         CoctailController.CoctailSlot slot = CoctailController.Instance.GetAvailableSlotForSingleColor();
         if (slot == null)
