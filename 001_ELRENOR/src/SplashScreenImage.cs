@@ -31,12 +31,13 @@ public class SplashScreenImage : MonoBehaviour
     private          Action         callback;
 
     /// <summary>
-    /// The sprite must be assigned before this call; it is copied into the animated image only, so
-    /// the fullscreen image keeps whatever sprite it already has.
+    /// The sprite must be assigned before this call; it is copied into both the animated and the
+    /// fullscreen image.
     /// </summary>
     public void ShowSplash(Action callback)
     {
         imageAnimated.sprite = sprite;
+        imageFullscreen.sprite = sprite;
         this.callback        = callback;
 
         ActivateImage();
