@@ -157,13 +157,15 @@ public class SplashScreenPlayer : MonoBehaviour
 
     IEnumerator UseMediaPlayer(Action callback, bool skipAllowed)
     {
+        int timeout = UnityEngine.Screen.sleepTimeout;
         if (skipButton && skipAllowed)
         {
             skipButton.gameObject.SetActive(true);
-            // Skipping hides the player and invokes the callback straight away, but the coroutine
-            // keeps running and invokes the callback again when it reaches the end.
+            // Skipping ends the sequence, hides the player and invokes the callback straight away.
             skipButton.onClick.AddListener(() =>
             {
+                StopAllCoroutines();
+                UnityEngine.Screen.sleepTimeout = timeout;
                 GameEventSystem.Events.animaticEnd.Invoke();
                 AnimaticEventData data = new AnimaticEventData {Skipped = true, Name = "intro"};
                 GameEventSystem.Events.animaticFinished.Invoke(data);
@@ -181,7 +183,6 @@ public class SplashScreenPlayer : MonoBehaviour
         AddListeners();
         // Keeps the screen awake for the whole sequence and restores the previous timeout
         // afterwards.
-        int timeout = UnityEngine.Screen.sleepTimeout;
         UnityEngine.Screen.sleepTimeout = UnityEngine.SleepTimeout.NeverSleep;
 
         mediaPlayerRoot.SetActive(true);

@@ -33,7 +33,6 @@ public class TestAnimaticPlayer : MonoBehaviour
         GameEventSystem.Events.animaticStart.Invoke();
 
         player.splashes = new[] { animaticPath };
-        // The player calls back a second time after a skip; the flag only needs the first.
         player.PlaySplashScreens(() => finished = true, skipAllowed);
 
         while (!finished)
