@@ -55,7 +55,7 @@ public class StaticCircle : MonoBehaviour
       if (ants == null)
       {
          ants = new GameObject[antCount];
-         var childCount = container.childCount;
+         var childCount = Mathf.Min(container.childCount, antCount);
             
          var i = 0;
          for (; i < childCount; i++)
