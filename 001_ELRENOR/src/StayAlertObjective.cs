@@ -93,6 +93,7 @@ public class StayAlertObjective : BaseObjective
 		base.Initialize();
 
 		heroIsWorking = false;
+		_count = 0;
 		// Starts the shift with the progress baseline set to full.
 		previousProgress = 1;
 		character.Speed = characterSpeed;
