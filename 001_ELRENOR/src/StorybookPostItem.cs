@@ -336,7 +336,7 @@ public class StorybookPostItem : MonoBehaviour
     {
         if (tierLikesDiff == 0) return;
         
-        StartCoroutine(LikesGaugeCoroutine(0f, TierLikesNext, tierLikesDiff));
+        StartCoroutine(LikesGaugeCoroutine(0f, tierLikesDiff, tierLikesDiff));
     }
 
     public bool IsLocked()
