@@ -70,30 +70,29 @@ public class SwipeGesture : BaseGesture
         switch (parameters.gestureType)
         {
             case GestureType.SingleSwipe:
-                // Unity components override ==, so a destroyed component still counts as non-null
-                // to ??. That case is ruled out here only because every component was just fetched
-                // with GetComponent.
-                singleSwipeGestureAction = singleSwipeGestureAction ??  go.AddComponent<SingleSwipeGestureAction>();
+                // Unity components override ==, so a destroyed or missing component still counts
+                // as non-null to ??. The implicit bool check is used instead for that reason.
+                singleSwipeGestureAction = singleSwipeGestureAction ? singleSwipeGestureAction : go.AddComponent<SingleSwipeGestureAction>();
                 singleSwipeGestureAction.InitSwipe(this, parameters);
                 gestureAction = singleSwipeGestureAction;
                 break;
             case GestureType.LoopSwipe:
-                loopSwipeGestureAction = loopSwipeGestureAction ?? go.AddComponent<LoopSwipeGestureAction>();
+                loopSwipeGestureAction = loopSwipeGestureAction ? loopSwipeGestureAction : go.AddComponent<LoopSwipeGestureAction>();
                 loopSwipeGestureAction.InitSwipe(this, parameters);
                 gestureAction = loopSwipeGestureAction;
                 break;
             case GestureType.GaugeSwipe:
-                gaugeSwipeGestureAction = gaugeSwipeGestureAction ?? go.AddComponent<GaugeSwipeGestureAction>();
+                gaugeSwipeGestureAction = gaugeSwipeGestureAction ? gaugeSwipeGestureAction : go.AddComponent<GaugeSwipeGestureAction>();
                 gaugeSwipeGestureAction.InitSwipe(this, parameters);
                 gestureAction = gaugeSwipeGestureAction;
                 break;
             case GestureType.GaugeTouch:
-                gaugeTouchGestureAction = gaugeTouchGestureAction ?? go.AddComponent<GaugeTouchGestureAction>();
+                gaugeTouchGestureAction = gaugeTouchGestureAction ? gaugeTouchGestureAction : go.AddComponent<GaugeTouchGestureAction>();
                 gaugeTouchGestureAction.InitSwipe(this, parameters);
                 gestureAction = gaugeTouchGestureAction;
                 break;
             case GestureType.SliderSwipe:
-                sliderSwipeGestureAction = sliderSwipeGestureAction ?? go.AddComponent<SliderSwipeGestureAction>();
+                sliderSwipeGestureAction = sliderSwipeGestureAction ? sliderSwipeGestureAction : go.AddComponent<SliderSwipeGestureAction>();
                 sliderSwipeGestureAction.InitSwipe(this, parameters);
                 gestureAction = sliderSwipeGestureAction;
                 break;
