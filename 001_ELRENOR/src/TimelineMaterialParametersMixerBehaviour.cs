@@ -190,12 +190,13 @@ public class TimelineMaterialParametersMixerBehaviour : PlayableBehaviour
         // find target
 		GameObject trackBinding = playerData as GameObject;
 		// Whenever the binding changes, including to null, the old materials are reset and the
-		// data is gathered again.
+		// data is gathered again for a non-null binding.
 		if (trackBinding != targetRootObject)
 		{
 			Reset ();
 			targetRootObject = trackBinding;
-			GatherMaterialsfor (targetRootObject, playable);
+			if (trackBinding)
+				GatherMaterialsfor (targetRootObject, playable);
 		}
 		// A null binding stops here, once Reset has already run.
 		if (!trackBinding)
