@@ -128,6 +128,8 @@ public class TimelineMaterialParametersMixerBehaviour : PlayableBehaviour
 			while (--index >= 0)
 			{
 
+				if (rend.sharedMaterials[index] == null)
+					continue;
 				Material mat = new Material (rend.sharedMaterials[index]);
 				newMats[index] = mat;
 				mats.Add (mat);

@@ -49,15 +49,16 @@ public class TimelineMaterialPropertyBlockMixerBehaviour : PlayableBehaviour {
 	}
 
 	/// <summary>
-	/// A renderer gets one entry per matching material, so the same input can be added more than
-	/// once for one property.
+	/// A renderer gets one entry per input for one property, even when several of its materials
+	/// match.
 	/// </summary>
 	void GetMaterialsFor(int inputIndex, ref MaterialParameter parameter, Renderer[] allRenderers) {
 		int nameID = parameter.NameID;
 		foreach (var renderer in allRenderers) {
 			foreach (var material in renderer.sharedMaterials) {
-				if (material.HasProperty (nameID)) {
+				if (material != null && material.HasProperty (nameID)) {
 					rendererDataList.AddClipData (renderer, nameID, inputIndex, parameter);
+					break;
 				}
 			}
 		}
@@ -192,11 +193,13 @@ public class TimelineMaterialPropertyBlockMixerBehaviour : PlayableBehaviour {
 	public override void ProcessFrame(Playable playable, FrameData info, object playerData) {
 		GameObject trackObject = playerData as GameObject;
 
-		// The cache is rebuilt whenever the binding changes, including when it becomes null. The
+		// The cache is rebuilt whenever the binding changes, and only cleared when it becomes null. The
 		// check below then skips applying values to a missing object.
 		if (trackObject != targetRootObject){
 			Reset ();
 			targetRootObject = trackObject;
+			if (!targetRootObject)
+				return;
 			GatherIn (targetRootObject, playable);
 			if (rendererDataList.Count == 0) {
 				Debug.LogError (GetType().Name + ": Could not find any material on " + targetRootObject.name + " to apply " + ParametersDescription (playable));
