@@ -60,7 +60,7 @@ public class TutorialGameButton : GameButton
 	{
 		if (arg0== gameObject.name) isRequested = true;
 
-		if(spotHighlightPrefab != null && spotHighlightCanvasRect == null) 
+		if(isRequested && spotHighlightPrefab != null && spotHighlightCanvasRect == null) 
 		{
 			var canvas = PlaneProjHelper.AddWorldCanvas(new Vector3(transform.position.x + 0.35f, transform.position.y - 0.3f, -17), false, false);
 			// High sorting order so the highlight draws over the scene.
