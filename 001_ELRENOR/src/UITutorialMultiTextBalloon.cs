@@ -52,8 +52,10 @@ public class UITutorialMultiTextBalloon : UITutorialBalloon
 
 	public void NextText()
 	{
-		// While a blend runs, a click goes to onBalloonClose instead of advancing.
-		if (!blocked &&  isMultiText && hints.Count > 0)
+		// While a blend runs, a click is ignored.
+		if (blocked)
+			return;
+		if (isMultiText && hints.Count > 0)
 			SetNextText();
 		else
 		{
