@@ -111,6 +111,7 @@ public class UpgradeItem : MonoBehaviour {
 	private UpgradeInfo info;
 	private BasePopupDialog lockedDialog;          
     private List<ShopStat> shopStats;
+    private RectTransform previewInstance;
 
     /// <summary>
     /// A blocked item gets only the locked-click handler. Handlers are added and never removed, so
@@ -221,16 +222,22 @@ public class UpgradeItem : MonoBehaviour {
 
 	/// <summary>
 	/// A composition takes precedence over the sprite. It is instantiated as a child and the plain
-	/// image is hidden, so each call adds another instance.
+	/// image is hidden; an instance from an earlier call is destroyed first.
 	/// </summary>
 	private void SetImageOrComposition(Image imag, Sprite sprite = null, RectTransform composition = null) {		
+		if (previewInstance != null) {
+			Destroy(previewInstance.gameObject);
+			previewInstance = null;
+		}
 		if (composition != null) {
 			var composInstance = Instantiate(composition, imag.rectTransform);
+			previewInstance = composInstance;
 			composInstance.anchoredPosition = Vector2.zero;
 			composInstance.localScale = Vector3.one;
 			imag.enabled = false;
 		} else {
 			imag.sprite = sprite;
+			imag.enabled = true;
 		}
 	}
 
