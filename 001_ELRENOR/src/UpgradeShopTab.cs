@@ -57,7 +57,7 @@ public class UpgradeShopTab : ELRENORMono
 
         // After one show, unlockForThatRun stays set, so hiding never re-locks the tab. Reward
         // tabs and map-screen calls never change the lock here.
-        if (!calledFromMapScreen && !isRewardTab && !unlockForThatRun)
+        if (!calledFromMapScreen && !isRewardTab && (show || !unlockForThatRun))
         {
             SetLocked(!show);
         }
