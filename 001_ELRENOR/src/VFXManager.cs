@@ -218,7 +218,7 @@ public class VFXManager : Singleton<VFXManager> {
     void OnObjectiveProgress(BaseObjective objective)
     {
         string text = string.Empty;
-        Localization.Localize("event_wellDone");
+        text = Localization.Localize("event_wellDone");
         if (!string.IsNullOrEmpty(text))
         {
             Vector3 feedbackPosition = objective.MessagePosition;
@@ -453,7 +453,7 @@ public class VFXManager : Singleton<VFXManager> {
     void OnMoodIncreased(Customer customer)
     {
         // Stations that hide customer mood show no heart at all, including the in-world one below.
-        if (customer.currentStation.parameters.IsHidingCustomersMood)
+        if (customer.currentStation && customer.currentStation.parameters.IsHidingCustomersMood)
         {
             return;
         }
