@@ -170,7 +170,7 @@ public class WhackAMoleObjective : BaseObjective
 		{
 			wam.Hide(true);
 			// Returns occupied points to the pool; the check avoids adding duplicates.
-			if (!objectsPoints.Contains(wam.CurrentPoint))
+			if (wam.CurrentPoint != null && !objectsPoints.Contains(wam.CurrentPoint))
 			{
 				objectsPoints.Add(wam.CurrentPoint);
 			}

@@ -163,6 +163,39 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void APhoneOpenedBeforeTheFirstMoleLeavesTheMolesComingBackAfterIt()
+        {
+            var points = new List<Transform>();
+            Play<WhackAMoleObjective>(Host.CreateAsset<WhackAMoleObjectiveSettings>(s =>
+            {
+                s.ObjectsToHitCount = 9;
+                s.Objects = new List<WhackAMoleObjectiveSettings.WhackAMoleObjectInfo> { new WhackAMoleObjectiveSettings.WhackAMoleObjectInfo { AppearanceStartDelay = 500, AppearancesDelay = 1000, StayTime = 2000 } };
+            }), o =>
+            {
+                var mole = new GameObject("Mole");
+                mole.AddComponent<SpriteRenderer>();
+                mole.SetActive(false);
+                Levels.Set(o, "whackAMoleObjectPrefab", mole);
+                for (int i = 0; i < 2; i++)
+                {
+                    var point = new GameObject("Hole" + i);
+                    point.AddComponent<GameButton>().enabled = false;
+                    points.Add(point.transform);
+                }
+                Levels.Set(o, "objectsPoints", new List<Transform>(points));
+            });
+            // the phone opens and closes before the mole first shows
+            GameEventSystem.Events.phoneOpened.Invoke();
+            GameEventSystem.Events.phoneClosed.Invoke();
+            for (int i = 0; i < 6; i++)
+            {
+                Assert.True(Host.RunUntil(() => points.Exists(p => p.GetComponent<GameButton>().enabled), 300));
+                points.Find(p => p.GetComponent<GameButton>().enabled).GetComponent<GameButton>().OnClicked();
+            }
+            Assert.Empty(Host.Exceptions);
+        }
+
+        [Fact]
         public void OnlyTheAskedProductServedCountsTowardTheServes()
         {
             Product tea = Host.CreateAsset<Product>(), coffee = Host.CreateAsset<Product>();
