@@ -47,7 +47,7 @@ namespace XRayMiniGame
 			// below it, so both render above the SoftObject.
 			int siblingIndex = softObject.transform.GetSiblingIndex() + 1;
 			t.SetAsLastSibling();
-			backgroundObject.transform.SetSiblingIndex(siblingIndex - 1);
+			backgroundObject.transform.SetSiblingIndex(Mathf.Max(siblingIndex, t.GetSiblingIndex() - 1));
 			myAnimator = GetComponent<Animator>();
 			myButton = GetComponent<Button>();
 			myButton.interactable = false;
