@@ -280,7 +280,7 @@ namespace office
         public void OnKeyInput(int number)
         {
             SFXSingletonPlayer.StaticPlay(GameParameters.Instance.OfficeSafePadKeySFX, GameParameters.Instance.miniGameAMG);
-            if (number != currentNumber)
+            if (number != currentNumber || step >= 4)
             {
                 return;
             }
