@@ -33,6 +33,7 @@ namespace obrario
 		/// </summary>
 		public static void setLogLevel( LogLevel logLevel = LogLevel.kLogLevelNone , LoggerListener listener = null )
 		{
+			s_loggerListener = listener;
 			PellaNoSdk_setLogLevel( (int)logLevel, listener );
 		}
 
@@ -43,14 +44,19 @@ namespace obrario
 
 		public delegate void GlobalIdListener( string globalId, IntPtr param );
 
+		private static GlobalIdListener s_globalIdListener;
+
 		public static void setGlobalIdListener( GlobalIdListener listener )
 		{
 			// Always registers with a zero param, so the listener receives IntPtr.Zero as its
 			// second argument.
+			s_globalIdListener = listener;
 			PellaNoSdk_setGlobalIdListener( listener, IntPtr.Zero );
 		}
 
 		public delegate bool LoggerListener( int logLevel, string tag, string msg );
+
+		private static LoggerListener s_loggerListener;
 
 		[DllImport( "__Internal" )]
 		private static extern void PellaNoSdk_setLogLevel( int logLevel, [MarshalAs( UnmanagedType.FunctionPtr )]LoggerListener listener );
