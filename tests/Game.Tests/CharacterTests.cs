@@ -84,6 +84,42 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ACustomerWhoseVisitEndedGoldenStartsTheNextWithItsOwnMood()
+        {
+            Levels.Start();
+            var customer = Object.Instantiate(Body("Regular")).AddComponent<Customer>();
+            customer.LinkParameters();
+            var visit = new CustomerParameters { initialMood = 2, maxMood = 3, orderList = new List<CustomerParameters.Order>() };
+            customer.SetParameters(visit);
+            customer.mood.IncreaseMood(CustomerMood.MoodSource.Station, 3);
+            Assert.True(customer.mood.IsGolden());
+            // a persistent customer's visit ends so; its next order sets the mood anew
+            customer.mood.Reset();
+            customer.SetParameters(visit);
+            Assert.Equal(CustomerMood.State.Frozen, customer.mood.GetState());
+            Assert.Equal(2, customer.mood.GetTotalHearts());
+            Assert.Empty(Host.Exceptions);
+        }
+
+        [Fact]
+        public void ATravellerAfterAGroupComesFromHisOwnBodyWithHisBag()
+        {
+            CustomerSpawner spawner = null;
+            Levels.Start(scene: () =>
+            {
+                spawner = StationTests.Spawner();
+                spawner.MultipleCustomerPrefab = Body("Group");
+                spawner.MultipleCustomerPrefab.GetComponent<Character>().fakeCustomerPrefab = new List<Customer> { Body("Friend").AddComponent<Customer>() };
+            });
+            var group = spawner.InstantiateCustomer<Customer>(null, new CustomerParameters { MC = true, MCount = 1, orderList = new List<CustomerParameters.Order>() });
+            var traveller = spawner.InstantiateCustomer<Customer>(null, new CustomerParameters { orderList = new List<CustomerParameters.Order>() });
+            Assert.Single(group.Character.fakeCustomersList);
+            Assert.True(traveller.Character.hasLuggage);
+            Assert.NotNull(traveller.Luggage);
+            Assert.Empty(Host.Exceptions);
+        }
+
+        [Fact]
         public void ADoubleClickOnAStationQueuesTheHerosWorkThereOnce()
         {
             int works = 0;
