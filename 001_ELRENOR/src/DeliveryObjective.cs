@@ -141,7 +141,9 @@ public class DeliveryObjective : BaseObjective
 			this.deliveries[i].Init(this, i);
 		}
 		this.deliveryIndex = -1;
-		// Handlers are added on every Initialize; a second shift start adds them again.
+		// Handlers are removed before being added, so a second shift start keeps one of each.
+		this.appearances.show -= new System.Action(this.DeliveryManSpawn);
+		this.appearances.hide -= new System.Action(this.CancelDelivery);
 		this.appearances.show += new System.Action(this.DeliveryManSpawn);
 		this.appearances.hide += new System.Action(this.CancelDelivery);
 		base.StartCoroutine(this.appearances.Tick(this.shiftDuration));
