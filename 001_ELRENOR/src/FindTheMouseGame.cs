@@ -211,8 +211,10 @@ public class FindTheMouseGame : ELRENORMono
                 appearances.Count = showTotalTimes;
             }
 
-            // Handlers are added each shift and never removed, so a second shift would call Show
-            // and Hide twice per appearance.
+            // Handlers are removed before being added each shift, so each appearance calls Show
+            // and Hide once.
+            appearances.show -= Show;
+            appearances.hide -= Hide;
             appearances.show += Show;
             appearances.hide += Hide;
 

@@ -16,7 +16,8 @@ public class RecuringChallenge : ChallengeBase
 	protected override IEnumerator Play(LevelComposition level)
 	{
 		count = 0;
-		// Adds Occur on every Play run.
+		// Removed before being added, so each Play run keeps one Occur.
+		appearances.show -= Occur;
 		appearances.show += Occur;
 		debugState = "Ticking";
 		yield return appearances.Tick(level.balancing.serviceDuration);

@@ -51,6 +51,7 @@ public class SimpleGameObjective : BaseObjective, ISimpleGameDataProvider
 	{
 		if (appearances != null)
 		{
+			appearances.show -= Show;
 			appearances.show += Show;
 			// Appearances are timed over the service duration and call Show at each one.
 			StartCoroutine(appearances.Tick(levelCompo.balancing.serviceDuration));

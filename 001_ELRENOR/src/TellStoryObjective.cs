@@ -102,7 +102,8 @@ public class TellStoryObjective : BaseObjective
 		IsAskingToTellStory = false;
 		progressCount = 0;
 		storyIndex = 0;
-		// Runs on every shift start, so this handler is added again each time.
+		// Runs on every shift start, so the handler is removed before being added again.
+		appearances.show -= AskToTellStory;
 		appearances.show += AskToTellStory;
 		StartCoroutine(appearances.Tick(shiftDuration));
 	}
