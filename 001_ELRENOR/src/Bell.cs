@@ -114,7 +114,7 @@ public class Bell : RestockButton
             lockTime = bellLockDelay;
         }
 
-        WorkClock_Gameplay clock = Instantiate(workClockPrefab, canvas) as WorkClock_Gameplay;
+        WorkClock_Gameplay clock = Instantiate(workClockPrefab, canvas);
         clock.StartTime = LevelScheduler.levelTime;
         clock.EndTime = clock.StartTime + lockTime;
         // lockTime is treated as milliseconds: 2250 becomes a 2.25 s invoke, matching the clock's

@@ -169,7 +169,7 @@ public class BonusCheckoutMoodDropTime : BonusMoodDropTime
     public override void ApplyToUpgradable(IUpgradable upgradable)
     {
         // Ignores the given upgradable and always targets the checkout station.
-        base.ApplyToUpgradable(CheckoutStation.Instance as IUpgradable);
+        base.ApplyToUpgradable(CheckoutStation.Instance);
     }
 
 }
@@ -178,7 +178,7 @@ public class BonusCheckoutInfiniteMoodDropTime : BonusInfiniteMoodDropTime
 {
     public override void ApplyToUpgradable(IUpgradable upgradable)
     {
-        base.ApplyToUpgradable(CheckoutStation.Instance as IUpgradable);
+        base.ApplyToUpgradable(CheckoutStation.Instance);
     }
 }
 

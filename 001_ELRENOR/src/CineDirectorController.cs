@@ -523,7 +523,7 @@ public class CineDirectorController : DirectorController
 
         // The asset is swapped while the director is stopped, and the tracks are rebound so the
         // new timeline's bindings resolve before Play.
-        Director.playableAsset = (PlayableAsset) ts;
+        Director.playableAsset = ts;
         RebindTracks ();
 
         Director.time = 0f;

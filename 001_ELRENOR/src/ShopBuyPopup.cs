@@ -90,7 +90,7 @@ public class ShopBuyPopup : PopupBaseWindow
 
         int pop = 0;
         // A positive saved value under this key hides the price, same as free or maxed.
-        pop = PlayerData.LoadInt(TierPopup.SmcUpgradePrefsKey + popupInfo.name, (int)pop);
+        pop = PlayerData.LoadInt(TierPopup.SmcUpgradePrefsKey + popupInfo.name, pop);
 
         // we are not showing any price when it's the already unlocked parent which was shown
         // or if its a free upgrade

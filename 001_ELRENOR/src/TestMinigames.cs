@@ -58,7 +58,7 @@ public class TestMinigames : ProductButton
                 currentBalloon.Close(false);
             }
 
-            currentBalloon = Instantiate(balloonPrefab, canvas) as ObjectiveBallon;
+            currentBalloon = Instantiate(balloonPrefab, canvas);
             currentBalloon.gameObject.SetActive(true);
             // Only x and y follow the anchor; z is always -10.
             currentBalloon.transform.position = new Vector3(

@@ -207,7 +207,7 @@ public class VFXManager : Singleton<VFXManager> {
         // A positive objective score shows the score variant. Otherwise only the text is shown.
         if (objective.scoreForObjective > 0)
         {
-            CreateScoreTextVFX(text, (int)(objective.scoreForObjective), objective.MessagePosition, objectiveAdvanceVFXPrefab);
+            CreateScoreTextVFX(text, objective.scoreForObjective, objective.MessagePosition, objectiveAdvanceVFXPrefab);
         }
         else
         {
@@ -225,7 +225,7 @@ public class VFXManager : Singleton<VFXManager> {
             // Only a positive progress score adds a score line.
             if (objective.scoreForProgress > 0)
             {
-                CreateScoreTextVFX(text, (int)(objective.scoreForProgress), feedbackPosition, objectiveAdvanceVFXPrefab);
+                CreateScoreTextVFX(text, objective.scoreForProgress, feedbackPosition, objectiveAdvanceVFXPrefab);
             }
             else
             {

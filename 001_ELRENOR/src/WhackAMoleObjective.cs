@@ -40,7 +40,7 @@ public class WhackAMoleObjective : BaseObjective
 	{
 		// Missing or mismatched settings fall back to a single object built from the serialized
 		// defaults.
-		objectiveSettings = Singleton<LevelScheduler>.Instance.CurrentLevel.ObjectiveSettings == null ? null as WhackAMoleObjectiveSettings : Singleton<LevelScheduler>.Instance.CurrentLevel.ObjectiveSettings as WhackAMoleObjectiveSettings;
+		objectiveSettings = Singleton<LevelScheduler>.Instance.CurrentLevel.ObjectiveSettings == null ? null : Singleton<LevelScheduler>.Instance.CurrentLevel.ObjectiveSettings as WhackAMoleObjectiveSettings;
 		maxHitCount = objectiveSettings ? objectiveSettings.ObjectsToHitCount : defaultHitCount;
 
 		whackAMoleObjects = new List<WhackAMoleObject>();

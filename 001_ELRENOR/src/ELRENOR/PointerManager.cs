@@ -205,7 +205,7 @@ namespace ELRENOR
             newlyPointedObjects.Clear();
 
             Pointable overridePriorityPointedObject = null;
-            int overridePriority = (int)int.MinValue;
+            int overridePriority = int.MinValue;
             Pointable forwardMostPointedObject = null;
             float closestToCameraDistance = float.MaxValue;
 

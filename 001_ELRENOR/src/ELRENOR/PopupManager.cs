@@ -196,7 +196,7 @@ namespace ELRENOR
 				return null;
 			}
 
-			RectTransform prefabRect = prefabPopup.GetComponent<RectTransform>() as RectTransform;
+			RectTransform prefabRect = prefabPopup.GetComponent<RectTransform>();
 			PopupBaseWindow popupWindow = prefabPopup as PopupBaseWindow;
 			if (popupWindow)
 			{
