@@ -952,8 +952,8 @@ public class Character : ELRENORMono
         }
         // The time is scaled by mouthMouvementSpeed and wrapped into a 0–1 cycle for the curve; at
         // speed 2 and 1250 ms, 2500 % 1000 gives t = 0.5.
-        int num2 = (int)((float)(theTime) * this.characterParameters.mouthMouvementSpeed);
-        float t = (float)(num2 % 1000) / 1000f;
+        int scaledTime = (int)(theTime * this.characterParameters.mouthMouvementSpeed);
+        float t = (float)(scaledTime % 1000) / 1000f;
         this.headSkinnedMeshRenderer.SetBlendShapeWeight(14, this.characterParameters.mouthOpenAnimationCurve.Evaluate(t));
     }
 
@@ -1071,11 +1071,11 @@ public class Character : ELRENORMono
         {
             return;
         }
-        int num = props.Count;
+        int index = props.Count;
         // Only the last carried prop with a matching prefab is released.
-        while (--num >= 0)
+        while (--index >= 0)
         {
-            var p = props[num];
+            var p = props[index];
             if (p.prefab == settings.propPrefab)
             {
                 if (settings.keepInSceneAfterRelease && !remove)
@@ -1086,7 +1086,7 @@ public class Character : ELRENORMono
                 {
                     AnimationsPropsManager.ReleaseProp(p, shiftProp);
                 }
-                props.RemoveAt(num);
+                props.RemoveAt(index);
                 break;
             }
         }

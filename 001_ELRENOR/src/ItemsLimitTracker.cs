@@ -33,9 +33,9 @@ internal class ItemsLimitTracker : DataObjectiveTracker
 		{
 			return;
 		}
-		int num = inventory.CountFilledSlot();
+		int filledSlots = inventory.CountFilledSlot();
 		// Strictly greater: with max 1, a second filled slot fails.
-		if (num > this.max)
+		if (filledSlots > this.max)
 		{
 			this.End(false);
 		}

@@ -30,8 +30,7 @@ public class KeepStockedTracker : DataObjectiveTracker
 			return;
 		}
 		// An empty or missing sources list watches every product.
-		bool flag = this.sources == null || this.sources.Length == 0 || this.sources.Contains(productButton.loot.product);
-		if (flag)
+		if (this.sources == null || this.sources.Length == 0 || this.sources.Contains(productButton.loot.product))
 		{
 			this.End(false);
 		}
