@@ -102,13 +102,13 @@ public class BalanceGenerator : MonoBehaviour
             // skipped, so a customer can end up with fewer orders.
             for (int j = 0; j < ordersC; j++)
             {
-                var asd = ordersGenerator.GetOrderString();
-                if (newCustomer.Orders.Contains(asd) || asd == string.Empty)
+                var order = ordersGenerator.GetOrderString();
+                if (newCustomer.Orders.Contains(order) || order == string.Empty)
                     continue;
 
-                newCustomer.Orders.Add(asd);
+                newCustomer.Orders.Add(order);
                 // Drawing the configured luggage order marks the customer with Luggage = 1.
-                if (asd == luggageServiceExceptionString)
+                if (order == luggageServiceExceptionString)
                 {
                     newCustomer.Luggage = 1;
                 }
@@ -125,12 +125,12 @@ public class BalanceGenerator : MonoBehaviour
         foreach (var customer in customers)
         {
             // One draw per customer, so each call adds at most one order to each.
-            var asd = ordersGenerator.GetOrderString();
-            if (customer.Orders.Contains(asd) || asd == string.Empty)
+            var order = ordersGenerator.GetOrderString();
+            if (customer.Orders.Contains(order) || order == string.Empty)
                 continue;
 
-            customer.Orders.Add(asd);
-            if (asd == luggageServiceExceptionString)
+            customer.Orders.Add(order);
+            if (order == luggageServiceExceptionString)
             {
                 customer.Luggage = 1;
             }

@@ -694,10 +694,10 @@ public class MainScreenController : ELRENORMono
                 // otherwise it opens on the default balancing's shop upgrade.
                 string open = (phoneAppButton.NotificationCount > 0 ? Shop.Instance.GetMostRecentlyUnlockedItem().LocationUpgradeId : defaultShopBalancing.location.shopUpgradeId);
                 Shop.Instance.InitShop(open);
-                BuyUpgradeTabbedPopup ppp = PopupManager.PopWindow<BuyUpgradeTabbedPopup>(PopupManager.popupList.buyUpgradeTabbedPopup);
-                ppp.InitShopPopup(defaultShopBalancing, null, true);
-                ppp.SetButtonsActive(true, false);
-                phone = ppp;
+                BuyUpgradeTabbedPopup shopPopup = PopupManager.PopWindow<BuyUpgradeTabbedPopup>(PopupManager.popupList.buyUpgradeTabbedPopup);
+                shopPopup.InitShopPopup(defaultShopBalancing, null, true);
+                shopPopup.SetButtonsActive(true, false);
+                phone = shopPopup;
                 break;
         }
 
