@@ -106,22 +106,8 @@ namespace Game.Tests
             Host.SystemLanguage = SystemLanguage.French;
             Texts();
             Host.RegisterResource("SplashScreenParameters", Host.CreateAsset<SplashScreenParameters>(p => p.splashs = new List<SplashScreenParameters.Splash>()));
-            var configs = Host.CreateAsset<ConfigManager>(c =>
-            {
-                typeof(ConfigManager).GetField("path", Private).SetValue(c, "Configs");
-                typeof(ConfigManager).GetField("config", Private).SetValue(c, "config");
-            });
             Assert.Equal("D'accord", Localization.Localize("game_ok"));
-            bool loaded = false;
-            Host.Build(() =>
-            {
-                var go = new GameObject("Boot");
-                var config = go.AddComponent<Config>();
-                config.OnLoaded = new UnityEngine.Events.UnityEvent();
-                config.OnLoaded.AddListener(() => loaded = true);
-                go.AddComponent<LoadJsonConfigData>().ConfigManager = configs;
-            });
-            Assert.True(Host.RunUntil(() => loaded, 100));
+            LoadBuildConfig("config");
 
             Assert.Equal(new[] { SystemLanguage.English }, Localization.Instance.supportedLanguages);
             Assert.Equal("OK", Localization.Localize("game_ok"));
@@ -131,10 +117,19 @@ namespace Game.Tests
         public void AMissingBuildConfigStillEndsTheLoadingWithAllLanguages()
         {
             Texts();
+            LoadBuildConfig("missing");
+
+            Assert.Equal(new[] { SystemLanguage.English, SystemLanguage.French }, Localization.Instance.supportedLanguages);
+            Assert.Empty(Host.Exceptions);
+        }
+
+        /// <summary>Boots the build config by that name from StreamingAssets/Configs, as the splash scene does, until it has loaded.</summary>
+        static void LoadBuildConfig(string name)
+        {
             var configs = Host.CreateAsset<ConfigManager>(c =>
             {
                 typeof(ConfigManager).GetField("path", Private).SetValue(c, "Configs");
-                typeof(ConfigManager).GetField("config", Private).SetValue(c, "missing");
+                typeof(ConfigManager).GetField("config", Private).SetValue(c, name);
             });
             bool loaded = false;
             Host.Build(() =>
@@ -146,9 +141,6 @@ namespace Game.Tests
                 go.AddComponent<LoadJsonConfigData>().ConfigManager = configs;
             });
             Assert.True(Host.RunUntil(() => loaded, 100));
-
-            Assert.Equal(new[] { SystemLanguage.English, SystemLanguage.French }, Localization.Instance.supportedLanguages);
-            Assert.Empty(Host.Exceptions);
         }
     }
 }
