@@ -75,20 +75,22 @@ public class FillImage : MonoBehaviour
     /// </summary>
     public void Fill(float fillAmount)
     {
+        // The axis is judged from the full size, as the filled size of a non-Filled image shrinks.
+        bool horizontal = initialSize.x > initialSize.y;
         if (progressImage.type == Image.Type.Filled)
         {
             progressImage.fillAmount = fillAmount;
         }
         else
         {
-            FillRectTransform.sizeDelta = initialSize.x > initialSize.y
+            FillRectTransform.sizeDelta = horizontal
                 ? new Vector2(initialSize.x * fillAmount, initialSize.y)
                 : new Vector2(initialSize.x, initialSize.y * fillAmount);
         }
 
         if (fillTip != null)
         {
-            float size = initialSize.x > initialSize.y ? initialSize.x : initialSize.y;
+            float size = horizontal ? initialSize.x : initialSize.y;
             float sizeDelta = size * fillAmount;
             // With size 200 and margin 10, the tip shows only while the filled length is between
             // 10 and 190.
@@ -96,7 +98,7 @@ public class FillImage : MonoBehaviour
 
             fillTip.gameObject.SetActive(!hideFillTip);
 
-            fillTip.anchoredPosition = initialSize.x > initialSize.y ? new Vector2(size * fillAmount, 0f) : new Vector2(0, size * fillAmount);
+            fillTip.anchoredPosition = horizontal ? new Vector2(size * fillAmount, 0f) : new Vector2(0, size * fillAmount);
         }
     }
 
