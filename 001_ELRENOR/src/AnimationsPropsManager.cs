@@ -77,11 +77,10 @@ public static class AnimationsPropsManager
                 {
                     prop.locked = false;
                     propsInstances.RemoveAt(foundIndex);
-                    // The prop is pooled and then destroyed in the same step; the pool can then
-                    // hold destroyed objects, which Unity's bool check treats as missing.
+                    // The prop is pooled hidden, so the next request for its prefab shows it again.
                     propsPool.Add(prop);
                     prop.Drop(shiftProp);
-                    Object.Destroy(prop.gameObject);
+                    prop.gameObject.SetActive(false);
                     break;
                 }
             }

@@ -47,6 +47,8 @@ public class CineLookAtMixerBehaviour : CharacterPlayableBehaviour
         for (int i = 0; i < inputCount; i++)
         {
             float inputWeight = playable.GetInputWeight(i);
+            // A clip that is not playing neither turns nor flips the character.
+            if (inputWeight == 0f) continue;
             ScriptPlayable<CineLookAtBehaviour> inputPlayable = (ScriptPlayable<CineLookAtBehaviour>)playable.GetInput(i);
             CineLookAtBehaviour input = inputPlayable.GetBehaviour();
             

@@ -175,11 +175,10 @@ public class EndOfShiftPopup : ResultScreenPopup
     {
         string key = "BalanceMoney_" + Singleton<LevelScheduler>.Instance.CurrentLevel.name;
         int oldStars = PlayerData.LoadInt(key, 0);
-        // Pays only when the star count beats the stored one, but pays for all stars: stored 1,
-        // now 3 at 10 each earns 30, not 20.
+        // Pays only the stars that beat the stored count: stored 1, now 3 at 10 each earns 20.
         if (nbStars - oldStars > 0)
         {
-            int moneyToEarn = nbStars * ScriptableObjectSingleton<GameParameters>.Instance.moneyForEachStarReached;
+            int moneyToEarn = (nbStars - oldStars) * ScriptableObjectSingleton<GameParameters>.Instance.moneyForEachStarReached;
             PlayerData.SaveInt(key, nbStars);
 
             int currentMoney = PlayerData.LoadInt("PlayerMoney", 0);
@@ -289,9 +288,7 @@ public class EndOfShiftPopup : ResultScreenPopup
 
     protected override void OnFailed()
     {
-        // The failure path also calls base.OnSuccess; only the character animation differs,
-        // playing Sad without confetti.
-        base.OnSuccess();
+        base.OnFailed();
         StartCoroutine(AnimateCharacterCoroutine("Sad"));
     }
 }

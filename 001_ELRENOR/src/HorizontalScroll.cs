@@ -272,15 +272,14 @@ public class HorizontalScroll : ScrollBase
             return;
         }
 
-        // The index is clamped by page count, not item count, and the result is used as both item
-        // index and page.
-        var correctIndex = Mathf.Clamp(index, 0, pages.Count - 1 - itemsRightWindowAmount);
+        // The index is an item's; the page is the one that holds it.
+        var correctIndex = Mathf.Clamp(index, 0, ScrollObjects.Count - 1 - itemsRightWindowAmount);
         if (correctIndex != ScrollObjects.Count + 1)
         {
             ScrollTo(ScrollObjects[correctIndex]);
         }
 
-        currentPage = correctIndex;
+        currentPage = correctIndex / VisibleObjectsAmount;
     }
 
     public void MoveScrollToIndexInsta(int index)
@@ -290,7 +289,7 @@ public class HorizontalScroll : ScrollBase
             return;
         }
 
-        var correctIndex = Mathf.Clamp(index, 0, pages.Count - 1 - itemsRightWindowAmount);
+        var correctIndex = Mathf.Clamp(index, 0, ScrollObjects.Count - 1 - itemsRightWindowAmount);
         if (correctIndex != ScrollObjects.Count + 1)
         {
             var time = ScrollSpeed;
@@ -301,7 +300,7 @@ public class HorizontalScroll : ScrollBase
             ScrollSpeed = time;
         }
 
-        currentPage = correctIndex;
+        currentPage = correctIndex / VisibleObjectsAmount;
     }
 
     public override void OnBeginDrag(PointerEventData eventData)

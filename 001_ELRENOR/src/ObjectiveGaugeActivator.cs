@@ -23,8 +23,7 @@ public class ObjectiveGaugeActivator : MonoBehaviour
         if (ObjectiveGauge)
         {
             ObjectiveGauge.Close();
+            ObjectiveGauge.IsEventTutorial = false;
         }
-        // Runs even when the gauge is null, which only a Unity-destroyed object survives.
-        ObjectiveGauge.IsEventTutorial = false;
     }
 }

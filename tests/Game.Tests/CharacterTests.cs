@@ -41,6 +41,21 @@ namespace Game.Tests
             Assert.Empty(Host.Exceptions);
         }
 
+        [Fact]
+        public void APropPutAwayAndTakenOutAgainInTheSameFrameStaysInTheHand()
+        {
+            Levels.Start(null, Levels.Hero);
+            var body = Hero.Instance.Character;
+            var phone = new AnimationPropsSettings { propPrefab = Host.CreatePrefab("Phone") };
+            body.AddPropInternal(phone);
+            body.ReleaseProp(phone, Vector3.zero);
+            body.AddPropInternal(phone);
+            Host.Step();
+            var prop = body.GetComponentInChildren<AnimationProp>();
+            Assert.True(prop && prop.gameObject.activeInHierarchy);
+            Assert.Empty(Host.Exceptions);
+        }
+
         /// <summary>A customer's body (its model, whose first child renders, with the animator) as a prefab.</summary>
         static GameObject Body(string name)
         {

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using ELRENOR;
 using UnityEngine;
@@ -166,6 +167,22 @@ namespace Game.Tests
             Assert.True(Vector3.Angle(model.forward, Vector3.right) < 1f);
         }
     
+        [Fact]
+        public void ALookAtClipStillToComeLeavesThePlayingOneTurningTheCharacter()
+        {
+            var intro = Intro();
+            var flip = intro.GetOutputTracks().OfType<CineLookAtTrack>().First().CreateClip<CineLookAtClip>();
+            ((CineLookAtClip)flip.asset).scaleX = -1;
+            flip.start = 1.5;
+            flip.duration = 0.2;
+            Play(intro);
+
+            Assert.True(Host.RunUntil(() => director.time > 0.5, 60));
+            Assert.Equal(1f, model.parent.localScale.x);
+            Assert.True(Vector3.Angle(model.forward, Vector3.right) < 1f);
+            Assert.Empty(Host.Exceptions);
+        }
+
         [Fact]
         public void WithoutAnIntroTimelineTheShiftStartsAtOnce()
         {

@@ -46,6 +46,8 @@ namespace Game.Tests
                 GameEventSystem.Events.customerHeartCheckedout.AddListener(c => hearts++);
                 GameEventSystem.Events.customerCheckout.AddListener(c => checkedOut++);
             }
+            // as if an earlier play of the level had paid its first star
+            PlayerData.SaveInt("BalanceMoney_Level1", 1);
             GameScenes.Register();
             SceneManager.LoadScene(0);
 
@@ -64,6 +66,8 @@ namespace Game.Tests
             Assert.Equal(GameParameters.Instance.scoreForFindingMouse + hearts * GameParameters.Instance.heartPoints, score);
             Assert.Equal(LevelScheduler.GetStarsObtained(level, score), ScoreSystem.GetLevelResult(level).starsReached);
             Assert.Equal(3, ScoreSystem.GetLevelResult(level).starsReached);
+            // only the two stars beyond the one paid before are paid now
+            Assert.Equal(2 * GameParameters.Instance.moneyForEachStarReached, PlayerData.LoadInt("PlayerMoney"));
             // the popup, which opens at once, fills its bar up to the score and lights the stars
             var bar = LevelScheduler.Instance.GetResultPopup().transform.Find("ScoreBar");
             Assert.True(Host.RunUntil(() => bar.Find("Score").GetComponent<TMPro.TextMeshProUGUI>().text == score.ToString(), 600));

@@ -270,8 +270,12 @@ namespace Game.Tests
                 });
             });
             bool? success = null;
+            bool canceled = false;
             using (GameEventSystem.Context(this))
+            {
                 GameEventSystem.Events.objectiveEnded.AddListener(o => success = o.IsSuccessfull);
+                GameEventSystem.Events.deliveryCanceled.AddListener(d => canceled = true);
+            }
 
             Assert.True(Host.RunUntil(() => objective.pointable.enabled, 1200));
             var parcel = GameObject.Find("Parcel 0");
@@ -283,6 +287,9 @@ namespace Game.Tests
             Assert.True(stock.activeSelf);
             Assert.False(parcel.activeSelf);
             Assert.True(Host.RunUntil(() => !Object.FindObjectOfType<DeliveryMan>(), 600));
+            // the click came before the cancel delay: the served delivery is not canceled when it runs out
+            Host.RunSeconds(20);
+            Assert.False(canceled);
             Assert.Empty(Host.Exceptions);
         }
 

@@ -44,12 +44,11 @@ namespace DeliveryStates
             debugClicked = false;
             yield return new WaitForDurationInLevel(delivery.cancelDelay);
 
-            GameEventSystem.Events.deliveryCanceled.Invoke(delivery);
-
-            // A click before the timeout stops the return to spawn, but deliveryCanceled has
-            // already been invoked.
+            // A click before the timeout keeps the delivery: it is neither canceled nor sent back.
             if (debugClicked)
                 yield break;
+
+            GameEventSystem.Events.deliveryCanceled.Invoke(delivery);
 
             GotoState(new MoveToParam(delivery.owner.SpawnPoint));
 

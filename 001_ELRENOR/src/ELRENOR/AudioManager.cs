@@ -113,8 +113,8 @@ public class AudioManager : MonoBehaviour {
     public virtual void ChangeGlobalParameter(string paramName, float value)
     {
         // SetFloat fails for a parameter the mixer does not expose; nothing is saved then. The
-        // value is passed to the mixer as given, without a decibel conversion.
-        if (!masterMixer.SetFloat(paramName, value)) {
+        // mixer gets the 0 to 1 value in decibels; the value itself is saved.
+        if (!masterMixer.SetFloat(paramName, ValueToDecibel(value))) {
             return;
         }
 
